@@ -143,7 +143,7 @@ public class GameManager : MonoBehaviour {
                 WalkingUi.SetActive(!WantVehicleMode);
             }
 
-            CameraManager.Instance.SetCameraMode(WantVehicleMode ? CameraManager.CameraMode.Driving : CameraManager.CameraMode.Walking);
+            CameraManager.Instance.SetCameraMode(WantVehicleMode ? CameraManager.CameraMode.IngameDriving : CameraManager.CameraMode.IngameWalking);
             if (ExitTransform != null) {
                 Player.SetSpawnPosition(ExitTransform.position, ExitTransform.forward);
             } else {

@@ -119,7 +119,7 @@ public class VehicleStore
     public float MilesDriven = 0.0f;
 
     // Locks and unlocks and sales!
-    public bool VehiclePurchased = true;
+    public bool VehiclePurchased = false;
     public int UnlockTimestamp = -1;
 
     // Vehicle damage and status
@@ -370,7 +370,7 @@ public class SaveDataManager : MonoBehaviour
             SaveEncryptedString(SaveDataTypes.SavedData_Analytics, EncryptData(PlayerAnalytics));
 
             // Save vehicle player prefs
-            SaveEncryptedString(SaveDataTypes.SavedData_VehicleData, EncryptData(PlayerVehicleData));
+            SaveSingle(SaveDataTypes.SavedData_VehicleData);
 
             // Save weapon player prefs
             SaveEncryptedString(SaveDataTypes.SavedData_WeaponData, EncryptData(PlayerWeaponData));

@@ -29,7 +29,7 @@ public class VehicleAccelButtonManager : MonoBehaviour
         // Accelerator wins when both pedals are held: 1 forward, -1 brake, 0 neither. This runs
         // for every control method.
         InputManager.Instance.SetAxis("Vertical_TouchInput", (IsButtonDown[(int)Type.Accelerator] || IsButtonDown[(int)Type.Break]) ? (IsButtonDown[(int)Type.Accelerator] ? 1.0f : -1.0f) : 0.0f);
-        if(GameManager.Instance.SelectedControlMethod != GameManager.ControlMethods.Touchscreen) {return; }
+        if(GameManager.Instance.SelectedControlMethod != GameManager.ControlMethods.Button) {return; }
 
         float Damper = 0.0f;
         if(IsButtonDown[(int)Type.LeftTurn] || IsButtonDown[(int)Type.RightTurn])
