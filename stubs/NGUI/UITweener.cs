@@ -1,0 +1,130 @@
+// Stand-in for NGUI's UITweener: a factor running 0 to 1 over duration seconds while enabled, applied by the subclass.
+// Once: at the end it stops (disables itself) and runs onFinished. Loop starts over; PingPong turns back at each end.
+using System.Collections.Generic;
+using UnityEngine;
+
+public abstract class UITweener : MonoBehaviour
+{
+	public enum Style
+	{
+		Once,
+		Loop,
+		PingPong,
+	}
+
+	public static UITweener current;
+
+	public Style style = Style.Once;
+	public float delay;
+	public float duration = 1f;
+	public bool ignoreTimeScale = true;
+	public List<EventDelegate> onFinished = new List<EventDelegate>();
+
+	private float mFactor;
+	private float mDirection = 1f;
+	private bool mStarted;
+	private float mDelayLeft;
+
+	public float tweenFactor
+	{
+		get { return mFactor; }
+		set
+		{
+			mFactor = Mathf.Clamp01(value);
+			OnUpdate(mFactor);
+		}
+	}
+
+	protected abstract void OnUpdate(float factor);
+
+	protected void Update()
+	{
+		float Delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+		if (!mStarted)
+		{
+			mStarted = true;
+			mDelayLeft = delay;
+		}
+		if (mDelayLeft > 0f)
+		{
+			mDelayLeft -= Delta;
+			return;
+		}
+
+		mFactor += (duration > 0f ? Delta / duration : 1f) * mDirection;
+
+		if (style == Style.Loop && mFactor > 1f)
+		{
+			mFactor -= Mathf.FloorToInt(mFactor);
+		}
+		else if (style == Style.PingPong && mFactor > 1f)
+		{
+			mFactor = 2f - mFactor;
+			mDirection = -mDirection;
+		}
+		else if (style == Style.PingPong && mFactor < 0f)
+		{
+			mFactor = -mFactor;
+			mDirection = -mDirection;
+		}
+
+		if (style == Style.Once && (mDirection > 0f ? mFactor >= 1f : mFactor <= 0f))
+		{
+			mFactor = Mathf.Clamp01(mFactor);
+			OnUpdate(mFactor);
+			enabled = false;
+			UITweener Before = current;
+			current = this;
+			EventDelegate.Execute(onFinished);
+			current = Before;
+		}
+		else
+		{
+			OnUpdate(mFactor);
+		}
+	}
+
+	public void PlayForward()
+	{
+		mDirection = 1f;
+		if (!enabled)
+		{
+			mStarted = false;
+			enabled = true;
+		}
+	}
+
+	public void ResetToBeginning()
+	{
+		mStarted = false;
+		mFactor = mDirection < 0f ? 1f : 0f;
+		OnUpdate(mFactor);
+	}
+
+	public void SetOnFinished(EventDelegate.Callback del)
+	{
+		onFinished.Clear();
+		EventDelegate.Add(onFinished, del);
+	}
+
+	public void SetOnFinished(EventDelegate del)
+	{
+		onFinished.Clear();
+		EventDelegate.Add(onFinished, del);
+	}
+
+	public void AddOnFinished(EventDelegate.Callback del)
+	{
+		EventDelegate.Add(onFinished, del);
+	}
+
+	public void AddOnFinished(EventDelegate del)
+	{
+		EventDelegate.Add(onFinished, del);
+	}
+
+	public void RemoveOnFinished(EventDelegate del)
+	{
+		EventDelegate.Remove(onFinished, del);
+	}
+}

@@ -1,0 +1,162 @@
+// Stand-in for the engine's GameObject: holds components, tag, layer and the active flag; finds objects by name or tag.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+	public sealed class GameObject : Object
+	{
+		internal List<Component> Components = new List<Component>();
+		internal bool ActiveSelf = true;
+		Transform OwnTransform;
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name)
+		{
+			this.name = name;
+			OwnTransform = (Transform)AddRaw(typeof(Transform));
+			EngineCore.Objects.Add(this);
+		}
+		public GameObject(string name, params Type[] components) : this(name)
+		{
+			foreach (Type Ty in components) AddComponent(Ty);
+		}
+
+		public Transform transform { get { return OwnTransform; } }
+		public GameObject gameObject { get { return this; } }
+		public string tag { get; set; } = "Untagged";
+		public int layer { get; set; }
+		public bool activeSelf { get { return ActiveSelf; } }
+		public bool activeInHierarchy
+		{
+			get { return ActiveSelf && !Destroyed && (OwnTransform.ParentT == null || OwnTransform.ParentT.Owner.activeInHierarchy); }
+		}
+		public bool CompareTag(string tag) { return this.tag == tag; }
+
+		public void SetActive(bool value)
+		{
+			if (value == ActiveSelf) return;
+			EngineCore.ChangeActive(this, () => ActiveSelf = value);
+		}
+
+		Component AddRaw(Type type)
+		{
+			Component C = (Component)Activator.CreateInstance(type, true);
+			C.Owner = this;
+			Components.Add(C);
+			if (C is Behaviour) EngineCore.Behaviours.Add((Behaviour)C);
+			return C;
+		}
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(Type componentType)
+		{
+			Component C = AddRaw(componentType);
+			if (C is Behaviour && EngineCore.Constructing == 0 && activeInHierarchy) EngineCore.ActivateBehaviour((Behaviour)C);
+			return C;
+		}
+
+		public T GetComponent<T>()
+		{
+			foreach (Component C in Components)
+			{
+				if (!C.Destroyed && C is T) return (T)(object)C;
+			}
+			return default(T);
+		}
+		public Component GetComponent(Type type)
+		{
+			foreach (Component C in Components)
+			{
+				if (!C.Destroyed && type.IsInstanceOfType(C)) return C;
+			}
+			return null;
+		}
+		public T[] GetComponents<T>()
+		{
+			List<T> Found = new List<T>();
+			Collect(this, Found);
+			return Found.ToArray();
+		}
+		public T GetComponentInChildren<T>(bool includeInactive = false)
+		{
+			T[] Found = GetComponentsInChildren<T>(includeInactive);
+			return Found.Length > 0 ? Found[0] : default(T);
+		}
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		{
+			List<T> Found = new List<T>();
+			foreach (GameObject Go in EngineCore.Subtree(this))
+			{
+				if (includeInactive || Go.activeInHierarchy) Collect(Go, Found);
+			}
+			return Found.ToArray();
+		}
+		public T GetComponentInParent<T>(bool includeInactive = false)
+		{
+			for (Transform Tr = OwnTransform; Tr != null; Tr = Tr.ParentT)
+			{
+				if (!includeInactive && !Tr.Owner.activeInHierarchy) continue;
+				T Found = Tr.Owner.GetComponent<T>();
+				if (Found != null) return Found;
+			}
+			return default(T);
+		}
+		static void Collect<T>(GameObject go, List<T> found)
+		{
+			foreach (Component C in go.Components)
+			{
+				if (!C.Destroyed && C is T) found.Add((T)(object)C);
+			}
+		}
+
+		public void SendMessage(string methodName) { EngineCore.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { EngineCore.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { EngineCore.Send(this, methodName, null, false, options); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { EngineCore.Send(this, methodName, value, true, options); }
+		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
+		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
+		{
+			bool Received = false;
+			foreach (GameObject Go in EngineCore.Subtree(this))
+			{
+				if (Go.activeInHierarchy) Received |= EngineCore.Send(Go, methodName, value, true, SendMessageOptions.DontRequireReceiver);
+			}
+			if (!Received && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+		}
+
+		public static GameObject Find(string name)
+		{
+			int Slash = name.IndexOf('/');
+			foreach (GameObject Go in EngineCore.Objects)
+			{
+				if (Go.Destroyed || !Go.activeInHierarchy) continue;
+				if (Slash < 0 && Go.name == name) return Go;
+				if (Slash >= 0 && Go.OwnTransform.ParentT == null && Go.name == name.Substring(0, Slash))
+				{
+					Transform Child = Go.OwnTransform.Find(name.Substring(Slash + 1));
+					if (Child != null && Child.Owner.activeInHierarchy) return Child.Owner;
+				}
+			}
+			return null;
+		}
+		public static GameObject FindWithTag(string tag)
+		{
+			GameObject[] Found = FindGameObjectsWithTag(tag);
+			return Found.Length > 0 ? Found[0] : null;
+		}
+		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			List<GameObject> Found = new List<GameObject>();
+			foreach (GameObject Go in EngineCore.Objects)
+			{
+				if (!Go.Destroyed && Go.activeInHierarchy && Go.tag == tag) Found.Add(Go);
+			}
+			return Found.ToArray();
+		}
+	}
+}

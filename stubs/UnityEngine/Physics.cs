@@ -1,0 +1,151 @@
+// Stand-in for the engine's physics queries: Raycast and CheckSphere test the enabled colliders of active objects
+// (boxes as oriented boxes, spheres as spheres, the rest by their world bounds), honouring the layer mask.
+// Nothing is moved and no collision or trigger message is raised.
+using System;
+
+namespace UnityEngine
+{
+	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+
+	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+
+	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+
+	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
+
+	[Flags]
+	public enum RigidbodyConstraints
+	{
+		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
+		FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+	}
+
+	public struct RaycastHit
+	{
+		public Collider collider { get; set; }
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+		public float distance { get; set; }
+		public Transform transform { get { return collider == null ? null : collider.transform; } }
+		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
+	}
+
+	public class Collision
+	{
+		public Collider collider { get; set; }
+		public Vector3 relativeVelocity { get; set; }
+		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
+		public GameObject gameObject { get { Rigidbody Body = rigidbody; return Body != null ? Body.gameObject : collider == null ? null : collider.gameObject; } }
+		public Transform transform { get { GameObject Go = gameObject; return Go == null ? null : Go.transform; } }
+	}
+
+	public struct LayerMask
+	{
+		static readonly string[] Names = new string[32];
+
+		static LayerMask()
+		{
+			Names[0] = "Default"; Names[1] = "TransparentFX"; Names[2] = "Ignore Raycast"; Names[4] = "Water"; Names[5] = "UI";
+			Names[8] = "Player"; Names[9] = "WalkingPlayer"; Names[10] = "EnemyVehicle"; Names[11] = "Dynamic Props";
+		}
+
+		int Mask;
+
+		public int value { get { return Mask; } set { Mask = value; } }
+
+		public static implicit operator int(LayerMask mask) { return mask.Mask; }
+		public static implicit operator LayerMask(int intVal) { LayerMask M; M.Mask = intVal; return M; }
+
+		public static int NameToLayer(string layerName) { return Array.IndexOf(Names, layerName); }
+		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? Names[layer] ?? "" : ""; }
+		public static int GetMask(params string[] layerNames)
+		{
+			int M = 0;
+			foreach (string N in layerNames)
+			{
+				int L = NameToLayer(N);
+				if (L >= 0) M |= 1 << L;
+			}
+			return M;
+		}
+	}
+
+	public static class Physics
+	{
+		public const int IgnoreRaycastLayer = 1 << 2;
+		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+		public const int AllLayers = ~0;
+		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+		public static bool queriesHitTriggers { get; set; } = true;
+
+		static bool Candidate(Collider c, int layerMask, QueryTriggerInteraction q)
+		{
+			if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) return false;
+			return !c.isTrigger || q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
+		}
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+		{
+			RaycastHit Hit;
+			return Raycast(origin, direction, out Hit, maxDistance, layerMask, queryTriggerInteraction);
+		}
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+		{
+			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+		}
+
+		// The nearest collider the ray enters within maxDistance; a collider the ray starts inside is not hit.
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+		{
+			hitInfo = new RaycastHit();
+			Vector3 Dir = direction.normalized;
+			if (Dir == Vector3.zero) return false;
+			bool Found = false;
+			foreach (Collider C in Object.FindObjectsOfType<Collider>())
+			{
+				float T;
+				Vector3 N;
+				if (!Candidate(C, layerMask, queryTriggerInteraction) || !C.RayEnter(origin, Dir, out T, out N)) continue;
+				if (T > maxDistance || (Found && T >= hitInfo.distance)) continue;
+				hitInfo = new RaycastHit { collider = C, distance = T, point = origin + Dir * T, normal = N };
+				Found = true;
+			}
+			return Found;
+		}
+
+		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+		{
+			foreach (Collider C in Object.FindObjectsOfType<Collider>())
+			{
+				if (Candidate(C, layerMask, queryTriggerInteraction) && C.DistanceTo(position) <= radius) return true;
+			}
+			return false;
+		}
+
+		// Slab test against an axis-aligned box: entry distance and the face normal; false when the origin is inside.
+		internal static bool RayBox(Vector3 o, Vector3 d, Vector3 min, Vector3 max, out float t, out Vector3 normal)
+		{
+			t = 0f;
+			normal = Vector3.zero;
+			float Enter = float.NegativeInfinity, Exit = float.PositiveInfinity;
+			int Axis = 0;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Math.Abs(d[i]) < 1e-9f)
+				{
+					if (o[i] < min[i] || o[i] > max[i]) return false;
+					continue;
+				}
+				float T1 = (min[i] - o[i]) / d[i], T2 = (max[i] - o[i]) / d[i];
+				if (T1 > T2) { float S = T1; T1 = T2; T2 = S; }
+				if (T1 > Enter) { Enter = T1; Axis = i; }
+				Exit = Math.Min(Exit, T2);
+			}
+			if (Enter > Exit || Enter < 0f) return false;
+			t = Enter;
+			normal[Axis] = d[Axis] > 0f ? -1f : 1f;
+			return true;
+		}
+	}
+}

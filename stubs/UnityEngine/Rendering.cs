@@ -1,0 +1,134 @@
+// Stand-in for the engine's rendering side: renderers, meshes, materials, textures, shaders, graphics tier and
+// quality level hold their values; nothing is drawn.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Rendering;
+
+namespace UnityEngine.Rendering
+{
+	public enum GraphicsTier { Tier1, Tier2, Tier3 }
+}
+
+namespace UnityEngine
+{
+	public class Texture : Object
+	{
+		public int width { get; set; }
+		public int height { get; set; }
+	}
+
+	public class Shader : Object
+	{
+		public static Shader Find(string name) { return new Shader { name = name }; }
+	}
+
+	public class Material : Object
+	{
+		public Shader shader;
+		public Texture mainTexture;
+		Dictionary<string, Color> Colors = new Dictionary<string, Color>();
+
+		public Material(Shader shader) { this.shader = shader; }
+		public Material(Material source)
+		{
+			name = source.name;
+			shader = source.shader;
+			mainTexture = source.mainTexture;
+			Colors = source.Colors;
+		}
+
+		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+		// A new table on each change, so copies made by Instantiate never share one.
+		public void SetColor(string name, Color value) { Colors = new Dictionary<string, Color>(Colors) { [name] = value }; }
+		public Color GetColor(string name)
+		{
+			Color C;
+			return Colors.TryGetValue(name, out C) ? C : (name == "_Color" ? Color.white : Color.clear);
+		}
+	}
+
+	public class Mesh : Object
+	{
+		Vector3[] Verts = new Vector3[0];
+
+		public Bounds bounds { get; set; }
+		public int vertexCount { get { return Verts.Length; } }
+		public Vector3[] vertices
+		{
+			get { return (Vector3[])Verts.Clone(); }
+			set { Verts = (Vector3[])value.Clone(); RecalculateBounds(); }
+		}
+
+		public void RecalculateBounds()
+		{
+			Bounds B = new Bounds(Verts.Length > 0 ? Verts[0] : Vector3.zero, Vector3.zero);
+			foreach (Vector3 V in Verts) B.Encapsulate(V);
+			bounds = B;
+		}
+	}
+
+	public class MeshFilter : Component
+	{
+		public Mesh sharedMesh;
+		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		Material[] Mats = new Material[0];
+
+		public Material[] sharedMaterials { get { return (Material[])Mats.Clone(); } set { Mats = (Material[])value.Clone(); } }
+		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
+		public Material sharedMaterial
+		{
+			get { return Mats.Length > 0 ? Mats[0] : null; }
+			set
+			{
+				if (Mats.Length == 0) Mats = new Material[1];
+				Mats[0] = value;
+			}
+		}
+		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
+
+		public Bounds bounds
+		{
+			get
+			{
+				MeshFilter Filter = GetComponent<MeshFilter>();
+				if (Filter == null || Filter.sharedMesh == null) return new Bounds(transform.position, Vector3.zero);
+				Bounds Local = Filter.sharedMesh.bounds;
+				Bounds Result = new Bounds(transform.TransformPoint(Local.center), Vector3.zero);
+				for (int i = 0; i < 8; i++)
+				{
+					Result.Encapsulate(transform.TransformPoint(Local.center + Vector3.Scale(Local.extents, new Vector3((i & 1) == 0 ? -1f : 1f, (i & 2) == 0 ? -1f : 1f, (i & 4) == 0 ? -1f : 1f))));
+				}
+				return Result;
+			}
+		}
+	}
+
+	public class MeshRenderer : Renderer
+	{
+	}
+
+	public static class Graphics
+	{
+		public static GraphicsTier activeTier { get; set; } = GraphicsTier.Tier3;
+	}
+
+	public static class QualitySettings
+	{
+		public static readonly string[] names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
+		static int Level = 2;
+
+		public static int GetQualityLevel() { return Level; }
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { Level = Mathf.Clamp(index, 0, names.Length - 1); }
+	}
+
+	public static class StaticBatchingUtility
+	{
+		// Static batching only speeds up drawing, and nothing is drawn here.
+		public static void Combine(GameObject staticBatchRoot) { }
+	}
+}
