@@ -18,6 +18,12 @@ public class Scene
 {
 	public const float FrameTime = 1f / 60f;
 
+	/// <summary>
+	/// Frames run after each tap, press, release or back: a tenth of a second, about the quickest
+	/// a player acts again, and time for the screen queue to show what was asked for.
+	/// </summary>
+	public const int SettleFrames = 6;
+
 	public GameObject Root;
 	public GameObject Prefabs;
 	public GameObject Map;
@@ -63,8 +69,8 @@ public class Scene
 		S.Create();
 		S.Root.SetActive(true);
 		S.Frames(1);
-		// The vehicle selection turntable is switched on once after load, as the engine's scene had
-		// it, so its Instance exists before a game is entered straight from the menu (StartGameMap2).
+		// The vehicle selection turntable wakes once after the saves are loaded, so its Instance
+		// exists when a game is entered straight from the menu (StartGameMap2) without selection.
 		S.BikeSelection.gameObject.SetActive(true);
 		S.BikeSelection.gameObject.SetActive(false);
 		S.Frames(2);
@@ -85,13 +91,14 @@ public class Scene
 	}
 
 	/// <summary>
-	/// The active object of that name (a copy made at run time answers to its template's name too).
+	/// The Nth (from 1) active object of that name; a copy made at run time answers to its
+	/// template's name too.
 	/// </summary>
-	public static GameObject Find(string Name)
+	public static GameObject Find(string Name, int Nth = 1)
 	{
 		foreach (Transform T in UnityEngine.Object.FindObjectsOfType<Transform>())
 		{
-			if (T.name == Name || T.name == Name + "(Clone)")
+			if (ShortName(T.gameObject) == Name && --Nth == 0)
 			{
 				return T.gameObject;
 			}
@@ -99,25 +106,30 @@ public class Scene
 		return null;
 	}
 
+	private static string ShortName(GameObject Go)
+	{
+		return Go.name.EndsWith("(Clone)") ? Go.name.Substring(0, Go.name.Length - 7) : Go.name;
+	}
+
 	/// <summary>
-	/// The click NGUI sends, then the rest of that frame.
+	/// The click NGUI sends, then SettleFrames frames.
 	/// </summary>
-	public bool Tap(string Name)
+	public bool Tap(string Name, int Nth = 1)
 	{
-		return Send(Name, "OnClick", null);
+		return Send(Name, Nth, "OnClick", null);
 	}
 
-	public bool Press(string Name, bool IsDown)
+	public bool Press(string Name, bool IsDown, int Nth = 1)
 	{
-		return Send(Name, "OnPress", IsDown);
+		return Send(Name, Nth, "OnPress", IsDown);
 	}
 
-	private bool Send(string Name, string Message, object Value)
+	private bool Send(string Name, int Nth, string Message, object Value)
 	{
-		GameObject Target = Find(Name);
+		GameObject Target = Find(Name, Nth);
 		if (Target == null)
 		{
-			Console.WriteLine("No active object named " + Name);
+			Console.WriteLine("No active object named " + Name + (Nth > 1 ? " #" + Nth : string.Empty));
 			return false;
 		}
 		if (Value == null)
@@ -128,14 +140,17 @@ public class Scene
 		{
 			Target.SendMessage(Message, Value, SendMessageOptions.DontRequireReceiver);
 		}
-		Frames(1);
+		Frames(SettleFrames);
 		return true;
 	}
 
+	/// <summary>
+	/// The back key, down for the first of SettleFrames frames.
+	/// </summary>
 	public void Back()
 	{
 		HostLoop.PressKey(KeyCode.Escape);
-		Frames(1);
+		Frames(SettleFrames);
 	}
 
 	public void Quit()
@@ -170,7 +185,7 @@ public class Scene
 		{
 			if (Clickable is ButtonHandler || Clickable is ToggleButtonHandler || Clickable is BikeSelectDragHandler || Clickable is WeaponIconHandler)
 			{
-				Text.Append(' ').Append(Clickable.name);
+				Text.Append(' ').Append(ShortName(Clickable.gameObject));
 			}
 		}
 		return Text.AppendLine().ToString();
@@ -188,12 +203,22 @@ public class Scene
 		}
 		Console.WriteLine("> " + Line.Trim());
 		string Arg = Words.Length > 1 ? Words[1].Trim() : string.Empty;
+		string[] NameAndNth = Arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		int Nth;
+		if (NameAndNth.Length == 2 && int.TryParse(NameAndNth[1], out Nth))
+		{
+			Arg = NameAndNth[0];
+		}
+		else
+		{
+			Nth = 1;
+		}
 		float Seconds;
 		switch (Words[0])
 		{
-			case "tap": Tap(Arg); break;
-			case "press": Press(Arg, true); break;
-			case "release": Press(Arg, false); break;
+			case "tap": Tap(Arg, Nth); break;
+			case "press": Press(Arg, true, Nth); break;
+			case "release": Press(Arg, false, Nth); break;
 			case "back": Back(); break;
 			case "look": Console.Write(Look()); break;
 			case "quit": return false;
@@ -207,7 +232,7 @@ public class Scene
 					Console.WriteLine("wait needs seconds, e.g. wait 2.5");
 				}
 				break;
-			default: Console.WriteLine("Commands: tap NAME, press NAME, release NAME, back, wait SECONDS, look, quit"); break;
+			default: Console.WriteLine("Commands: tap NAME [N], press NAME [N], release NAME [N], back, wait SECONDS, look, quit"); break;
 		}
 		return true;
 	}
@@ -431,6 +456,7 @@ public class Scene
 	{
 		GameObject CameraObj = Make("MainCamera", World, new Vector3(0f, 12f, -30f));
 		CameraObj.tag = "MainCamera";
+		CameraObj.layer = LayerMask.NameToLayer("Ignore Raycast");
 		CameraObj.transform.localRotation = Quaternion.Euler(20f, 38f, 0f);
 		MainCamera = Add<Camera>(CameraObj);
 		Add<Grayscale>(CameraObj);
@@ -510,6 +536,7 @@ public class Scene
 	{
 		GameObject PlayerObj = Make("Player", World, false);
 		PlayerObj.layer = LayerMask.NameToLayer("WalkingPlayer");
+		PlayerObj.tag = "Player";
 		Walker = Add<PlayerHandler>(PlayerObj);
 		Add<CapsuleCollider>(PlayerObj);
 		PlayerCameraTransform = Point("Eyes", PlayerObj, new Vector3(0f, 0.7f, 0f));
@@ -681,6 +708,7 @@ public class Scene
 		EscortAgent.WaitForPlayer = true;
 		EscortAgent.Speed = 8f;
 		EscortCar.transform.localPosition = EscortRoute[0].position;
+		EscortCar.tag = "PlayerEasierFallOff";
 		EscortMissionEventData Escort = new EscortMissionEventData { AIVehicleTemplate = EscortCar, MissionMessages = new List<string> { "Meet the armored van!", "Escort the van to the bank!" } };
 		Escort.WaveData.Add(new MissionWaveData { MissionMessage = "Ambush! Protect the van!", GPSTransform = EscortWave.transform });
 		Escort.EnemySpawnData.Add(new MissionEnemySpawnData { Bezier = EscortPath, EnemyHealth = 50 });
@@ -691,14 +719,15 @@ public class Scene
 		Missions.MissionInfo.Add(new RawMissionData { MissionDescription = "Shots fired!\\nStop the armed suspect.", MissionType = PoliceMissionManager.MissionTypes.Shootout_NoHostages, MissionId = 0 });
 		Missions.MissionInfo.Add(new RawMissionData { MissionDescription = "Stolen bike!\\nArrest the rider.", MissionType = PoliceMissionManager.MissionTypes.CarChase_Bike, MissionId = 1 });
 		Missions.MissionInfo.Add(new RawMissionData { MissionDescription = "Escort needed!\\nProtect the armored van.", MissionType = PoliceMissionManager.MissionTypes.Escort_Car, MissionId = 0 });
-		Missions.LineOfSightLayerMask = LayerMask.GetMask("Default");
+		Missions.AISpeed = 2.5f;
+		Missions.LineOfSightLayerMask = LayerMask.GetMask("Default", "Player", "WalkingPlayer", "EnemyVehicle");
 	}
 
 	private GameObject ChaseTemplate(string Name, bool IsBike)
 	{
 		GameObject Car = Make(Name, Prefabs, ChaseRoute[0].position);
 		Car.layer = LayerMask.NameToLayer("EnemyVehicle");
-		Car.tag = IsBike ? "AIBike" : "AI";
+		Car.tag = IsBike ? "AIBike" : "PlayerWontFallOff";
 		Add<Rigidbody>(Car);
 		Add<BoxCollider>(Car);
 		AINavAgent Agent = Add<AINavAgent>(Car);
@@ -871,7 +900,8 @@ public class Scene
 		GameObject Ingame = ScreenOf(ScreenManager.ScreenType.Ingame);
 		Cameras.IngameUIPanel = Add<UIPanel>(Ingame);
 		Buttons(Ingame, Act.PauseGame, Act.AboutStatusWarnings);
-		Cameras.DebugTimescaleLabel = Label("DebugTimescale", Ingame);
+		Cameras.DebugTimescaleLabel = Label("DebugTimescale", Ingame, "", false);
+		Game.DebugButtons.Add(Cameras.DebugTimescaleLabel.gameObject);
 		Game.DebugButtons.Add(Button(Act.DebugPromptMission, Ingame, false).gameObject);
 		Game.DebugButtons.Add(Button(Act.DebugCompleteMission, Ingame, false).gameObject);
 		Game.DebugButtons.Add(Button(Act.DebugGetMoreMoney, Ingame, false).gameObject);

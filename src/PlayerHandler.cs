@@ -20,6 +20,11 @@ public class PlayerHandler : MonoBehaviour
 		Instance = Instance == null ? this : Instance;
 	}
 
+	void OnEnable()
+	{
+		PlayerManager.Instance.UpdateEquippedWeapon();//Show the equipped weapon, which also sorts it to the front of the list
+	}
+
 	void Update()
 	{
 		Vector3 Move = transform.forward * InputManager.Instance.GetAxis("Vertical_TouchInput") + transform.right * InputManager.Instance.GetAxis("Horizontal_TouchInput");

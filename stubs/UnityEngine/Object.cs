@@ -93,7 +93,7 @@ namespace UnityEngine
 			try
 			{
 				Root = CloneTree(Source.transform, null, Map);
-				foreach (KeyValuePair<object, object> Pair in Map)
+				foreach (KeyValuePair<object, object> Pair in new List<KeyValuePair<object, object>>(Map))
 				{
 					if (Pair.Key is Component && !(Pair.Key is Transform)) CopyFields((Component)Pair.Key, (Component)Pair.Value, Map);
 				}

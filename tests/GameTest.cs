@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test builds the scene the program runs, on a save file of its own.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+	protected Scene S;
+	private readonly string PrefsPath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+
+	protected GameTest()
+	{
+		Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", PrefsPath);
+		S = Scene.Build();
+	}
+
+	/// <summary>
+	/// Quits as the program does and starts it again on the same save.
+	/// </summary>
+	protected void Restart()
+	{
+		S.Quit();
+		S = Scene.Build();
+	}
+
+	/// <summary>
+	/// From the menu through the vehicle selection into the game, driving.
+	/// </summary>
+	protected void EnterGame()
+	{
+		S.Tap("StartGameMap1");
+		S.Tap("SelectBike");
+		S.Wait(6);
+	}
+
+	protected static string Label(string Name)
+	{
+		return Scene.Find(Name).GetComponent<UILabel>().text;
+	}
+
+	public void Dispose()
+	{
+		Assert.Empty(HostLoop.Exceptions);
+		File.Delete(PrefsPath);
+	}
+}
