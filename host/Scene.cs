@@ -630,11 +630,11 @@ public class Scene
 		Alarm.AlarmAudio = Add<AudioSource>(Alarm.gameObject);
 		Alarm.HazardsOn = Make("HazardsOn", Alarm.gameObject, false);
 		Alarm.HazardsOff = Make("HazardsOff", Alarm.gameObject);
-		GameObject Sun = Make("Sun", Map, new Vector3(0f, 400f, 800f));
+		GameObject Sun = Make("Sun", Map, new Vector3(0f, 80f, 40f));
 		Sun.tag = "Sun";
 		Add<LensFlare>(Sun);
 		Add<MeshRenderer>(Sun).enabled = false;
-		Add<SphereCollider>(Sun).radius = 40f;
+		Add<SphereCollider>(Sun).radius = 10f;
 		Add<SunHandler>(Sun);
 		GameObject StreetLight = Make("StreetLight", Map, new Vector3(5f, 6f, 5f));
 		Add<Light>(StreetLight);
@@ -817,6 +817,8 @@ public class Scene
 		GameObject UIObj = Make("UIRoot", Root);
 		Game.NGUIUIRoot = Add<UIRoot>(UIObj);
 		Game.NGUIUICamera = Add<Camera>(UIObj);
+		Game.NGUIUICamera.orthographic = true;
+		Game.NGUIUICamera.orthographicSize = Screen.height * 0.5f;
 		Cameras.MainUICamera = Game.NGUIUICamera;
 		Cameras.MainUIPanel = Add<UIPanel>(UIObj);
 		Cameras.MainCamera = MainCamera;
@@ -991,7 +993,7 @@ public class Scene
 		RewardAdsHandler.RewardAdLabelIngameWalking = Label("RewardAdLabel", RewardWalking.gameObject);
 		foreach (ButtonHandler RewardIngame in new[] { RewardDriving, RewardWalking })
 		{
-			Flash(RewardIngame.gameObject);
+			Flash(RewardIngame.gameObject).enabled = true;
 			SetButtonTweenColor Colors = Add<SetButtonTweenColor>(RewardIngame.gameObject);
 			Colors.Colors.Add(new ColorGroups { StartColor = Color.white, EndColor = Color.yellow, AnalyticsName = "Yellow" });
 			Colors.Colors.Add(new ColorGroups { StartColor = Color.white, EndColor = Color.green, AnalyticsName = "Green" });
@@ -1040,7 +1042,14 @@ public class Scene
 	private void CreateOtherScreens(MoreCoinsScreenManager MoreCoins)
 	{
 		Buttons(ScreenOf(ScreenManager.ScreenType.Pause), Act.UnPauseGame, Act.GoMainMenu, Act.OptionsMenu, Act.ChangeControls);
+		ScreenOptionHighlightHandler PauseHighlight = Add<ScreenOptionHighlightHandler>(ScreenOf(ScreenManager.ScreenType.Pause));
+		PauseHighlight.ScreenType = ScreenManager.ScreenType.Pause;
+		foreach (ButtonHandler PauseButton in ScreenOf(ScreenManager.ScreenType.Pause).GetComponentsInChildren<ButtonHandler>(true))
+		{
+			PauseHighlight.Buttons.Add(new ScreenButtons { ButtonSprite = PauseButton.GetComponent<UISprite>(), ButtonEvent = PauseButton });
+		}
 		Buttons(ScreenOf(ScreenManager.ScreenType.Backscreen), Act.BackscreenResume, Act.BackscreenQuit, Act.BackscreenRate, Act.MoreGames);
+		Add<DisplaySquareGoogleBannerSelfPos>(Add<UIWidget>("SquareAd", ScreenOf(ScreenManager.ScreenType.Backscreen)).gameObject);
 		Buttons(ScreenOf(ScreenManager.ScreenType.OutOfFuel), Act.DoRefuel, Act.CoinScreenOpen, Act.PremiumUpgrade, Act.GoMainMenu);
 		Buttons(ScreenOf(ScreenManager.ScreenType.ControlSelectAdvanced), Act.SelectJoystickControls, Act.SelectSteeringControls, Act.SelectTiltControls);
 		Buttons(ScreenOf(ScreenManager.ScreenType.OutOfHealth), Act.CoinScreenOpen, Act.GoMainMenu);

@@ -45,7 +45,7 @@ public class SoundManager : MonoBehaviour
 		foreach (SoundList Sound in Enum.GetValues(typeof(SoundList)))
 		{
 			PlaySoundAudioData Data = new PlaySoundAudioData();
-			Data.Obj = new GameObject(Sound.ToString());
+			Data.Obj = new GameObject("Sound" + Sound.ToString());
 			Data.Obj.transform.SetParent(transform);
 			Data.Source = Data.Obj.AddComponent<AudioSource>();
 			Data.Source.clip = GetClip(Sound.ToString());

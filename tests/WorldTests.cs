@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+public class WorldTests : GameTest
+{
+	private Collider CarBody()
+	{
+		return S.Vehicles.GetActiveVehicle().Container.GetComponentInChildren<WheelCollider>();
+	}
+
+	private static Collision HitBy(Collider Other)
+	{
+		return new Collision { collider = Other };
+	}
+
+	/// <summary>
+	/// A prefab as the engine instantiates it: components added and fields set before it wakes.
+	/// </summary>
+	private static GameObject Spawn(string Name, Action<GameObject> Setup)
+	{
+		GameObject Go = new GameObject(Name);
+		Go.SetActive(false);
+		Setup(Go);
+		Go.SetActive(true);
+		return Go;
+	}
+
+	[Fact]
+	public void BarrierOpensWhenThePlayerWalksWithinFifteenMetresAndClosesAfter()
+	{
+		EnterGame();
+		S.Tap("ExitVehicle");
+		Transform Arm = Scene.Find("BarrierArm").transform;
+		AudioSource Motor = Scene.Find("Barrier").GetComponent<AudioSource>();
+		S.Wait(1);
+		Assert.False(Motor.isPlaying);
+		S.Press("MoveForward", true);
+		S.Wait(1.5f);
+		S.Press("MoveForward", false);
+		Assert.True(Vector3.Distance(S.Walker.GetPosition(), Scene.Find("Barrier").transform.position) <= 15f);
+		Assert.True(Motor.isPlaying);
+		S.Wait(1);
+		Assert.False(Motor.isPlaying);
+		Assert.True(Quaternion.Angle(Quaternion.Euler(-160f, 0f, 0f), Arm.localRotation) < 0.5f);
+		S.Press("MoveBackward", true);
+		S.Wait(3);
+		S.Press("MoveBackward", false);
+		S.Wait(1);
+		Assert.True(Quaternion.Angle(Quaternion.Euler(-90f, 0f, 0f), Arm.localRotation) < 0.5f);
+	}
+
+	[Fact]
+	public void CarAlarmRingsTenSecondsWithBlinkingHazardsAndIgnoresHitsWhileRinging()
+	{
+		EnterGame();
+		GameObject Parked = Scene.Find("ParkedCar");
+		CarAlarmOnCollision Alarm = Parked.GetComponent<CarAlarmOnCollision>();
+		Parked.SendMessage("OnCollisionEnter", HitBy(S.Walker.GetComponent<Collider>()));
+		Assert.False(Alarm.AlarmAudio.isPlaying);
+		Parked.SendMessage("OnCollisionEnter", HitBy(CarBody()));
+		Assert.True(Alarm.AlarmAudio.isPlaying);
+		Assert.True(Alarm.HazardsOn.activeSelf);
+		S.Wait(0.3f);
+		Assert.False(Alarm.HazardsOn.activeSelf);
+		Assert.True(Alarm.HazardsOff.activeSelf);
+		S.Wait(5f);
+		Parked.SendMessage("OnCollisionEnter", HitBy(CarBody()));
+		S.Wait(5f);
+		Assert.False(Alarm.AlarmAudio.isPlaying);
+		Assert.False(Alarm.HazardsOn.activeSelf);
+	}
+
+	[Fact]
+	public void FrozenPropGoesDynamicWhenTheCarHitsItAndTheCarKeepsItsSpeed()
+	{
+		EnterGame();
+		Rigidbody Crate = Scene.Find("Crate0").GetComponent<Rigidbody>();
+		Rigidbody Other = Scene.Find("Crate1").GetComponent<Rigidbody>();
+		Assert.True(Crate.isKinematic);
+		Rigidbody Car = S.Vehicles.GetActiveVehicle().SelfRigidbody;
+		Car.velocity = new Vector3(0f, 0f, 12f);
+		S.Frames(3);
+		Car.velocity = Vector3.zero;
+		Crate.SendMessage("OnCollisionEnter", HitBy(CarBody()));
+		Assert.False(Crate.isKinematic);
+		Assert.Equal(new Vector3(0f, 0f, 12f), Car.velocity);
+		Other.SendMessage("OnCollisionEnter", HitBy(S.Walker.GetComponent<Collider>()));
+		Assert.True(Other.isKinematic);
+	}
+
+	[Fact]
+	public void ShootingTheSunDimsItAndAtZeroItFallsWithTheSecretMessage()
+	{
+		EnterGame();
+		S.Tap("ExitVehicle");
+		GameObject Sun = Scene.Find("Sun");
+		LensFlare Flare = Sun.GetComponent<LensFlare>();
+		S.Walker.CameraTransform.LookAt(Sun.transform.position);
+		S.Wait(0.5f);
+		S.Tap("WeaponAttack");
+		S.Wait(0.3f);
+		Assert.True(Flare.brightness < 1f && Flare.brightness > 0.9f);
+		for (int i = 0; i < 200 && Flare.enabled; i++)
+		{
+			S.Tap("WeaponAttack");
+			S.Wait(0.25f);
+		}
+		Assert.False(Flare.enabled);
+		Assert.Equal("Bouncy sun secret discovered!", S.Messages.MessageLabel.text);
+		Assert.True(Sun.GetComponent<Rigidbody>().useGravity);
+		S.Wait(3f);
+		S.Tap("WeaponAttack");
+		S.Wait(0.3f);
+		Assert.False(S.Messages.MessageLabel.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void StreetLightFlickersWithinItsRange()
+	{
+		Light Lamp = Scene.Find("StreetLight").GetComponent<Light>();
+		HashSet<float> Seen = new HashSet<float>();
+		for (int i = 0; i < 10; i++)
+		{
+			S.Frames(1);
+			Assert.InRange(Lamp.intensity, 0.5f, 1f);
+			Seen.Add(Lamp.intensity);
+		}
+		Assert.True(Seen.Count > 5);
+	}
+
+	[Fact]
+	public void CctvLabelShowsTodaysDateAndTheCameraName()
+	{
+		string Text = Label("CCTVTime");
+		Assert.Matches(new Regex(@"^\d\d/\d\d/\d{4} \d\d:\d\d:\d\d:\d\d\n\[FFFF00\]CCTV CAM 04\[-\]$"), Text);
+		Assert.StartsWith(DateTime.Now.ToString("dd/MM/yyyy"), Text);
+		S.Wait(1.5f);
+		Assert.NotEqual(Text, Label("CCTVTime"));
+	}
+
+	[Fact]
+	public void SmokeGrenadeSmokesFromTwoToFortyTwoSecondsThenIsRemoved()
+	{
+		ParticleSystem Smoke = null;
+		GameObject Grenade = Spawn("SmokeGrenade", Go =>
+		{
+			Smoke = Go.AddComponent<ParticleSystem>();
+			ParticleSystem.EmissionModule Emission = Smoke.emission;
+			Emission.enabled = false;
+			Go.AddComponent<SmokeGrenadeHandler>().SmokeParticleSystem = Smoke;
+		});
+		S.Wait(1.9f);
+		Assert.False(Smoke.emission.enabled);
+		S.Wait(0.2f);
+		Assert.True(Smoke.emission.enabled);
+		S.Wait(40f);
+		Assert.False(Smoke.emission.enabled);
+		Assert.True(Grenade != null);
+		S.Wait(Smoke.main.startLifetime.constant);
+		Assert.True(Grenade == null);
+	}
+
+	[Fact]
+	public void SelfDestructRemovesItsObjectAfterItsLifetime()
+	{
+		GameObject Spark = Spawn("Spark", Go => Go.AddComponent<SelfDestruct>().LiveTime = 0.5f);
+		S.Wait(0.4f);
+		Assert.True(Spark != null);
+		S.Wait(0.2f);
+		Assert.True(Spark == null);
+	}
+
+	[Fact]
+	public void TweenOnEnableReplaysItsTweenFromTheStartEachTimeItIsShown()
+	{
+		TweenColor Tween = null;
+		GameObject Badge = Spawn("Badge", Go =>
+		{
+			Go.AddComponent<UISprite>();
+			Tween = Go.AddComponent<TweenColor>();
+			Tween.to = Color.red;
+			Tween.enabled = false;
+			Go.AddComponent<TweenOnEnable>();
+		});
+		UISprite Sprite = Badge.GetComponent<UISprite>();
+		Assert.True(Tween.enabled);
+		S.Wait(0.5f);
+		Assert.InRange(Sprite.color.g, 0.3f, 0.7f);
+		S.Wait(0.6f);
+		Assert.False(Tween.enabled);
+		Assert.Equal(Color.red, Sprite.color);
+		Badge.SetActive(false);
+		Badge.SetActive(true);
+		Assert.True(Tween.enabled);
+		Assert.Equal(Color.white, Sprite.color);
+	}
+
+	[Fact]
+	public void LoadingScreenShowsOneOfTheTipsWithItsIcon()
+	{
+		S.Tap("StartGameMap1");
+		S.Tap("SelectBike");
+		Assert.True(S.Screens.IsScreenActive(ScreenManager.ScreenType.Loading));
+		string Tip = Label("TipLabel");
+		string Icon = Scene.Find("TipIcon").GetComponent<UISprite>().spriteName;
+		Assert.True((Tip, Icon) == ("Accept jobs from the police radio to earn money!", "Radio") || (Tip, Icon) == ("Exit your vehicle to collect stolen gems!", "Gem"));
+	}
+
+	[Fact]
+	public void HighTierDevicesSwapInTheReplacementMaterials()
+	{
+		Material Low = new Material(Shader.Find("Standard")) { name = "Low" };
+		Material High = new Material(Shader.Find("Standard")) { name = "High" };
+		Action<GameObject> Setup = Go =>
+		{
+			Go.AddComponent<MeshRenderer>().materials = new[] { Low };
+			Go.AddComponent<SwitchMaterialForDeviceTier>().HighTierReplacementMaterials.Add(High);
+		};
+		Assert.Same(High, Spawn("Road", Setup).GetComponent<MeshRenderer>().materials[0]);
+		S.Game.ActiveGraphicsTier = UnityEngine.Rendering.GraphicsTier.Tier1;
+		Assert.Same(Low, Spawn("Road", Setup).GetComponent<MeshRenderer>().materials[0]);
+	}
+}
