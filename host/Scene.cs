@@ -542,7 +542,7 @@ public class Scene
 		PlayerCameraTransform = Point("Eyes", PlayerObj, new Vector3(0f, 0.7f, 0f));
 		Walker.CameraTransform = PlayerCameraTransform;
 
-		string[] Names = { "Pistol", "Shotgun", "Handcuffs" };
+		string[] Names = { "Pistol", "Shotgun", "Rifle", "Handcuffs" };
 		for (int i = 0; i < Names.Length; i++)
 		{
 			WeaponData Weapon = new WeaponData { Name = Names[i], IconSprite = Names[i] + "Icon", AttackButtonSprite = Names[i] + "Attack" };
@@ -766,7 +766,7 @@ public class Scene
 
 	private void SetWeapons()
 	{
-		WeaponData Pistol = WeaponList[0], Shotgun = WeaponList[1], Handcuffs = WeaponList[2];
+		WeaponData Pistol = WeaponList[0], Shotgun = WeaponList[1], Rifle = WeaponList[2], Handcuffs = WeaponList[3];
 		Pistol.TotalAmmoCount = 12;
 		Pistol.AttackCooldown = 0.3f;
 		Pistol.AttackRange = 100f;
@@ -780,6 +780,13 @@ public class Scene
 		Shotgun.Damage = 60;
 		Shotgun.ImpactTimeOffset = 0.05f;
 		Shotgun.WeaponGunSettings.DoBulletsFragmentation = true;
+		// The game keys its handcuff tip to RefId 3
+		Rifle.Price = 1500;
+		Rifle.TotalAmmoCount = 30;
+		Rifle.AttackCooldown = 0.1f;
+		Rifle.AttackRange = 100f;
+		Rifle.Damage = 20;
+		Rifle.ImpactTimeOffset = 0.05f;
 		Handcuffs.AttackCooldown = 1f;
 		Handcuffs.AttackRange = 5f;
 		Player.Weapons.AddRange(WeaponList);

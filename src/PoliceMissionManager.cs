@@ -584,7 +584,7 @@ public class PoliceMissionManager : MonoBehaviour
                                 // Reaching within 30 m switches to the on-site stage. The HUD
                                 // changes to enemy and hostage counts, and the intro music gives
                                 // way to the main track.
-                                if (Distance <= 30f)
+                                if (GameManager.Instance.IsInVehicleMode && Distance <= 30f)
                                 {
                                     JobState = 2;
                                     IsPlayerAtMissionLocation = true;

@@ -123,7 +123,7 @@ public class MissionTests : GameTest
 	}
 
 	[Fact]
-	public void Job29_AcceptSpawnsSuspectAndStartsTaskDebugPromptRefusedDuringIt()
+	public void Job29_AcceptSpawnsSuspectAndStartsTaskOnlyOnArrivalByCarDebugPromptRefusedDuringIt()
 	{
 		EnterGameOffered(Types.Shootout_NoHostages);
 		Assert.True(PromptShown);
@@ -137,6 +137,9 @@ public class MissionTests : GameTest
 		Assert.True(Saved.MissionTypesPlayed[(int)Types.Shootout_NoHostages]);
 		Assert.Equal("Drive to the reported shootout!", Label("MissionBriefLabel"));
 		Assert.Equal("300.0m", Label("MissionDistance"));
+		S.Tap("ExitVehicle");
+		Assert.Equal(1, S.Missions.JobState);
+		Assert.Equal("Get back in the police car!", Label("MissionBriefLabel"));
 
 		S.Tap("DebugPromptMission");
 		Assert.Equal("Already in a mission!", Label("PopupTitle"));

@@ -7,7 +7,7 @@ using Xunit;
 public class OnFootTests : GameTest
 {
 	private const int ShotgunId = 1;
-	private const int HandcuffsId = 2;
+	private const int HandcuffsId = 3;
 
 	private void GetOut()
 	{
@@ -87,6 +87,8 @@ public class OnFootTests : GameTest
 		Assert.Equal("∞", Label("WeaponAmmo"));
 		Assert.Equal(HandcuffsId, S.Save.PlayerAnalytics.LastEquippedWeaponId);
 		Assert.Null(Scene.Find("WeaponSelection"));
+		Assert.StartsWith("Tip: Seizing suspects with handcuffs", Label("IngameMessage"));
+		Assert.True(S.Save.PlayerAnalytics.HadHadNonLethalForceTip);
 
 		S.Player.PromptPurchaseWeapon(HandcuffsId);
 		Assert.Equal("Already Owned!", Label("PopupTitle"));
