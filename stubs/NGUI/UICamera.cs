@@ -7,7 +7,6 @@ public class UICamera : MonoBehaviour
 	{
 		None,
 		Always,
-		BasedOnDelta,
 	}
 
 	public class MouseOrTouch

@@ -42,11 +42,6 @@ public abstract class UIRect : MonoBehaviour
 		get { return gameObject; }
 	}
 
-	public Transform cachedTransform
-	{
-		get { return transform; }
-	}
-
 	public virtual void UpdateAnchors()
 	{
 	}

@@ -25,16 +25,6 @@ public abstract class UITweener : MonoBehaviour
 	private bool mStarted;
 	private float mDelayLeft;
 
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set
-		{
-			mFactor = Mathf.Clamp01(value);
-			OnUpdate(mFactor);
-		}
-	}
-
 	protected abstract void OnUpdate(float factor);
 
 	protected void Update()

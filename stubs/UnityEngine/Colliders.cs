@@ -168,11 +168,7 @@ namespace UnityEngine
 	{
 		public Vector3 center;
 		public float radius = 0.5f;
-		public float suspensionDistance = 0.3f;
 		public float mass = 20f;
-		public float motorTorque;
-		public float brakeTorque;
-		public float steerAngle;
 		public float rpm;
 		public bool isGrounded;
 

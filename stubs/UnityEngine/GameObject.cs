@@ -1,4 +1,4 @@
-// Stand-in for the engine's GameObject: holds components, tag, layer and the active flag; finds objects by name or tag.
+// Stand-in for the engine's GameObject: holds components, tag, layer and the active flag; finds objects by name.
 using System;
 using System.Collections.Generic;
 
@@ -142,21 +142,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-		public static GameObject FindWithTag(string tag)
-		{
-			GameObject[] Found = FindGameObjectsWithTag(tag);
-			return Found.Length > 0 ? Found[0] : null;
-		}
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> Found = new List<GameObject>();
-			foreach (GameObject Go in EngineCore.Objects)
-			{
-				if (!Go.Destroyed && Go.activeInHierarchy && Go.tag == tag) Found.Add(Go);
-			}
-			return Found.ToArray();
 		}
 	}
 }

@@ -66,13 +66,11 @@ namespace UnityEngine
 			internal MonoBehaviour Target;
 			internal string Name;
 			internal double At;
-			internal float Rate;
-			internal Invocation(MonoBehaviour target, string name, float time, float rate)
+			internal Invocation(MonoBehaviour target, string name, float time)
 			{
 				Target = target;
 				Name = name;
 				At = Time.TimeD + time;
-				Rate = rate;
 			}
 		}
 
@@ -263,8 +261,7 @@ namespace UnityEngine
 					continue;
 				}
 				if (Time.TimeD < I.At) continue;
-				if (I.Rate > 0f) I.At += I.Rate;
-				else Invokes.Remove(I);
+				Invokes.Remove(I);
 				if (!Call(I.Target, I.Name, null, false)) Debug.LogError("Trying to Invoke method: " + I.Target.GetType().Name + "." + I.Name + " couldn't be called.");
 			}
 		}

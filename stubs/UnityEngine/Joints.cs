@@ -4,14 +4,10 @@ namespace UnityEngine
 	public struct SoftJointLimit
 	{
 		public float limit { get; set; }
-		public float bounciness { get; set; }
-		public float contactDistance { get; set; }
 	}
 
 	public struct SoftJointLimitSpring
 	{
-		public float spring { get; set; }
-		public float damper { get; set; }
 	}
 
 	public class Joint : Component

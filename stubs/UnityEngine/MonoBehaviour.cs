@@ -21,13 +21,10 @@ namespace UnityEngine
 				else EngineCore.DisableBehaviour(this);
 			}
 		}
-		public bool isActiveAndEnabled { get { return EnabledValue && Owner.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
-		public static void print(object message) { Debug.Log(message); }
-
 		public Coroutine StartCoroutine(IEnumerator routine) { return EngineCore.StartRoutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value)
@@ -58,8 +55,7 @@ namespace UnityEngine
 			foreach (Coroutine C in EngineCore.Routines.ToArray()) { if (ReferenceEquals(C.Owner, this)) C.Stop(); }
 		}
 
-		public void Invoke(string methodName, float time) { EngineCore.Invokes.Add(new EngineCore.Invocation(this, methodName, time, -1f)); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineCore.Invokes.Add(new EngineCore.Invocation(this, methodName, time, repeatRate)); }
+		public void Invoke(string methodName, float time) { EngineCore.Invokes.Add(new EngineCore.Invocation(this, methodName, time)); }
 		public void CancelInvoke() { EngineCore.Invokes.RemoveAll(I => ReferenceEquals(I.Target, this)); }
 		public void CancelInvoke(string methodName) { EngineCore.Invokes.RemoveAll(I => ReferenceEquals(I.Target, this) && I.Name == methodName); }
 		public bool IsInvoking() { return EngineCore.Invokes.Exists(I => ReferenceEquals(I.Target, this)); }

@@ -36,8 +36,6 @@ namespace UnityEngine
 			if (!Alive(obj)) return;
 			EngineCore.PendingDestroy.Add(new KeyValuePair<Object, double>(obj, Time.TimeD + t));
 		}
-		public static void DestroyImmediate(Object obj) { EngineCore.DestroyNow(obj); }
-		public static void DontDestroyOnLoad(Object target) { }
 
 		public static T FindObjectOfType<T>() where T : Object
 		{

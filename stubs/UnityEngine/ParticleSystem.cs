@@ -12,7 +12,6 @@ namespace UnityEngine
 
 		public int particleCount { get; private set; }
 		public bool isPlaying { get { return Playing; } }
-		public bool isStopped { get { return !Playing; } }
 
 		public EmissionModule emission { get { return new EmissionModule(this); } }
 		public MainModule main { get { return new MainModule(this); } }
@@ -20,7 +19,6 @@ namespace UnityEngine
 		public void Play() { Playing = true; }
 		public void Stop() { Playing = false; }
 		public void Clear() { particleCount = 0; }
-		public void Emit(int count) { particleCount += count; }
 
 		public struct MinMaxCurve
 		{

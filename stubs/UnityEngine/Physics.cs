@@ -5,20 +5,15 @@ using System;
 
 namespace UnityEngine
 {
-	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+	public enum QueryTriggerInteraction { UseGlobal, Collide }
 
-	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1 }
 
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+	public enum RigidbodyInterpolation { None, Interpolate }
 
-	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
+	public enum CollisionDetectionMode { }
 
-	[Flags]
-	public enum RigidbodyConstraints
-	{
-		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
-		FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
-	}
+	public enum RigidbodyConstraints { }
 
 	public struct RaycastHit
 	{
@@ -33,7 +28,6 @@ namespace UnityEngine
 	public class Collision
 	{
 		public Collider collider { get; set; }
-		public Vector3 relativeVelocity { get; set; }
 		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
 		public GameObject gameObject { get { Rigidbody Body = rigidbody; return Body != null ? Body.gameObject : collider == null ? null : collider.gameObject; } }
 		public Transform transform { get { GameObject Go = gameObject; return Go == null ? null : Go.transform; } }
@@ -45,7 +39,7 @@ namespace UnityEngine
 
 		static LayerMask()
 		{
-			Names[0] = "Default"; Names[1] = "TransparentFX"; Names[2] = "Ignore Raycast"; Names[4] = "Water"; Names[5] = "UI";
+			Names[0] = "Default"; Names[2] = "Ignore Raycast"; Names[4] = "Water";
 			Names[8] = "Player"; Names[9] = "WalkingPlayer"; Names[10] = "EnemyVehicle"; Names[11] = "Dynamic Props";
 		}
 
@@ -57,7 +51,6 @@ namespace UnityEngine
 		public static implicit operator LayerMask(int intVal) { LayerMask M; M.Mask = intVal; return M; }
 
 		public static int NameToLayer(string layerName) { return Array.IndexOf(Names, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? Names[layer] ?? "" : ""; }
 		public static int GetMask(params string[] layerNames)
 		{
 			int M = 0;
@@ -74,8 +67,6 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = ~0;
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 		public static bool queriesHitTriggers { get; set; } = true;
 
 		static bool Candidate(Collider c, int layerMask, QueryTriggerInteraction q)

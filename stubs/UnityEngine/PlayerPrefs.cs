@@ -105,7 +105,6 @@ namespace UnityEngine
 		}
 
 		public static bool HasKey(string key) { return Store.ContainsKey(key); }
-		public static void DeleteKey(string key) { Store.Remove(key); }
 		public static void DeleteAll() { Store.Clear(); }
 
 		public static void Save()

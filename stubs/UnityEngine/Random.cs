@@ -7,8 +7,6 @@ namespace UnityEngine
 	{
 		static System.Random Rng = new System.Random();
 
-		public static void InitState(int seed) { Rng = new System.Random(seed); }
-
 		public static float value { get { return Rng.Next(0, 16777217) / 16777216f; } }
 
 		public static float Range(float min, float max) { return min + (max - min) * value; }

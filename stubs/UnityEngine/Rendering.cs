@@ -1,5 +1,5 @@
-// Stand-in for the engine's rendering side: renderers, meshes, materials, textures, shaders, graphics tier and
-// quality level hold their values; nothing is drawn.
+// Stand-in for the engine's rendering side: renderers, meshes, materials, textures, shaders and graphics tier
+// hold their values; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Rendering;
@@ -52,7 +52,6 @@ namespace UnityEngine
 		Vector3[] Verts = new Vector3[0];
 
 		public Bounds bounds { get; set; }
-		public int vertexCount { get { return Verts.Length; } }
 		public Vector3[] vertices
 		{
 			get { return (Vector3[])Verts.Clone(); }
@@ -119,11 +118,8 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		public static readonly string[] names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
-		static int Level = 2;
-
-		public static int GetQualityLevel() { return Level; }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { Level = Mathf.Clamp(index, 0, names.Length - 1); }
+		// The quality level only changes how things are drawn, and nothing is drawn here.
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { }
 	}
 
 	public static class StaticBatchingUtility

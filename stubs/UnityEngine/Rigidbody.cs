@@ -19,27 +19,19 @@ namespace UnityEngine
 		public int solverIterations = 6;
 		public int solverVelocityIterations = 1;
 		public Vector3 centerOfMass;
-		bool Sleeping;
 
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
 
-		public void MovePosition(Vector3 position) { transform.position = position; }
-		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-
 		public void Sleep()
 		{
-			Sleeping = true;
 			velocity = Vector3.zero;
 			angularVelocity = Vector3.zero;
 		}
-		public void WakeUp() { Sleeping = false; }
-		public bool IsSleeping() { return Sleeping; }
 
 		Vector3 Change(Vector3 amount, ForceMode mode)
 		{
-			Sleeping = false;
 			switch (mode)
 			{
 				case ForceMode.Force: return amount * Time.fixedDeltaTime / mass;
@@ -52,11 +44,6 @@ namespace UnityEngine
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
 			if (!isKinematic) velocity += Change(force, mode);
-		}
-		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
-		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-		{
-			if (!isKinematic) angularVelocity += Change(torque, mode);
 		}
 
 		// Pushes away from the explosion, full strength at its centre and none at the radius (radius 0: no fall-off).

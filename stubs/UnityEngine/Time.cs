@@ -12,9 +12,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return InFixed ? fixedDeltaTime : Delta; } }
 		public static float unscaledDeltaTime { get { return UnscaledDelta; } }
 		public static float time { get { return (float)(InFixed ? FixedD : TimeD); } }
-		public static float unscaledTime { get { return (float)UnscaledD; } }
-		public static float realtimeSinceStartup { get { return (float)UnscaledD; } }
-		public static float fixedTime { get { return (float)FixedD; } }
 		public static float timeSinceLevelLoad { get { return time; } }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
+	public enum Space { Self }
 
 	public class Transform : Component, IEnumerable
 	{
@@ -38,15 +38,6 @@ namespace UnityEngine
 					LocalScl = p == null ? Scl : Div(Scl, p.lossyScale);
 				}
 			});
-		}
-		public void DetachChildren()
-		{
-			foreach (Transform Child in Children.ToArray()) Child.SetParent(null, true);
-		}
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform T = this; T != null; T = T.ParentT) { if (T == p) return true; }
-			return false;
 		}
 		public Transform Find(string n)
 		{
@@ -91,31 +82,15 @@ namespace UnityEngine
 			if (ParentT != null) p = ParentT.InverseTransformPoint(p);
 			return Div(Quaternion.Inverse(LocalRot) * (p - LocalPos), LocalScl);
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 		static Vector3 Div(Vector3 a, Vector3 b)
 		{
 			return new Vector3(b.x == 0f ? 0f : a.x / b.x, b.y == 0f ? 0f : a.y / b.y, b.z == 0f ? 0f : a.z / b.z);
 		}
 
-		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-		{
-			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-		}
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) { Apply(Quaternion.Euler(eulers), relativeTo); }
-		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) { Apply(Quaternion.Euler(xAngle, yAngle, zAngle), relativeTo); }
-		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) { Apply(Quaternion.AngleAxis(angle, axis), relativeTo); }
-		void Apply(Quaternion q, Space relativeTo)
-		{
-			if (relativeTo == Space.Self) LocalRot = LocalRot * q;
-			else rotation = q * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion Q = Quaternion.AngleAxis(angle, axis);
-			position = point + Q * (position - point);
-			rotation = Q * rotation;
-		}
+		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) { Apply(Quaternion.Euler(eulers)); }
+		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) { Apply(Quaternion.Euler(xAngle, yAngle, zAngle)); }
+		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) { Apply(Quaternion.AngleAxis(angle, axis)); }
+		void Apply(Quaternion q) { LocalRot = LocalRot * q; }
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
