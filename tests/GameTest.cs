@@ -38,6 +38,19 @@ public abstract class GameTest : IDisposable
 		S.Wait(6);
 	}
 
+	protected bool Shown(ScreenManager.ScreenType Type)
+	{
+		return S.Screens.IsScreenActive(Type);
+	}
+
+	/// <summary>
+	/// Yes (or Ok) on the popup.
+	/// </summary>
+	protected void Yes()
+	{
+		S.Tap("PopupMessageYesButton");
+	}
+
 	protected static string Label(string Name)
 	{
 		return Scene.Find(Name).GetComponent<UILabel>().text;

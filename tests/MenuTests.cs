@@ -6,11 +6,6 @@ using Screen = ScreenManager.ScreenType;
 
 public class MenuTests : GameTest
 {
-	private bool Shown(Screen Type)
-	{
-		return S.Screens.IsScreenActive(Type);
-	}
-
 	private AudioSource Source(SoundManager.SoundList Sound)
 	{
 		return Array.Find(S.Sounds.GetComponentsInChildren<AudioSource>(true), Each => Each.clip != null && Each.clip.name == Sound.ToString());

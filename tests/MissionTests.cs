@@ -71,11 +71,6 @@ public class MissionTests : GameTest
 		return S.Enemies.CurrentActiveEnemies[Index].GetComponent<EnemyCharacterHandler>();
 	}
 
-	private void TapOk()
-	{
-		S.Tap("PopupMessageYesButton");
-	}
-
 	[Fact]
 	public void Job28_RadioOffersStarterJobAfterThirtySecondsAndSavesHistory()
 	{
@@ -317,7 +312,7 @@ public class MissionTests : GameTest
 		S.Tap("DebugCompleteMission");
 		Assert.Equal("Mission Complete!", Label("PopupTitle"));
 		Assert.True(S.Missions.IsInMission);
-		TapOk();
+		Yes();
 		Assert.False(S.Missions.IsInMission);
 		Assert.False(S.Popup.Container.activeSelf);
 		Assert.True(Suspect == null);
@@ -374,7 +369,7 @@ public class MissionTests : GameTest
 		Assert.Equal(0, S.Traffic.TotalAIVehicles);
 		Assert.True(Car == null);
 		S.Tap("DebugCompleteMission");
-		TapOk();
+		Yes();
 		Assert.Equal(175, S.Traffic.TotalAIVehicles);
 	}
 }

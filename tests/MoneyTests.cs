@@ -15,11 +15,6 @@ public class MoneyTests : GameTest
 		return S.Messages.MessageLabel.gameObject.activeSelf ? S.Messages.MessageLabel.text : string.Empty;
 	}
 
-	private void TapOk()
-	{
-		S.Tap("PopupMessageYesButton");
-	}
-
 	[Fact]
 	public void VehiclesPopupComesAfterTwelveMinutesWithFiveThousandAndOpensSelectionOnce()
 	{
@@ -68,7 +63,7 @@ public class MoneyTests : GameTest
 		S.Wait(35);
 		Assert.Equal("About Status Warnings", PopupTitle());
 		S.Tap("AcceptMission");
-		TapOk();
+		Yes();
 		S.Wait(30);
 		Assert.Equal(string.Empty, PopupTitle());
 		S.Wait(120);
@@ -172,7 +167,7 @@ public class MoneyTests : GameTest
 		Assert.Equal("Purchase Failed!", PopupTitle());
 		Assert.Equal(500, S.Player.GetPlayerCash());
 		Assert.False(S.Save.PlayerAnalytics.HasPurchasedAnything);
-		TapOk();
+		Yes();
 		IAB_Manager.CompletePurchaseForTest("coinpack1_activeprice");
 		S.Frames(Scene.SettleFrames);
 		Assert.Equal(13000, S.Player.GetPlayerCash());
@@ -192,7 +187,7 @@ public class MoneyTests : GameTest
 		S.Tap("CoinScreenOpen");
 		S.Tap("CoinPack3");
 		Assert.Equal("Internet connection required!", PopupTitle());
-		TapOk();
+		Yes();
 		IAB_Manager.CompletePurchaseForTest("coinpack9_activeprice");
 		S.Frames(Scene.SettleFrames);
 		Assert.Equal("Invalid Purchase!", PopupTitle());
@@ -210,7 +205,7 @@ public class MoneyTests : GameTest
 		S.Tap("UnlockEverythingPurchase");
 		Assert.Equal("Purchase Failed!", PopupTitle());
 		Assert.False(S.Vehicles.CanUseVehicle(1));
-		TapOk();
+		Yes();
 		Restart();
 		S.Tap("UnlockAllButtonPage");
 		Assert.StartsWith("[sup]Limited time offer ends in:[/sup]\n[FFFF00]59m 3", Label("OfferTimeRemaining"));
@@ -218,7 +213,7 @@ public class MoneyTests : GameTest
 		S.Frames(Scene.SettleFrames);
 		Assert.Equal("Purchase Complete!", PopupTitle());
 		Assert.True(S.Vehicles.CanUseVehicle(1));
-		TapOk();
+		Yes();
 		S.Tap("UnlockEverythingPurchase");
 		Assert.Equal("Already Owned!", PopupTitle());
 		Restart();
@@ -254,7 +249,7 @@ public class MoneyTests : GameTest
 		S.Tap("PremiumUpgrade");
 		Assert.Equal("Purchase Failed!", PopupTitle());
 		Assert.True(S.Ads.EnableAdMob);
-		TapOk();
+		Yes();
 		IAB_Manager.CompletePurchaseForTest("removeads_activeprice");
 		S.Frames(Scene.SettleFrames);
 		Assert.Equal("Purchase Complete!", PopupTitle());
@@ -275,7 +270,7 @@ public class MoneyTests : GameTest
 			Assert.Equal("Money Rewarded!", PopupTitle());
 			Cash += Rewards[i];
 			Assert.Equal(Cash, S.Player.GetPlayerCash());
-			TapOk();
+			Yes();
 		}
 		Restart();
 		Assert.Equal(5, S.Save.PlayerAnalytics.RewardAdsWatchedToday);
@@ -306,7 +301,7 @@ public class MoneyTests : GameTest
 		S.Tap("WatchRewardAdvert_Ingame");
 		Assert.Equal("Money Rewarded!", PopupTitle());
 		Assert.Contains(S.Analytics.Logged, Line => Line.Contains("Reward Ads Ingame (" + Name + ")"));
-		TapOk();
+		Yes();
 		S.Tap("ExitVehicle");
 		S.Tap("EnterVehicle");
 		Assert.NotEqual(First, Tween.to);

@@ -42,11 +42,6 @@ public class OnFootTests : GameTest
 		return null;
 	}
 
-	private void Yes()
-	{
-		S.Tap("PopupMessageYesButton");
-	}
-
 	[Fact]
 	public void WeaponPanelBuysPricedWeaponEquipsItAndSavesIt()
 	{

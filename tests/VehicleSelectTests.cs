@@ -4,11 +4,6 @@ using ST = ScreenManager.ScreenType;
 
 public class VehicleSelectTests : GameTest
 {
-	private bool On(ST Type)
-	{
-		return S.Screens.IsScreenActive(Type);
-	}
-
 	private void QuitToMenu()
 	{
 		S.Tap("PauseGame");
@@ -37,14 +32,14 @@ public class VehicleSelectTests : GameTest
 	public void EnterLevelGoesThroughSelectionAndLoadingToDrivingAtStation()
 	{
 		S.Tap("StartGameMap1");
-		Assert.True(On(ST.BikeSelect));
+		Assert.True(Shown(ST.BikeSelect));
 		S.Tap("SelectBike");
-		Assert.True(On(ST.Loading));
-		Assert.False(On(ST.Ingame));
+		Assert.True(Shown(ST.Loading));
+		Assert.False(Shown(ST.Ingame));
 		S.Wait(6);
-		Assert.True(On(ST.Ingame));
-		Assert.False(On(ST.Loading));
-		Assert.False(On(ST.ControlSelectAdvanced));
+		Assert.True(Shown(ST.Ingame));
+		Assert.False(Shown(ST.Loading));
+		Assert.False(Shown(ST.ControlSelectAdvanced));
 		VehicleData Car = S.Vehicles.GetActiveVehicle();
 		Assert.Same(S.Vehicles.Vehicles[0], Car);
 		Assert.True(Car.Container.activeSelf);
@@ -63,10 +58,10 @@ public class VehicleSelectTests : GameTest
 		// As if an interstitial had been shown a minute ago.
 		S.Game.TimeSinceLastInterstitial = 60f;
 		S.Tap("StartGameMap2");
-		Assert.True(On(ST.Loading));
-		Assert.False(On(ST.BikeSelect));
+		Assert.True(Shown(ST.Loading));
+		Assert.False(Shown(ST.BikeSelect));
 		S.Wait(6);
-		Assert.True(On(ST.Ingame));
+		Assert.True(Shown(ST.Ingame));
 		Assert.True(S.Vehicles.GetActiveVehicle().Container.activeSelf);
 		Assert.Equal(0.05f, S.Fuel.RemainingFuel);
 
@@ -74,7 +69,7 @@ public class VehicleSelectTests : GameTest
 		S.Wait(60);
 		S.Tap("StartGameMap2");
 		S.Wait(6);
-		Assert.True(On(ST.Ingame));
+		Assert.True(Shown(ST.Ingame));
 		Assert.Equal(S.Fuel.MinFuel, S.Fuel.RemainingFuel);
 	}
 
@@ -117,21 +112,21 @@ public class VehicleSelectTests : GameTest
 	{
 		S.Tap("StartGameMap1");
 		S.Tap("CloseBikeSelect");
-		Assert.True(On(ST.Menu));
-		Assert.False(On(ST.BikeSelect));
+		Assert.True(Shown(ST.Menu));
+		Assert.False(Shown(ST.BikeSelect));
 
 		EnterGame();
 		S.Tap("ShowBikeSelect");
 		Assert.Equal("Change Vehicle?", Label("PopupTitle"));
 		Assert.Contains("You will respawn back at the police station.", Label("PopupBody"));
-		Assert.True(On(ST.Ingame));
+		Assert.True(Shown(ST.Ingame));
 		S.Tap("PopupMessageYesButton");
-		Assert.True(On(ST.BikeSelect));
+		Assert.True(Shown(ST.BikeSelect));
 		Assert.False(S.Vehicles.GetActiveVehicle().Container.activeSelf);
 		S.Tap("CloseBikeSelect");
-		Assert.True(On(ST.Loading));
+		Assert.True(Shown(ST.Loading));
 		S.Wait(6);
-		Assert.True(On(ST.Ingame));
+		Assert.True(Shown(ST.Ingame));
 		Assert.True(S.Vehicles.GetActiveVehicle().Container.activeSelf);
 
 		S.Tap("ShowBikeSelect");
@@ -139,8 +134,8 @@ public class VehicleSelectTests : GameTest
 		S.Save.PlayerVehicleData[0].IsDestroyed = true;
 		S.Tap("CloseBikeSelect");
 		S.Wait(6);
-		Assert.True(On(ST.Menu));
-		Assert.False(On(ST.Ingame));
+		Assert.True(Shown(ST.Menu));
+		Assert.False(Shown(ST.Ingame));
 	}
 
 	[Fact]
@@ -166,7 +161,7 @@ public class VehicleSelectTests : GameTest
 		Assert.Equal("Play!", Label("BikePrice"));
 		S.Tap("SelectBike");
 		S.Wait(6);
-		Assert.True(On(ST.Ingame));
+		Assert.True(Shown(ST.Ingame));
 		Assert.Equal(1, S.Vehicles.ActiveVehicleId);
 		Assert.True(S.Vehicles.Vehicles[1].Container.activeSelf);
 	}
@@ -177,8 +172,8 @@ public class VehicleSelectTests : GameTest
 		S.Tap("StartGameMap1");
 		S.Tap("BikeSelectRight");
 		S.Tap("SelectBike");
-		Assert.True(On(ST.MoreCoins));
-		Assert.True(On(ST.BikeSelect));
+		Assert.True(Shown(ST.MoreCoins));
+		Assert.True(Shown(ST.BikeSelect));
 		Assert.Equal("[b]NOT ENOUGH MONEY TO PURCHASE[/b]\nINTERCEPTOR [b][FFAA00](NEED 2,000 MORE)[-][/b]", Label("MoreCoinsMessage"));
 		Assert.False(S.Popup.Container.activeSelf);
 		S.Tap("CoinScreenClose");
@@ -190,8 +185,8 @@ public class VehicleSelectTests : GameTest
 		Assert.Equal(2500, S.Player.GetPlayerCash());
 		Assert.False(S.Save.PlayerVehicleData[1].VehiclePurchased);
 		Assert.False(S.Vehicles.CanUseVehicle(1));
-		Assert.True(On(ST.BikeSelect));
-		Assert.False(On(ST.Loading));
+		Assert.True(Shown(ST.BikeSelect));
+		Assert.False(Shown(ST.Loading));
 	}
 
 	[Fact]
@@ -246,7 +241,7 @@ public class VehicleSelectTests : GameTest
 		S.Tap("PauseGame");
 		S.Tap("ChangeControls");
 		S.Tap("SelectSteeringControls");
-		Assert.True(On(ST.Ingame));
+		Assert.True(Shown(ST.Ingame));
 		GameObject Wheel = Scene.Find("SteeringWheel");
 		Assert.NotNull(Wheel);
 
