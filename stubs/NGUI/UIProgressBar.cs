@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UIProgressBar: a value from 0 to 1. A change runs onChange (with 'current' set to the bar);
+// Stand-in for NGUI's UIProgressBar: a value from 0 to 1. A change or ForceUpdate runs onChange (with 'current' set to the bar);
 // letting go of the bar (OnPress(false), as NGUI sends on release) raises onDragFinished.
 using System.Collections.Generic;
 using UnityEngine;
@@ -30,16 +30,17 @@ public class UIProgressBar : MonoBehaviour
 		mValue = val;
 		if (notify)
 		{
-			UIProgressBar Before = current;
-			current = this;
-			EventDelegate.Execute(onChange);
-			current = Before;
+			ForceUpdate();
 		}
 	}
 
-	// Brings the drawn bar up to the value; nothing is drawn here.
+	// Brings the bar up to its value: nothing is drawn here, so it only tells the listeners.
 	public void ForceUpdate()
 	{
+		UIProgressBar Before = current;
+		current = this;
+		EventDelegate.Execute(onChange);
+		current = Before;
 	}
 
 	protected void OnPress(bool isPressed)
