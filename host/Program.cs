@@ -1,8 +1,9 @@
 using System;
+using UnityEngine;
 
 /// <summary>
 /// The engine's part: loads the scene, then runs frames of 1/60 s as the typed commands ask (tap,
-/// press, release, back, wait, look, quit). End of input quits as quit does.
+/// press, release, back, wait, look, quit). End of input, or the game asking to quit, quits as quit does.
 /// </summary>
 public static class Program
 {
@@ -10,7 +11,7 @@ public static class Program
 	{
 		Scene Game = Scene.Build();
 		string Line;
-		while ((Line = Console.ReadLine()) != null && Game.Run(Line))
+		while (!Application.QuitRequested && (Line = Console.ReadLine()) != null && Game.Run(Line))
 		{
 		}
 		Game.Quit();

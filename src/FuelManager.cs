@@ -40,7 +40,10 @@ public class FuelManager : MonoBehaviour
 	void Update()
 	{
 		//Any purchase makes fuel unlimited, so buying from the out of fuel screen fills the tank
-		if (RemainingFuel <= 0.0f && SaveDataManager.Instance.PlayerAnalytics.HasPurchasedAnything) { ResetFuel(); }
+		if (RemainingFuel <= 0.0f && SaveDataManager.Instance.PlayerAnalytics.HasPurchasedAnything)
+		{
+			ResetFuel();
+		}
 	}
 
 	#region Fuel
@@ -83,7 +86,10 @@ public class FuelManager : MonoBehaviour
 	#region HealthAndArmor
 	public void DrainHealth(float Damage, bool IgnoreArmor = false, DamageReasons DamageReason = DamageReasons.Unknown)
 	{
-		if (RemainingHealth <= 0.0f) { return; }
+		if (RemainingHealth <= 0.0f)
+		{
+			return;
+		}
 		if (!IgnoreArmor)
 		{
 			float Absorbed = Mathf.Min(RemainingArmor * ArmorPoints, Damage);
@@ -92,7 +98,10 @@ public class FuelManager : MonoBehaviour
 		}
 		RemainingHealth = Mathf.Clamp01(RemainingHealth - Damage / HealthPoints);
 		SaveHealthAndArmor();
-		if (RemainingHealth <= 0.0f) { OnPlayerKilled(DamageReason); }
+		if (RemainingHealth <= 0.0f)
+		{
+			OnPlayerKilled(DamageReason);
+		}
 	}
 
 	public void ResetHealth()
@@ -104,7 +113,10 @@ public class FuelManager : MonoBehaviour
 	public void SetArmor(float Amount, bool Save)
 	{
 		RemainingArmor = Amount;
-		if (Save) { SaveHealthAndArmor(); }
+		if (Save)
+		{
+			SaveHealthAndArmor();
+		}
 	}
 
 	private void SaveHealthAndArmor()

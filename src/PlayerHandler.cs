@@ -28,15 +28,27 @@ public class PlayerHandler : MonoBehaviour
 	void Update()
 	{
 		Vector3 Move = transform.forward * InputManager.Instance.GetAxis("Vertical_TouchInput") + transform.right * InputManager.Instance.GetAxis("Horizontal_TouchInput");
-		if (Move.magnitude > 1.0f) { Move = Move.normalized; }
+		if (Move.magnitude > 1.0f)
+		{
+			Move = Move.normalized;
+		}
 		Move = (Move * WalkSpeed + KnockbackVelocity) * Time.deltaTime;
 		KnockbackVelocity = Vector3.MoveTowards(KnockbackVelocity, Vector3.zero, KnockbackDrag * Time.deltaTime);
-		if (Move == Vector3.zero) { return; }
+		if (Move == Vector3.zero)
+		{
+			return;
+		}
 		Vector3 NewPosition = transform.position + Move;
-		if (Physics.CheckSphere(NewPosition, PlayerRadius, PlayerManager.Instance.ObstacleLayers.value)) { return; }
+		if (Physics.CheckSphere(NewPosition, PlayerRadius, PlayerManager.Instance.ObstacleLayers.value))
+		{
+			return;
+		}
 		RaycastHit GroundHit;
 		bool IsGrounded = Physics.Raycast(NewPosition + Vector3.up * GroundOffset, Vector3.down, out GroundHit, GroundOffset * 3.0f, PlayerManager.Instance.GroundLayers.value);
-		if (IsGrounded) { NewPosition.y = GroundHit.point.y + GroundOffset; }
+		if (IsGrounded)
+		{
+			NewPosition.y = GroundHit.point.y + GroundOffset;
+		}
 		DistanceSinceFootstep += Vector3.Distance(transform.position, NewPosition);
 		transform.position = NewPosition;
 		if (IsGrounded && DistanceSinceFootstep >= StepDistance)
@@ -50,7 +62,10 @@ public class PlayerHandler : MonoBehaviour
 	{
 		transform.position = Position;
 		Forward.y = 0.0f;
-		if (Forward != Vector3.zero) { transform.rotation = Quaternion.LookRotation(Forward); }
+		if (Forward != Vector3.zero)
+		{
+			transform.rotation = Quaternion.LookRotation(Forward);
+		}
 		KnockbackVelocity = Vector3.zero;
 		DistanceSinceFootstep = 0.0f;
 	}

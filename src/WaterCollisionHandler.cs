@@ -12,16 +12,25 @@ public class WaterCollisionHandler : MonoBehaviour
 
 	void Update()
 	{
-		if (IsInWater) { VehicleManager.Instance.HydrolockVehicle(HydrolockPerSecond * Time.deltaTime); }
+		if (IsInWater)
+		{
+			VehicleManager.Instance.HydrolockVehicle(HydrolockPerSecond * Time.deltaTime);
+		}
 	}
 
 	private void OnTriggerEnter(Collider Obj)
 	{
-		if (Obj.gameObject.layer == LayerMask.NameToLayer("Water")) { IsInWater = true; }
+		if (Obj.gameObject.layer == LayerMask.NameToLayer("Water"))
+		{
+			IsInWater = true;
+		}
 	}
 
 	private void OnTriggerExit(Collider Obj)
 	{
-		if (Obj.gameObject.layer == LayerMask.NameToLayer("Water")) { IsInWater = false; }
+		if (Obj.gameObject.layer == LayerMask.NameToLayer("Water"))
+		{
+			IsInWater = false;
+		}
 	}
 }

@@ -11,11 +11,17 @@ public class WaterDetectionHandler : MonoBehaviour
 
 	private void OnTriggerEnter(Collider Obj)
 	{
-		if (Obj.gameObject.layer == LayerMask.NameToLayer("Water")) { SetUnderwaterMode(true); }
+		if (Obj.gameObject.layer == LayerMask.NameToLayer("Water"))
+		{
+			SetUnderwaterMode(true);
+		}
 	}
 
 	private void OnTriggerExit(Collider Obj)
 	{
-		if (Obj.gameObject.layer == LayerMask.NameToLayer("Water")) { SetUnderwaterMode(false); }
+		if (Obj.gameObject.layer == LayerMask.NameToLayer("Water"))
+		{
+			SetUnderwaterMode(false);
+		}
 	}
 }

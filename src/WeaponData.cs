@@ -71,7 +71,10 @@ public class WeaponBarrelSpinHandler : MonoBehaviour
 
 	void Update()
 	{
-		if (IsSpinning) { transform.Rotate(SpinAxis * SpinSpeed * Time.deltaTime); }
+		if (IsSpinning)
+		{
+			transform.Rotate(SpinAxis * SpinSpeed * Time.deltaTime);
+		}
 	}
 }
 
@@ -92,7 +95,10 @@ public class GunMuzzleFlash : MonoBehaviour
 		if (RemainingFlashTime > 0.0f)
 		{
 			RemainingFlashTime -= Time.deltaTime;
-			if (RemainingFlashTime <= 0.0f) { Flash.SetActive(false); }
+			if (RemainingFlashTime <= 0.0f)
+			{
+				Flash.SetActive(false);
+			}
 		}
 	}
 }

@@ -362,12 +362,14 @@ public class MenuTests : GameTest
 
 	// Job 14: no controller is attached, so only the touch-mode answer can be reached
 	[Fact]
-	public void PadHighlightStaysOffInTouchMode()
+	public void PadHighlightIsClearedEachTimeThePauseScreenOpensInTouchMode()
 	{
 		PauseInGame();
-		S.Frames(3);
 		UISprite[] PauseButtons = S.Screens.ScreenObj[(int)Screen.Pause].GetComponentsInChildren<UISprite>();
 		Assert.Equal(4, PauseButtons.Length);
+		PauseButtons[1].color = Color.gray;
+		S.Tap("UnPauseGame");
+		S.Tap("PauseGame");
 		foreach (UISprite Button in PauseButtons)
 		{
 			Assert.Equal(Color.white, Button.color);

@@ -70,6 +70,7 @@ public class MoneyTests : GameTest
 		Assert.Equal("Enjoying the game?", PopupTitle());
 		S.Tap("PopupMessageYesButton");
 		Assert.Equal("Give us a rating?", PopupTitle());
+		Application.LastOpenedURL = null;
 		S.Tap("PopupMessageYesButton");
 		Assert.Contains("play.google.com", Application.LastOpenedURL);
 		Assert.Equal(1f, Time.timeScale);

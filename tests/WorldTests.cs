@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -136,7 +137,7 @@ public class WorldTests : GameTest
 	{
 		string Text = Label("CCTVTime");
 		Assert.Matches(new Regex(@"^\d\d/\d\d/\d{4} \d\d:\d\d:\d\d:\d\d\n\[FFFF00\]CCTV CAM 04\[-\]$"), Text);
-		Assert.StartsWith(DateTime.Now.ToString("dd/MM/yyyy"), Text);
+		Assert.StartsWith(DateTime.Now.ToString("dd'/'MM'/'yyyy", CultureInfo.InvariantCulture), Text);
 		S.Wait(1.5f);
 		Assert.NotEqual(Text, Label("CCTVTime"));
 	}

@@ -54,6 +54,8 @@ namespace UnityEngine
 			EngineCore.Clear();
 			Time.Reset();
 			Input.Reset();
+			Application.QuitRequested = false;
+			Application.LastOpenedURL = null;
 		}
 
 		public static void PressKey(KeyCode Key) { Input.Press(Key); }
