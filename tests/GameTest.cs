@@ -16,6 +16,7 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", PrefsPath);
+		HostLoop.Exceptions.Clear();
 		S = Scene.Build();
 	}
 

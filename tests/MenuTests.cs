@@ -68,7 +68,6 @@ public class MenuTests : GameTest
 		S.Tap("OptionsMenu");
 		S.Tap("ToggleHandedMode");
 		S.Tap("ToggleDebug");
-		Application.QuitRequested = false;
 		Assert.True(S.Tap("DebugNukeDataAndPurchases"));
 		Assert.True(Application.QuitRequested);
 		Assert.False(PlayerPrefs.HasKey("SavedData_Analytics"));
@@ -196,7 +195,6 @@ public class MenuTests : GameTest
 		Assert.False(Shown(Screen.Backscreen));
 		Assert.Equal(1f, Time.timeScale);
 		S.Back();
-		Application.QuitRequested = false;
 		S.Tap("BackscreenQuit");
 		Assert.True(Application.QuitRequested);
 	}

@@ -232,15 +232,8 @@ public class MoneyTests : GameTest
 	{
 		S.Billing.BillingAvailable = false;
 		Application.internetReachability = NetworkReachability.NotReachable;
-		try
-		{
-			S.Tap("UnlockAllButtonPage");
-			Assert.Equal("No Internet Connection!\nConnect to view this exclusive offer!", Label("OfferPrice"));
-		}
-		finally
-		{
-			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		}
+		S.Tap("UnlockAllButtonPage");
+		Assert.Equal("No Internet Connection!\nConnect to view this exclusive offer!", Label("OfferPrice"));
 	}
 
 	[Fact]

@@ -18,7 +18,7 @@ namespace UnityEngine.Advertisements
 
 	public static class Advertisement
 	{
-		private static bool Initialized;
+		internal static bool Initialized;
 
 		public static void Initialize(string GameId, bool TestMode)
 		{

@@ -43,8 +43,8 @@ public class IAB_Manager : MonoBehaviour
 		Debug.Log("Billing: consume " + Sku + " (not owned)");
 	}
 
-	// Test-only: marks a purchase of Sku paid and raises the purchase-completed callback. Nothing in the game or the host calls it.
-	public static void CompletePurchaseForTest(string Sku)
+	// Test-only (visible to the tests alone): marks a purchase of Sku paid and raises the purchase-completed callback.
+	internal static void CompletePurchaseForTest(string Sku)
 	{
 		Debug.Log("Billing: purchase " + Sku + " marked paid by a test");
 		GoogleIABAgent.PurchaseCompleted(new GoogleIABReceipt(Sku));

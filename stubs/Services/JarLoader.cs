@@ -1,15 +1,11 @@
 // Stand-in for the Android device bridge (JarLoader). There is no device: toasts and haptic pulses are logged,
-// toasts also kept in Toasts, and no screen density is known (0).
-using System.Collections.Generic;
+// and no screen density is known (0).
 using UnityEngine;
 
 public static class JarLoader
 {
-	public static readonly List<string> Toasts = new List<string>();
-
 	public static void DisplayToastMessage(string Message)
 	{
-		Toasts.Add(Message);
 		Debug.Log("Toast: " + Message);
 	}
 

@@ -30,7 +30,7 @@ public static class OneSignal
 
 	public static OSInFocusDisplayOption inFocusDisplayType;
 
-	private static bool Subscribed = true;
+	internal static bool Subscribed = true;
 
 	public static Builder StartInit(string AppId)
 	{

@@ -56,6 +56,13 @@ namespace UnityEngine
 			Input.Reset();
 			Application.QuitRequested = false;
 			Application.LastOpenedURL = null;
+			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			PlayerPrefs.Forget();
+			// The stand-ins' own state starts anew with the program too
+			OneSignal.Subscribed = true;
+			UnityEngine.Advertisements.Advertisement.Initialized = false;
+			UICamera.currentTouch = null;
+			UICamera.lastEventPosition = Vector2.zero;
 		}
 
 		public static void PressKey(KeyCode Key) { Input.Press(Key); }
@@ -354,7 +361,6 @@ namespace UnityEngine
 			PendingDestroy.Clear();
 			Routines.Clear();
 			Invokes.Clear();
-			Errors.Clear();
 			Constructing = 0;
 			Tick = 0;
 		}

@@ -21,8 +21,8 @@ namespace UnityEngine
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
 		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
+		public Transform transform { get { Rigidbody Body = rigidbody; return Body != null ? Body.transform : collider == null ? null : collider.transform; } }
 	}
 
 	public class Collision

@@ -19,25 +19,15 @@ namespace UnityEngine
 		static readonly Dictionary<string, object> Values = new Dictionary<string, object>();
 		static string LoadedPath;
 
-		static string FilePath
-		{
-			get
-			{
-				string Env = Environment.GetEnvironmentVariable("PLAYERPREFS_PATH");
-				return Path.GetFullPath(string.IsNullOrEmpty(Env) ? "PlayerPrefs.txt" : Env);
-			}
-		}
-
-		// Reads the file the first time, and again whenever PLAYERPREFS_PATH names another file.
+		// Reads the file at first use, as the engine does when the program starts.
 		static Dictionary<string, object> Store
 		{
 			get
 			{
-				string P = FilePath;
-				if (P != LoadedPath)
+				if (LoadedPath == null)
 				{
-					Values.Clear();
-					LoadedPath = P;
+					string Env = Environment.GetEnvironmentVariable("PLAYERPREFS_PATH");
+					string P = LoadedPath = Path.GetFullPath(string.IsNullOrEmpty(Env) ? "PlayerPrefs.txt" : Env);
 					string[] Lines;
 					try
 					{
@@ -106,6 +96,13 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) { return Store.ContainsKey(key); }
 		public static void DeleteAll() { Store.Clear(); }
+
+		// A new run of the program: what was not saved is gone, and the file is read again at first use.
+		internal static void Forget()
+		{
+			Values.Clear();
+			LoadedPath = null;
+		}
 
 		public static void Save()
 		{
