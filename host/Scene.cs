@@ -241,24 +241,35 @@ public class Scene
 	/// Statics outlive a scene in one process; every static reference to an engine object in the
 	/// game and its stand-ins (the singletons' Instance) is cleared, as a fresh start would have it.
 	/// </summary>
+	private static List<FieldInfo> StaticReferences;
+
 	private static void ClearStatics()
 	{
-		foreach (Assembly Asm in new[] { typeof(GameManager).Assembly, typeof(AdMob_Manager).Assembly })
+		if (StaticReferences == null)
 		{
-			foreach (Type T in Asm.GetTypes())
+			List<FieldInfo> Found = new List<FieldInfo>();
+			foreach (Assembly Asm in new[] { typeof(GameManager).Assembly, typeof(AdMob_Manager).Assembly })
 			{
-				if (T.IsGenericTypeDefinition)
+				foreach (Type T in Asm.GetTypes())
 				{
-					continue;
-				}
-				foreach (FieldInfo F in T.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				{
-					if (!F.IsInitOnly && !F.IsLiteral && typeof(UnityEngine.Object).IsAssignableFrom(F.FieldType))
+					if (T.IsGenericTypeDefinition)
 					{
-						F.SetValue(null, null);
+						continue;
+					}
+					foreach (FieldInfo F in T.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+					{
+						if (!F.IsInitOnly && !F.IsLiteral && typeof(UnityEngine.Object).IsAssignableFrom(F.FieldType))
+						{
+							Found.Add(F);
+						}
 					}
 				}
 			}
+			StaticReferences = Found;
+		}
+		foreach (FieldInfo F in StaticReferences)
+		{
+			F.SetValue(null, null);
 		}
 	}
 	#endregion
@@ -542,6 +553,7 @@ public class Scene
 		PlayerCameraTransform = Point("Eyes", PlayerObj, new Vector3(0f, 0.7f, 0f));
 		Walker.CameraTransform = PlayerCameraTransform;
 
+		// The game keys its handcuff tip to RefId 3
 		string[] Names = { "Pistol", "Shotgun", "Rifle", "Handcuffs" };
 		for (int i = 0; i < Names.Length; i++)
 		{
@@ -780,7 +792,6 @@ public class Scene
 		Shotgun.Damage = 60;
 		Shotgun.ImpactTimeOffset = 0.05f;
 		Shotgun.WeaponGunSettings.DoBulletsFragmentation = true;
-		// The game keys its handcuff tip to RefId 3
 		Rifle.Price = 1500;
 		Rifle.TotalAmmoCount = 30;
 		Rifle.AttackCooldown = 0.1f;

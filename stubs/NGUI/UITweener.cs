@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UITweener: a factor running 0 to 1 over duration seconds while enabled, applied by the subclass.
+// Stand-in for NGUI's UITweener: a factor running 0 to 1 over duration seconds of unscaled time while enabled, applied by the subclass.
 // Once: at the end it stops (disables itself) and runs onFinished. Loop starts over; PingPong turns back at each end.
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,35 +12,18 @@ public abstract class UITweener : MonoBehaviour
 		PingPong,
 	}
 
-	public static UITweener current;
-
 	public Style style = Style.Once;
-	public float delay;
 	public float duration = 1f;
-	public bool ignoreTimeScale = true;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	private float mFactor;
 	private float mDirection = 1f;
-	private bool mStarted;
-	private float mDelayLeft;
 
 	protected abstract void OnUpdate(float factor);
 
 	protected void Update()
 	{
-		float Delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-		if (!mStarted)
-		{
-			mStarted = true;
-			mDelayLeft = delay;
-		}
-		if (mDelayLeft > 0f)
-		{
-			mDelayLeft -= Delta;
-			return;
-		}
-
+		float Delta = Time.unscaledDeltaTime;
 		mFactor += (duration > 0f ? Delta / duration : 1f) * mDirection;
 
 		if (style == Style.Loop && mFactor > 1f)
@@ -63,10 +46,7 @@ public abstract class UITweener : MonoBehaviour
 			mFactor = Mathf.Clamp01(mFactor);
 			OnUpdate(mFactor);
 			enabled = false;
-			UITweener Before = current;
-			current = this;
 			EventDelegate.Execute(onFinished);
-			current = Before;
 		}
 		else
 		{
@@ -77,16 +57,11 @@ public abstract class UITweener : MonoBehaviour
 	public void PlayForward()
 	{
 		mDirection = 1f;
-		if (!enabled)
-		{
-			mStarted = false;
-			enabled = true;
-		}
+		enabled = true;
 	}
 
 	public void ResetToBeginning()
 	{
-		mStarted = false;
 		mFactor = mDirection < 0f ? 1f : 0f;
 		OnUpdate(mFactor);
 	}
@@ -100,16 +75,6 @@ public abstract class UITweener : MonoBehaviour
 	public void SetOnFinished(EventDelegate del)
 	{
 		onFinished.Clear();
-		EventDelegate.Add(onFinished, del);
-	}
-
-	public void AddOnFinished(EventDelegate.Callback del)
-	{
-		EventDelegate.Add(onFinished, del);
-	}
-
-	public void AddOnFinished(EventDelegate del)
-	{
 		EventDelegate.Add(onFinished, del);
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UIWidget: holds colour, alpha, size and depth; anchors resolve the size against a target widget.
+// Stand-in for NGUI's UIWidget: holds colour, alpha and size; anchors resolve the size against a target widget.
 using UnityEngine;
 
 public class UIWidget : UIRect
@@ -6,7 +6,6 @@ public class UIWidget : UIRect
 	public Color color = Color.white;
 	public int width = 100;
 	public int height = 100;
-	public int depth;
 
 	public float alpha
 	{

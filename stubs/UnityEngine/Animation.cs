@@ -13,7 +13,6 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
-		public AnimationClip clip;
 		List<AnimationClip> Clips = new List<AnimationClip>();
 		List<string> Names = new List<string>();
 		string Current;
@@ -53,9 +52,6 @@ namespace UnityEngine
 		public bool isPlaying { get { Advance(); return Current != null; } }
 		public bool IsPlaying(string name) { Advance(); return Current == name; }
 
-		public bool Play() { return clip != null && Play(clip.name); }
-		public bool Play(PlayMode mode) { return Play(); }
-		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
 		public bool Play(string animation, PlayMode mode)
 		{
 			if (GetClip(animation) == null)
@@ -73,7 +69,7 @@ namespace UnityEngine
 		{
 			if (GetClip(animation) == null) return;
 			if (isPlaying) Queued = animation;
-			else Play(animation);
+			else Play(animation, PlayMode.StopSameLayer);
 		}
 
 		public void Stop()

@@ -9,7 +9,6 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static string identifier { get { return "com.example.game"; } }
-		public static string version { get { return "1.0"; } }
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static bool runInBackground { get; set; }
 		public static int targetFrameRate { get; set; } = -1;

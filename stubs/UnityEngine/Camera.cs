@@ -11,19 +11,6 @@ namespace UnityEngine
 		public float farClipPlane = 1000f;
 		public bool orthographic;
 		public float orthographicSize = 5f;
-		public float depth;
-
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera C in FindObjectsOfType<Camera>())
-				{
-					if (C.enabled && C.CompareTag("MainCamera")) return C;
-				}
-				return null;
-			}
-		}
 
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
@@ -69,7 +56,6 @@ namespace UnityEngine
 	{
 		public float intensity = 1f;
 		public Color color = Color.white;
-		public float range = 10f;
 	}
 
 	public class LensFlare : Behaviour

@@ -144,7 +144,6 @@ namespace UnityEngine
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public bool convex;
 
 		public override Bounds bounds
 		{
@@ -163,13 +162,12 @@ namespace UnityEngine
 		}
 	}
 
-	// Nothing is simulated: isGrounded and rpm are what the scene or a test sets.
+	// Nothing is simulated: isGrounded is what the scene or a test sets.
 	public class WheelCollider : Collider
 	{
 		public Vector3 center;
 		public float radius = 0.5f;
 		public float mass = 20f;
-		public float rpm;
 		public bool isGrounded;
 
 		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.one * Math.Abs(radius) * MaxScale(transform.lossyScale) * 2f); } }

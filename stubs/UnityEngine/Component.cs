@@ -1,6 +1,4 @@
 // Stand-in for the engine's Component: a part attached to a GameObject; forwards lookups and messages to it.
-using System;
-
 namespace UnityEngine
 {
 	public class Component : Object
@@ -14,7 +12,6 @@ namespace UnityEngine
 		public bool CompareTag(string tag) { return Owner.CompareTag(tag); }
 
 		public T GetComponent<T>() { return Owner.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return Owner.GetComponent(type); }
 		public T[] GetComponents<T>() { return Owner.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return Owner.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Owner.GetComponentsInChildren<T>(includeInactive); }
@@ -24,9 +21,5 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value) { Owner.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { Owner.SendMessage(methodName, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { Owner.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { Owner.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object value) { Owner.BroadcastMessage(methodName, value); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { Owner.BroadcastMessage(methodName, options); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { Owner.BroadcastMessage(methodName, value, options); }
 	}
 }

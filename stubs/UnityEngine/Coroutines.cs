@@ -15,8 +15,6 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -44,21 +42,19 @@ namespace UnityEngine
 
 	public sealed class Coroutine : YieldInstruction
 	{
-		internal const int NextFrame = 0, Seconds = 1, EndOfFrame = 2, FixedStep = 3, Nested = 4;
+		internal const int NextFrame = 0, Seconds = 1, EndOfFrame = 2, Nested = 3;
 		internal MonoBehaviour Owner;
 		internal IEnumerator Routine;
-		internal string Name;
 		internal bool Done;
 		internal int Kind, Frame;
 		internal long Tick;
 		internal double Until;
 		internal Coroutine Child;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string name)
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			Owner = owner;
 			Routine = routine;
-			Name = name;
 		}
 
 		internal void Stop() { Done = true; }
@@ -90,10 +86,9 @@ namespace UnityEngine
 				Until = Time.TimeD + ((WaitForSeconds)Y).Seconds;
 			}
 			else if (Y is WaitForEndOfFrame) Kind = EndOfFrame;
-			else if (Y is WaitForFixedUpdate) Kind = FixedStep;
-			else if (Y is Coroutine || Y is IEnumerator)
+			else if (Y is IEnumerator)
 			{
-				Coroutine C = Y as Coroutine ?? EngineCore.StartRoutine(Owner, (IEnumerator)Y, null);
+				Coroutine C = EngineCore.StartRoutine(Owner, (IEnumerator)Y);
 				if (C != null && !C.Done)
 				{
 					Kind = Nested;

@@ -1,4 +1,4 @@
-// Stand-in for the engine's GameObject: holds components, tag, layer and the active flag; finds objects by name.
+// Stand-in for the engine's GameObject: holds components, tag, layer and the active flag.
 using System;
 using System.Collections.Generic;
 
@@ -12,16 +12,11 @@ namespace UnityEngine
 		internal bool ActiveSelf = true;
 		Transform OwnTransform;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
 			OwnTransform = (Transform)AddRaw(typeof(Transform));
 			EngineCore.Objects.Add(this);
-		}
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type Ty in components) AddComponent(Ty);
 		}
 
 		public Transform transform { get { return OwnTransform; } }
@@ -65,14 +60,6 @@ namespace UnityEngine
 			}
 			return default(T);
 		}
-		public Component GetComponent(Type type)
-		{
-			foreach (Component C in Components)
-			{
-				if (!C.Destroyed && type.IsInstanceOfType(C)) return C;
-			}
-			return null;
-		}
 		public T[] GetComponents<T>()
 		{
 			List<T> Found = new List<T>();
@@ -115,33 +102,5 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value) { EngineCore.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { EngineCore.Send(this, methodName, null, false, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { EngineCore.Send(this, methodName, value, true, options); }
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool Received = false;
-			foreach (GameObject Go in EngineCore.Subtree(this))
-			{
-				if (Go.activeInHierarchy) Received |= EngineCore.Send(Go, methodName, value, true, SendMessageOptions.DontRequireReceiver);
-			}
-			if (!Received && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		public static GameObject Find(string name)
-		{
-			int Slash = name.IndexOf('/');
-			foreach (GameObject Go in EngineCore.Objects)
-			{
-				if (Go.Destroyed || !Go.activeInHierarchy) continue;
-				if (Slash < 0 && Go.name == name) return Go;
-				if (Slash >= 0 && Go.OwnTransform.ParentT == null && Go.name == name.Substring(0, Slash))
-				{
-					Transform Child = Go.OwnTransform.Find(name.Substring(Slash + 1));
-					if (Child != null && Child.Owner.activeInHierarchy) return Child.Owner;
-				}
-			}
-			return null;
-		}
 	}
 }

@@ -1,5 +1,5 @@
 // Host-only entry, not part of the engine's API: runs frames the way the engine's player loop does
-// (Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, end of frame, Destroy), delivers
+// (Start, FixedUpdate, Update, coroutines, LateUpdate, end of frame, Destroy), delivers
 // OnApplicationQuit, resets the engine between scenes and presses keys. Nothing in src/ calls it.
 using System;
 using System.Collections;
@@ -23,12 +23,10 @@ namespace UnityEngine
 				Time.FixedD += Time.fixedDeltaTime;
 				Time.InFixed = true;
 				EngineCore.CallAll("FixedUpdate");
-				EngineCore.Pump(Coroutine.FixedStep);
 				Time.InFixed = false;
 			}
 			EngineCore.RunStarts();
 			EngineCore.CallAll("Update");
-			EngineCore.RunInvokes();
 			EngineCore.Pump(Coroutine.NextFrame);
 			EngineCore.CallAll("LateUpdate");
 			EngineCore.FlushDestroys();
@@ -70,25 +68,11 @@ namespace UnityEngine
 
 	internal static class EngineCore
 	{
-		internal sealed class Invocation
-		{
-			internal MonoBehaviour Target;
-			internal string Name;
-			internal double At;
-			internal Invocation(MonoBehaviour target, string name, float time)
-			{
-				Target = target;
-				Name = name;
-				At = Time.TimeD + time;
-			}
-		}
-
 		internal static List<GameObject> Objects = new List<GameObject>();
 		internal static List<Behaviour> Behaviours = new List<Behaviour>();
 		internal static List<Behaviour> PendingStart = new List<Behaviour>();
-		internal static List<KeyValuePair<Object, double>> PendingDestroy = new List<KeyValuePair<Object, double>>();
+		internal static List<Object> PendingDestroy = new List<Object>();
 		internal static List<Coroutine> Routines = new List<Coroutine>();
-		internal static List<Invocation> Invokes = new List<Invocation>();
 		internal static List<Exception> Errors = new List<Exception>();
 		internal static int Constructing;
 		internal static long Tick;
@@ -128,7 +112,7 @@ namespace UnityEngine
 			{
 				object[] Args = withArg && M.GetParameters().Length == 1 ? new object[] { arg } : null;
 				object Result = M.Invoke(b, BindingFlags.DoNotWrapExceptions, null, Args, null);
-				if (Result is IEnumerator && b is MonoBehaviour) StartRoutine((MonoBehaviour)b, (IEnumerator)Result, null);
+				if (Result is IEnumerator && b is MonoBehaviour) StartRoutine((MonoBehaviour)b, (IEnumerator)Result);
 			}
 			catch (Exception E)
 			{
@@ -220,7 +204,7 @@ namespace UnityEngine
 			}
 		}
 
-		internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator routine, string name)
+		internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null || owner.Destroyed) return null;
 			if (!owner.Owner.activeInHierarchy)
@@ -228,7 +212,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			Coroutine C = new Coroutine(owner, routine, name);
+			Coroutine C = new Coroutine(owner, routine);
 			Routines.Add(C);
 			C.Resume();
 			return C;
@@ -259,22 +243,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void RunInvokes()
-		{
-			foreach (Invocation I in Invokes.ToArray())
-			{
-				if (!Invokes.Contains(I)) continue;
-				if (I.Target.Destroyed)
-				{
-					Invokes.Remove(I);
-					continue;
-				}
-				if (Time.TimeD < I.At) continue;
-				Invokes.Remove(I);
-				if (!Call(I.Target, I.Name, null, false)) Debug.LogError("Trying to Invoke method: " + I.Target.GetType().Name + "." + I.Name + " couldn't be called.");
-			}
-		}
-
 		internal static void Pump(int phase)
 		{
 			long Pass = ++Tick;
@@ -287,10 +255,10 @@ namespace UnityEngine
 
 		internal static void FlushDestroys()
 		{
-			double Now = Time.TimeD;
-			List<KeyValuePair<Object, double>> Due = PendingDestroy.FindAll(P => P.Value <= Now);
-			PendingDestroy.RemoveAll(P => P.Value <= Now);
-			foreach (KeyValuePair<Object, double> P in Due) DestroyNow(P.Key);
+			if (PendingDestroy.Count == 0) return;
+			Object[] Due = PendingDestroy.ToArray();
+			PendingDestroy.Clear();
+			foreach (Object O in Due) DestroyNow(O);
 			Objects.RemoveAll(G => G.Destroyed);
 			Behaviours.RemoveAll(B => B.Destroyed);
 		}
@@ -344,7 +312,6 @@ namespace UnityEngine
 			c.Destroyed = true;
 			if (!(c is MonoBehaviour)) return;
 			foreach (Coroutine R in Routines) { if (ReferenceEquals(R.Owner, c)) R.Stop(); }
-			Invokes.RemoveAll(I => ReferenceEquals(I.Target, c));
 		}
 
 		internal static void Clear()
@@ -360,7 +327,6 @@ namespace UnityEngine
 			PendingStart.Clear();
 			PendingDestroy.Clear();
 			Routines.Clear();
-			Invokes.Clear();
 			Constructing = 0;
 			Tick = 0;
 		}

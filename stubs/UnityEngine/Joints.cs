@@ -3,7 +3,6 @@ namespace UnityEngine
 {
 	public struct SoftJointLimit
 	{
-		public float limit { get; set; }
 	}
 
 	public struct SoftJointLimitSpring
@@ -29,11 +28,11 @@ namespace UnityEngine
 	{
 		public Vector3 swingAxis = Vector3.up;
 		public SoftJointLimitSpring twistLimitSpring;
-		public SoftJointLimit lowTwistLimit = new SoftJointLimit { limit = -20f };
-		public SoftJointLimit highTwistLimit = new SoftJointLimit { limit = 70f };
+		public SoftJointLimit lowTwistLimit;
+		public SoftJointLimit highTwistLimit;
 		public SoftJointLimitSpring swingLimitSpring;
-		public SoftJointLimit swing1Limit = new SoftJointLimit { limit = 40f };
-		public SoftJointLimit swing2Limit = new SoftJointLimit { limit = 40f };
+		public SoftJointLimit swing1Limit;
+		public SoftJointLimit swing2Limit;
 		public bool enableProjection;
 		public float projectionDistance = 0.1f;
 		public float projectionAngle = 180f;

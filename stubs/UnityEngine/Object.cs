@@ -30,28 +30,17 @@ namespace UnityEngine
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t)
+		public static void Destroy(Object obj)
 		{
 			if (!Alive(obj)) return;
-			EngineCore.PendingDestroy.Add(new KeyValuePair<Object, double>(obj, Time.TimeD + t));
+			EngineCore.PendingDestroy.Add(obj);
 		}
 
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			T[] All = FindObjectsOfType<T>();
-			return All.Length > 0 ? All[0] : null;
-		}
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			List<T> Found = new List<T>();
 			foreach (Object o in FindObjectsOfType(typeof(T))) Found.Add((T)o);
 			return Found.ToArray();
-		}
-		public static Object FindObjectOfType(Type type)
-		{
-			Object[] All = FindObjectsOfType(type);
-			return All.Length > 0 ? All[0] : null;
 		}
 		public static Object[] FindObjectsOfType(Type type)
 		{
@@ -68,13 +57,11 @@ namespace UnityEngine
 			return Found.ToArray();
 		}
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, false, Vector3.zero, Quaternion.identity); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, false, Vector3.zero, Quaternion.identity); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent, worldPositionStays, false, Vector3.zero, Quaternion.identity); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, false, true, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, false, true, position, rotation); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, Vector3.zero, Quaternion.identity); }
+		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, Vector3.zero, Quaternion.identity); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, true, position, rotation); }
 
-		static Object Clone(Object original, Transform parent, bool worldStays, bool place, Vector3 position, Quaternion rotation)
+		static Object Clone(Object original, Transform parent, bool place, Vector3 position, Quaternion rotation)
 		{
 			if (!Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject Source = original is GameObject ? (GameObject)original : original is Component ? ((Component)original).gameObject : null;
@@ -96,7 +83,7 @@ namespace UnityEngine
 					if (Pair.Key is Component && !(Pair.Key is Transform)) CopyFields((Component)Pair.Key, (Component)Pair.Value, Map);
 				}
 				Root.name = Source.name + "(Clone)";
-				if (parent != null) Root.transform.SetParent(parent, worldStays);
+				if (parent != null) Root.transform.SetParent(parent, false);
 				if (place)
 				{
 					Root.transform.position = position;

@@ -10,7 +10,6 @@ namespace UnityEngine
 		MinMaxGradient StartColor = new MinMaxGradient(Color.white);
 		MinMaxCurve StartLifetime = new MinMaxCurve(5f);
 
-		public int particleCount { get; private set; }
 		public bool isPlaying { get { return Playing; } }
 
 		public EmissionModule emission { get { return new EmissionModule(this); } }
@@ -18,7 +17,6 @@ namespace UnityEngine
 
 		public void Play() { Playing = true; }
 		public void Stop() { Playing = false; }
-		public void Clear() { particleCount = 0; }
 
 		public struct MinMaxCurve
 		{

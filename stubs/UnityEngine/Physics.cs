@@ -5,9 +5,7 @@ using System;
 
 namespace UnityEngine
 {
-	public enum QueryTriggerInteraction { UseGlobal, Collide }
-
-	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1 }
+	public enum ForceMode { Force = 0, Impulse = 1 }
 
 	public enum RigidbodyInterpolation { None, Interpolate }
 
@@ -67,27 +65,25 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public static bool queriesHitTriggers { get; set; } = true;
 
-		static bool Candidate(Collider c, int layerMask, QueryTriggerInteraction q)
+		static bool Candidate(Collider c, int layerMask)
 		{
-			if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) return false;
-			return !c.isTrigger || q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
+			return c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0;
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			RaycastHit Hit;
-			return Raycast(origin, direction, out Hit, maxDistance, layerMask, queryTriggerInteraction);
+			return Raycast(origin, direction, out Hit, maxDistance, layerMask);
 		}
 
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
-			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
 		}
 
 		// The nearest collider the ray enters within maxDistance; a collider the ray starts inside is not hit.
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			hitInfo = new RaycastHit();
 			Vector3 Dir = direction.normalized;
@@ -97,7 +93,7 @@ namespace UnityEngine
 			{
 				float T;
 				Vector3 N;
-				if (!Candidate(C, layerMask, queryTriggerInteraction) || !C.RayEnter(origin, Dir, out T, out N)) continue;
+				if (!Candidate(C, layerMask) || !C.RayEnter(origin, Dir, out T, out N)) continue;
 				if (T > maxDistance || (Found && T >= hitInfo.distance)) continue;
 				hitInfo = new RaycastHit { collider = C, distance = T, point = origin + Dir * T, normal = N };
 				Found = true;
@@ -105,11 +101,11 @@ namespace UnityEngine
 			return Found;
 		}
 
-		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers)
 		{
 			foreach (Collider C in Object.FindObjectsOfType<Collider>())
 			{
-				if (Candidate(C, layerMask, queryTriggerInteraction) && C.DistanceTo(position) <= radius) return true;
+				if (Candidate(C, layerMask) && C.DistanceTo(position) <= radius) return true;
 			}
 			return false;
 		}

@@ -1,7 +1,6 @@
 // Stand-in for the engine's rendering side: renderers, meshes, materials, textures, shaders and graphics tier
 // hold their values; nothing is drawn.
 using System;
-using System.Collections.Generic;
 using UnityEngine.Rendering;
 
 namespace UnityEngine.Rendering
@@ -24,27 +23,7 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		public Shader shader;
-		public Texture mainTexture;
-		Dictionary<string, Color> Colors = new Dictionary<string, Color>();
-
-		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source)
-		{
-			name = source.name;
-			shader = source.shader;
-			mainTexture = source.mainTexture;
-			Colors = source.Colors;
-		}
-
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		// A new table on each change, so copies made by Instantiate never share one.
-		public void SetColor(string name, Color value) { Colors = new Dictionary<string, Color>(Colors) { [name] = value }; }
-		public Color GetColor(string name)
-		{
-			Color C;
-			return Colors.TryGetValue(name, out C) ? C : (name == "_Color" ? Color.white : Color.clear);
-		}
+		public Material(Shader shader) { }
 	}
 
 	public class Mesh : Object
@@ -69,7 +48,6 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
 	}
 
 	public class Renderer : Component
@@ -89,22 +67,6 @@ namespace UnityEngine
 			}
 		}
 		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
-
-		public Bounds bounds
-		{
-			get
-			{
-				MeshFilter Filter = GetComponent<MeshFilter>();
-				if (Filter == null || Filter.sharedMesh == null) return new Bounds(transform.position, Vector3.zero);
-				Bounds Local = Filter.sharedMesh.bounds;
-				Bounds Result = new Bounds(transform.TransformPoint(Local.center), Vector3.zero);
-				for (int i = 0; i < 8; i++)
-				{
-					Result.Encapsulate(transform.TransformPoint(Local.center + Vector3.Scale(Local.extents, new Vector3((i & 1) == 0 ? -1f : 1f, (i & 2) == 0 ? -1f : 1f, (i & 4) == 0 ? -1f : 1f))));
-				}
-				return Result;
-			}
-		}
 	}
 
 	public class MeshRenderer : Renderer

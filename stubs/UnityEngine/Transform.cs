@@ -14,8 +14,7 @@ namespace UnityEngine
 		Quaternion LocalRot = Quaternion.identity;
 		Vector3 LocalScl = Vector3.one;
 
-		public Transform parent { get { return ParentT; } set { SetParent(value, true); } }
-		public Transform root { get { Transform T = this; while (T.ParentT != null) T = T.ParentT; return T; } }
+		public Transform parent { get { return ParentT; } }
 		public int childCount { get { return Children.Count; } }
 		public Transform GetChild(int index) { return Children[index]; }
 		public IEnumerator GetEnumerator() { return new List<Transform>(Children).GetEnumerator(); }
@@ -68,9 +67,9 @@ namespace UnityEngine
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return ParentT == null ? LocalScl : Vector3.Scale(ParentT.lossyScale, LocalScl); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
+		public Vector3 right { get { return rotation * Vector3.right; } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -88,16 +87,12 @@ namespace UnityEngine
 		}
 
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) { Apply(Quaternion.Euler(eulers)); }
-		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) { Apply(Quaternion.Euler(xAngle, yAngle, zAngle)); }
 		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) { Apply(Quaternion.AngleAxis(angle, axis)); }
 		void Apply(Quaternion q) { LocalRot = LocalRot * q; }
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		public void LookAt(Vector3 worldPosition)
 		{
 			Vector3 Dir = worldPosition - position;
-			if (Dir != Vector3.zero) rotation = Quaternion.LookRotation(Dir, worldUp);
+			if (Dir != Vector3.zero) rotation = Quaternion.LookRotation(Dir, Vector3.up);
 		}
 	}
 }
