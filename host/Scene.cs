@@ -585,8 +585,8 @@ public class Scene
 		Game.MainAudioMixer = new AudioMixer { name = "MainMixer" };
 
 		GameObject Lanes = Make("Lanes", Map);
-		Route("Lane0_", Make("Lane0", Lanes), new Vector3(-220f, 0f, -220f), new Vector3(220f, 0f, -220f), new Vector3(220f, 0f, 220f), new Vector3(-220f, 0f, 220f));
-		Route("Lane1_", Make("Lane1", Lanes), new Vector3(-240f, 0f, 240f), new Vector3(240f, 0f, 240f), new Vector3(240f, 0f, -240f), new Vector3(-240f, 0f, -240f));
+		Route("Lane0", Lanes, new Vector3(-220f, 0f, -220f), new Vector3(220f, 0f, -220f), new Vector3(220f, 0f, 220f), new Vector3(-220f, 0f, 220f));
+		Route("Lane1", Lanes, new Vector3(-240f, 0f, 240f), new Vector3(240f, 0f, 240f), new Vector3(240f, 0f, -240f), new Vector3(-240f, 0f, -240f));
 		Traffic.MapLanes.Add(Lanes.transform);
 		Traffic.BurntMaterial = new Material(Shader.Find("Standard")) { name = "Burnt" };
 		GameObject TrafficCar = Make("TrafficCar", Prefabs);

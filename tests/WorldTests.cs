@@ -29,6 +29,33 @@ public class WorldTests : GameTest
 		return Go;
 	}
 
+	/// <summary>
+	/// How far the car stands from the nearest stretch of its lane.
+	/// </summary>
+	private static float OffLane(AICarHandler Car)
+	{
+		float Nearest = float.MaxValue;
+		for (int i = 0; i < Car.Lane.childCount; i++)
+		{
+			Vector3 From = Car.Lane.GetChild(i).position, To = Car.Lane.GetChild((i + 1) % Car.Lane.childCount).position;
+			float T = Mathf.Clamp01(Vector3.Dot(Car.transform.position - From, To - From) / (To - From).sqrMagnitude);
+			Nearest = Mathf.Min(Nearest, Vector3.Distance(Car.transform.position, From + (To - From) * T));
+		}
+		return Nearest;
+	}
+
+	[Fact]
+	public void TrafficCarsStandOnTheirLanesAndDriveAlongThem()
+	{
+		S.Wait(1);
+		AICarHandler Car = S.Traffic.GetCarData().Find(Data => Data.CarHandler.gameObject.activeSelf).CarHandler;
+		Vector3 Start = Car.transform.position;
+		Assert.True(OffLane(Car) < 0.01f);
+		S.Wait(10);
+		Assert.True(Vector3.Distance(Start, Car.transform.position) > 40f);
+		Assert.True(OffLane(Car) < 0.01f);
+	}
+
 	[Fact]
 	public void BarrierOpensWhenThePlayerWalksWithinFifteenMetresAndClosesAfter()
 	{
