@@ -323,6 +323,7 @@ public class Scene
 	private static ButtonHandler Button(Act Type, GameObject Parent, bool Active = true)
 	{
 		GameObject Go = Make(Type.ToString(), Parent, Active);
+		Go.layer = LayerMask.NameToLayer("UI");
 		Add<UISprite>(Go);
 		Add<BoxCollider>(Go);
 		ButtonHandler Handler = Add<ButtonHandler>(Go);
@@ -363,12 +364,26 @@ public class Scene
 		return NewClip;
 	}
 
+	/// <summary>
+	/// A box standing on its object's origin, as a vehicle body stands on the ground.
+	/// </summary>
 	private static Mesh BoxMesh(Vector3 Size)
 	{
 		Vector3 H = Size * 0.5f;
 		Mesh Box = new Mesh { name = "Box" };
-		Box.vertices = new[] { new Vector3(-H.x, -H.y, -H.z), new Vector3(H.x, -H.y, -H.z), new Vector3(-H.x, H.y, -H.z), new Vector3(H.x, H.y, -H.z), new Vector3(-H.x, -H.y, H.z), new Vector3(H.x, -H.y, H.z), new Vector3(-H.x, H.y, H.z), new Vector3(H.x, H.y, H.z) };
+		Box.vertices = new[] { new Vector3(-H.x, 0f, -H.z), new Vector3(H.x, 0f, -H.z), new Vector3(-H.x, Size.y, -H.z), new Vector3(H.x, Size.y, -H.z), new Vector3(-H.x, 0f, H.z), new Vector3(H.x, 0f, H.z), new Vector3(-H.x, Size.y, H.z), new Vector3(H.x, Size.y, H.z) };
 		return Box;
+	}
+
+	/// <summary>
+	/// A box collider of that size standing on its object's origin.
+	/// </summary>
+	private static BoxCollider Box(GameObject Go, Vector3 Size)
+	{
+		BoxCollider Collider = Add<BoxCollider>(Go);
+		Collider.size = Size;
+		Collider.center = new Vector3(0f, Size.y * 0.5f, 0f);
+		return Collider;
 	}
 
 	private static Transform Point(string Name, GameObject Parent, Vector3 Position)
@@ -584,6 +599,10 @@ public class Scene
 		Game.FiremanMenuModel = Make("MenuModel", World, new Vector3(0f, 0f, -15f));
 		Game.MainAudioMixer = new AudioMixer { name = "MainMixer" };
 
+		GameObject Ground = Make("Ground", Map);
+		Ground.layer = LayerMask.NameToLayer("Terrain");
+		Box(Ground, new Vector3(1000f, 1f, 1000f)).center = new Vector3(0f, -0.5f, 0f);
+
 		GameObject Lanes = Make("Lanes", Map);
 		Route("Lane0", Lanes, new Vector3(-220f, 0f, -220f), new Vector3(220f, 0f, -220f), new Vector3(220f, 0f, 220f), new Vector3(-220f, 0f, 220f));
 		Route("Lane1", Lanes, new Vector3(-240f, 0f, 240f), new Vector3(240f, 0f, 240f), new Vector3(240f, 0f, -240f), new Vector3(-240f, 0f, -240f));
@@ -593,7 +612,7 @@ public class Scene
 		TrafficCar.tag = "AI";
 		TrafficCar.layer = LayerMask.NameToLayer("EnemyVehicle");
 		Add<Rigidbody>(TrafficCar);
-		Add<BoxCollider>(TrafficCar).size = new Vector3(2f, 1.5f, 4.5f);
+		Box(TrafficCar, new Vector3(2f, 1.5f, 4.5f));
 		Add<MeshRenderer>(TrafficCar).materials = new[] { new Material(Shader.Find("Standard")) { name = "TrafficPaint" } };
 		Add<AICarHandler>(TrafficCar);
 		Traffic.TrafficVehicleTemplates.Add(TrafficCar);
@@ -625,7 +644,7 @@ public class Scene
 			GameObject Crate = Make("Crate" + i, Map, new Vector3(-15f, 0.5f, 10f + 2f * i));
 			Crate.layer = LayerMask.NameToLayer("Dynamic Props");
 			Add<Rigidbody>(Crate);
-			Add<BoxCollider>(Crate);
+			Box(Crate, Vector3.one * 1.5f).center = new Vector3(0f, 0.25f, 0f);
 			Add<MeshRenderer>(Crate);
 			Crates.Add(Add<UnfreezeOnCollision>(Crate));
 		}
@@ -711,10 +730,10 @@ public class Scene
 		Missions.MissionData.Add(Shootout);
 		Missions.MissionData.Add(HostageShootout);
 
-		Missions.ChaseMissionData.Add(new ChaseMissionEventData { AIVehicleTemplate = ChaseTemplate("ChaseCar", false), MissionMessages = new List<string> { "Stop the speeding car!", "The suspect is getting away!" } });
-		Missions.ChaseMissionData.Add(new ChaseMissionEventData { AIVehicleTemplate = ChaseTemplate("ChaseBike", true), MissionMessages = new List<string> { "Stop the stolen bike!", "Arrest the rider!" } });
+		Missions.ChaseMissionData.Add(new ChaseMissionEventData { AIVehicleTemplate = ChaseTemplate("ChaseCar", false, new Vector3(2f, 1.5f, 4.5f)), MissionMessages = new List<string> { "Stop the speeding car!", "The suspect is getting away!" } });
+		Missions.ChaseMissionData.Add(new ChaseMissionEventData { AIVehicleTemplate = ChaseTemplate("ChaseBike", true, new Vector3(0.8f, 1.2f, 2.2f)), MissionMessages = new List<string> { "Stop the stolen bike!", "Arrest the rider!" } });
 
-		GameObject EscortCar = ChaseTemplate("EscortCar", false);
+		GameObject EscortCar = ChaseTemplate("EscortCar", false, new Vector3(2.2f, 2.5f, 5.5f));
 		AINavAgent EscortAgent = EscortCar.GetComponent<AINavAgent>();
 		EscortAgent.Waypoints = new List<Transform>(EscortRoute);
 		EscortAgent.WaitForPlayer = true;
@@ -735,13 +754,13 @@ public class Scene
 		Missions.LineOfSightLayerMask = LayerMask.GetMask("Default", "Player", "WalkingPlayer", "EnemyVehicle");
 	}
 
-	private GameObject ChaseTemplate(string Name, bool IsBike)
+	private GameObject ChaseTemplate(string Name, bool IsBike, Vector3 Size)
 	{
 		GameObject Car = Make(Name, Prefabs, ChaseRoute[0].position);
 		Car.layer = LayerMask.NameToLayer("EnemyVehicle");
 		Car.tag = IsBike ? "AIBike" : "PlayerWontFallOff";
 		Add<Rigidbody>(Car);
-		Add<BoxCollider>(Car);
+		Box(Car, Size);
 		AINavAgent Agent = Add<AINavAgent>(Car);
 		Agent.Waypoints = new List<Transform>(ChaseRoute);
 		Agent.Smoke = Make("Smoke", Car, false);
@@ -801,7 +820,7 @@ public class Scene
 		Handcuffs.AttackCooldown = 1f;
 		Handcuffs.AttackRange = 5f;
 		Player.Weapons.AddRange(WeaponList);
-		Player.GroundLayers = LayerMask.GetMask("Default");
+		Player.GroundLayers = LayerMask.GetMask("Default", "Terrain");
 		Player.ObstacleLayers = LayerMask.GetMask("Default", "Dynamic Props");
 		Player.ExitVehicleObstacleLayers = LayerMask.GetMask("Default", "Dynamic Props");
 		Player.BulletHitLayers = LayerMask.GetMask("Default", "Player", "EnemyVehicle", "Dynamic Props");
@@ -855,6 +874,10 @@ public class Scene
 		CreateIngameScreen(IngameLabels);
 		CreateOtherScreens(MoreCoins);
 		CreatePopup(UIObj);
+		foreach (Transform Part in UIObj.GetComponentsInChildren<Transform>(true))
+		{
+			Part.gameObject.layer = LayerMask.NameToLayer("UI");
+		}
 	}
 
 	private GameObject ScreenOf(ScreenManager.ScreenType Type)

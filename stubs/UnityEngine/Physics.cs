@@ -37,8 +37,8 @@ namespace UnityEngine
 
 		static LayerMask()
 		{
-			Names[0] = "Default"; Names[2] = "Ignore Raycast"; Names[4] = "Water";
-			Names[8] = "Player"; Names[9] = "WalkingPlayer"; Names[10] = "EnemyVehicle"; Names[11] = "Dynamic Props";
+			Names[0] = "Default"; Names[2] = "Ignore Raycast"; Names[4] = "Water"; Names[5] = "UI";
+			Names[8] = "Player"; Names[9] = "WalkingPlayer"; Names[10] = "EnemyVehicle"; Names[11] = "Dynamic Props"; Names[12] = "Terrain";
 		}
 
 		int Mask;
