@@ -74,6 +74,14 @@ public class Scene
 		S.BikeSelection.gameObject.SetActive(true);
 		S.BikeSelection.gameObject.SetActive(false);
 		S.Frames(2);
+		// The player on foot wakes once too, so PlayerHandler.Instance exists before the first
+		// exit; he waits for his weapon icons, which his waking shows.
+		while (S.Player.WeaponSelectContainer.childCount < S.Player.Weapons.Count)
+		{
+			S.Frames(1);
+		}
+		S.Walker.gameObject.SetActive(true);
+		S.Walker.gameObject.SetActive(false);
 		return S;
 	}
 

@@ -377,6 +377,18 @@ public class DrivingTests : GameTest
 	}
 
 	[Fact]
+	public void DestroyedVehicleEnteredStraightFromTheMenuAfterARestartLeavesThePlayerOnFoot()
+	{
+		EnterGame();
+		DestroyByCrashes();
+		Restart();
+		S.Tap("StartGameMap2");
+		S.Wait(6f);
+		Assert.True(S.Screens.IsIngame());
+		Assert.False(S.Game.IsInVehicleMode);
+	}
+
+	[Fact]
 	public void SelectingDestroyedVehicleRepairsItForItsCostAndPlaysFromHospital()
 	{
 		EnterGame();

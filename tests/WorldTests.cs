@@ -48,12 +48,13 @@ public class WorldTests : GameTest
 	public void TrafficCarsStandOnTheirLanesAndDriveAlongThem()
 	{
 		S.Wait(1);
-		AICarHandler Car = S.Traffic.GetCarData().Find(Data => Data.CarHandler.gameObject.activeSelf).CarHandler;
-		Vector3 Start = Car.transform.position;
-		Assert.True(OffLane(Car) < 0.01f);
+		List<VehicleTrafficData> Near = S.Traffic.GetCarData().FindAll(Data => Data.CarHandler.gameObject.activeSelf);
+		List<Vector3> Start = Near.ConvertAll(Data => Data.CarHandler.transform.position);
+		Assert.NotEmpty(Near);
+		Assert.All(Near, Data => Assert.True(OffLane(Data.CarHandler) < 0.01f));
 		S.Wait(10);
-		Assert.True(Vector3.Distance(Start, Car.transform.position) > 40f);
-		Assert.True(OffLane(Car) < 0.01f);
+		Assert.Contains(Near, Data => Vector3.Distance(Start[Near.IndexOf(Data)], Data.CarHandler.transform.position) > 40f);
+		Assert.All(Near, Data => Assert.True(OffLane(Data.CarHandler) < 0.01f));
 	}
 
 	[Fact]
