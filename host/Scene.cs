@@ -910,7 +910,9 @@ public class Scene
 		ButtonHandler UnlockAll = Button(Act.UnlockAllButtonPage, Menu);
 		Add<UnlockAllMiniButtonHandler>(UnlockAll.gameObject).textLabel = Label("UnlockAllLabel", UnlockAll.gameObject);
 		ButtonHandler RewardButton = Button(Act.WatchRewardAdvert, Menu);
-		RewardAdsButtonHandler RewardAds = Add<RewardAdsButtonHandler>(RewardButton.gameObject);
+		// It listens for the adverts on the always active UI root, so the in-game buttons follow
+		// too while the menu is off.
+		RewardAdsButtonHandler RewardAds = Add<RewardAdsButtonHandler>(Game.NGUIUIRoot.gameObject);
 		RewardAds.RewardAdContainer = RewardButton.GetComponent<UISprite>();
 		RewardAds.RewardAdBackground = RewardButton.GetComponent<UISprite>();
 		RewardAds.RewardAdLabel = Label("RewardAdLabel", RewardButton.gameObject);

@@ -275,6 +275,20 @@ public class MoneyTests : GameTest
 	}
 
 	[Fact]
+	public void IngameRewardLabelFollowsEachWatchAndTheButtonGoesAtTheDailyLimit()
+	{
+		EnterGame();
+		Assert.Equal("+1,000 :money_icon:", Label("RewardAdLabel"));
+		S.Tap("WatchRewardAdvert_Ingame");
+		Yes();
+		Assert.Equal("+750 :money_icon:", Label("RewardAdLabel"));
+		S.Save.PlayerAnalytics.RewardAdsWatchedToday = 4;
+		S.Tap("WatchRewardAdvert_Ingame");
+		Yes();
+		Assert.Null(Scene.Find("WatchRewardAdvert_Ingame"));
+	}
+
+	[Fact]
 	public void IngameRewardButtonFlashesInItsRandomColourWhichChangesOnEachShow()
 	{
 		EnterGame();

@@ -1,6 +1,6 @@
 // Stand-in for the mobile ad network's manager (AdMob_Manager). Loading succeeds at once; a shown rewarded
-// advert completes, raising the reward and then the closed event; banners and interstitials only change their
-// ready/visible state. EnableAdMob off stops banners and interstitials. Every request is logged.
+// advert completes, raising the reward and then the closed event, and the next one is loaded; banners and
+// interstitials only change their ready/visible state. EnableAdMob off stops banners and interstitials. Every request is logged.
 using System;
 using GoogleMobileAds.Api;
 using UnityEngine;
@@ -175,5 +175,8 @@ public class AdMob_Manager : MonoBehaviour
 
 		RewardIsReady = false;
 		RewardBasedVideo.Completed(this, RewardAmount);
+
+		// The next advert is requested once this one has closed.
+		LoadReward(false);
 	}
 }
