@@ -577,7 +577,7 @@ public class Scene
 		Walker.CameraTransform = PlayerCameraTransform;
 
 		// The game keys its handcuff tip to RefId 3
-		string[] Names = { "Pistol", "Shotgun", "Rifle", "Handcuffs" };
+		string[] Names = { "Pistol", "Shotgun", "Rifle", "Handcuffs", "Smoke Grenade" };
 		for (int i = 0; i < Names.Length; i++)
 		{
 			WeaponData Weapon = new WeaponData { Name = Names[i], IconSprite = Names[i] + "Icon", AttackButtonSprite = Names[i] + "Attack" };
@@ -610,6 +610,8 @@ public class Scene
 		GameObject Ground = Make("Ground", Map);
 		Ground.layer = LayerMask.NameToLayer("Terrain");
 		Box(Ground, new Vector3(1000f, 1f, 1000f)).center = new Vector3(0f, -0.5f, 0f);
+		Add<MeshRenderer>(Ground).materials = new[] { new Material(Shader.Find("Standard")) { name = "Grass" } };
+		Add<SwitchMaterialForDeviceTier>(Ground).HighTierReplacementMaterials.Add(new Material(Shader.Find("Standard")) { name = "GrassDetailed" });
 
 		GameObject Lanes = Make("Lanes", Map);
 		Route("Lane0", Lanes, new Vector3(-220f, 0f, -220f), new Vector3(220f, 0f, -220f), new Vector3(220f, 0f, 220f), new Vector3(-220f, 0f, 220f));
@@ -707,6 +709,13 @@ public class Scene
 			Add<CapsuleCollider>(EnemyModel);
 			Handler.Model = EnemyModel.transform;
 			Handler.NormalMuzzleFlash = Make("MuzzleFlash", Template, new Vector3(0.3f, 1.4f, 0.5f), false);
+			if (Kind != "EnemyVehicle")
+			{
+				GameObject Head = Make("RagdollHead", Template, new Vector3(0f, 1.6f, 0f));
+				Add<Rigidbody>(Head).isKinematic = true;
+				Add<CharacterJoint>(Head);
+				Add<AutoConnectJoint>(Head);
+			}
 			if (Kind == "Enemy")
 			{
 				Enemies.EnemyTemplates.Add(Template);
@@ -805,7 +814,7 @@ public class Scene
 
 	private void SetWeapons()
 	{
-		WeaponData Pistol = WeaponList[0], Shotgun = WeaponList[1], Rifle = WeaponList[2], Handcuffs = WeaponList[3];
+		WeaponData Pistol = WeaponList[0], Shotgun = WeaponList[1], Rifle = WeaponList[2], Handcuffs = WeaponList[3], Smoke = WeaponList[4];
 		Pistol.TotalAmmoCount = 12;
 		Pistol.AttackCooldown = 0.3f;
 		Pistol.AttackRange = 100f;
@@ -827,6 +836,24 @@ public class Scene
 		Rifle.ImpactTimeOffset = 0.05f;
 		Handcuffs.AttackCooldown = 1f;
 		Handcuffs.AttackRange = 5f;
+		// Thrown: the copy flies from under the eyes and smokes where it lands, with a spark
+		// that goes out at once.
+		Smoke.Price = 2000;
+		Smoke.TotalAmmoCount = 1;
+		Smoke.ReloadsAvailablePerPurchase = 3;
+		Smoke.AttackCooldown = 1f;
+		Smoke.AttackRange = 0.5f;
+		Smoke.ThrowVelocity = 15f;
+		Smoke.ImpactTimeOffset = 0.3f;
+		Smoke.ImpactDuplicateTransform = Point("ThrowPoint", PlayerCameraTransform.gameObject, new Vector3(0.3f, -0.2f, 0.8f));
+		GameObject Grenade = Make("SmokeGrenade", Prefabs);
+		Add<Rigidbody>(Grenade);
+		ParticleSystem SmokeParticles = Add<ParticleSystem>(Grenade);
+		ParticleSystem.EmissionModule Emission = SmokeParticles.emission;
+		Emission.enabled = false;
+		Add<SmokeGrenadeHandler>(Grenade).SmokeParticleSystem = SmokeParticles;
+		Add<SelfDestruct>("Spark", Grenade).LiveTime = 0.5f;
+		Smoke.ImpactDuplicateTemplate = Grenade;
 		Player.Weapons.AddRange(WeaponList);
 		Player.GroundLayers = LayerMask.GetMask("Default", "Terrain");
 		Player.ObstacleLayers = LayerMask.GetMask("Default", "Dynamic Props");
@@ -896,7 +923,7 @@ public class Scene
 	private void CreateMenuScreens()
 	{
 		GameObject Loading = ScreenOf(ScreenManager.ScreenType.Loading);
-		Label("LoadingLabel", Loading, "Loading..");
+		Add<TweenOnEnable>(Flash(Label("LoadingLabel", Loading, "Loading..").gameObject).gameObject);
 		RandomTipGenerator Tips = Add<RandomTipGenerator>(Loading);
 		Tips.TipLabel = Label("TipLabel", Loading);
 		Tips.TipSprite = Sprite("TipIcon", Loading);
