@@ -423,6 +423,7 @@ public class Scene
 	private static readonly string[] VehicleNames = { "Patrol Car", "Interceptor" };
 	private static readonly string[] VehicleSkins = { "Standard", "Unmarked" };
 	private static readonly int[] VehiclePrices = { 0, 2500 };
+	private static readonly int[] VehicleJobsNeeded = { 0, 3 };
 	private static readonly float[] VehicleStrengths = { 1f, 1.5f };
 	private static readonly float[] VehicleTopSpeeds = { 45f, 60f };
 	#endregion
@@ -804,6 +805,7 @@ public class Scene
 			Data.SkinName = VehicleSkins[i];
 			Data.FunFact = i == 0 ? "The station's trusty workhorse." : "Built for the highway pursuit.";
 			Data.Price = VehiclePrices[i];
+			Data.JobsNeededToUse = VehicleJobsNeeded[i];
 			Data.RepairCost = 500 + 500 * i;
 			Data.Strength = VehicleStrengths[i];
 			Data.IsUnlocked = i == 0;
@@ -969,7 +971,8 @@ public class Scene
 		for (int i = 0; i < VehicleList.Count; i++)
 		{
 			GameObject Row = Make("BikeOption" + i, BikeSelect);
-			Updater.BikeOptions.Add(new BikeSelection { UnlockMethodLabel = Label("UnlockMethod" + i, Row), BottomLabel = Label("Bottom" + i, Row), TopSpeedValue = Label("TopSpeed" + i, Row), StrengthValue = Label("Strength" + i, Row), MileageValue = Label("Mileage" + i, Row), TopSpeedInnerBar = Add<UIWidget>("TopSpeedBar" + i, Row), StrengthInnerBar = Add<UIWidget>("StrengthBar" + i, Row), LockOverlay = Make("Lock" + i, Row, false), BackgroundCar = Make("Car" + i, Row) });
+			GameObject Lock = Make("Lock" + i, Row, false);
+			Updater.BikeOptions.Add(new BikeSelection { UnlockMethodLabel = Label("UnlockMethod" + i, Lock), BottomLabel = Label("Bottom" + i, Row), TopSpeedValue = Label("TopSpeed" + i, Row), StrengthValue = Label("Strength" + i, Row), MileageValue = Label("Mileage" + i, Row), TopSpeedInnerBar = Add<UIWidget>("TopSpeedBar" + i, Row), StrengthInnerBar = Add<UIWidget>("StrengthBar" + i, Row), LockOverlay = Lock, BackgroundCar = Make("Car" + i, Row) });
 		}
 	}
 
@@ -989,7 +992,7 @@ public class Scene
 
 		DrivingUI = Make("DrivingUI", Ingame);
 		Game.VehicleModeUI.Add(DrivingUI);
-		Buttons(DrivingUI, Act.ExitVehicle, Act.ToggleSiren, Act.NextCameraAngle, Act.FlipVehicle, Act.DoRefuel, Act.ToggleHose);
+		Buttons(DrivingUI, Act.ExitVehicle, Act.ToggleSiren, Act.NextCameraAngle, Act.FlipVehicle, Act.DoRefuel);
 		ButtonHandler ChangeVehicle = Button(Act.ShowBikeSelect, DrivingUI);
 		Game.BikeSelectFlash = Flash(ChangeVehicle.gameObject);
 		Vehicles.RepairButtonWrench = Button(Act.IngameVehicleRepair, DrivingUI, false).gameObject;
