@@ -574,6 +574,8 @@ public class Scene
 		PlayerObj.tag = "Player";
 		Walker = Add<PlayerHandler>(PlayerObj);
 		Add<CapsuleCollider>(PlayerObj);
+		// Moved by code, so the engine sends him trigger messages (the pickups)
+		Add<Rigidbody>(PlayerObj).isKinematic = true;
 		PlayerCameraTransform = Point("Eyes", PlayerObj, new Vector3(0f, 0.7f, 0f));
 		Walker.CameraTransform = PlayerCameraTransform;
 
@@ -647,6 +649,11 @@ public class Scene
 			Pickup.CollectableName = PickupNames[i];
 			Add<SphereCollider>(Pickup.gameObject).isTrigger = true;
 			Collectables.SpinningObjects.Add(Pickup);
+		}
+		// Pickups are walked into, not stood against or shot at
+		foreach (Transform Pickup in Pickups.transform)
+		{
+			Pickup.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
 		}
 
 		List<UnfreezeOnCollision> Crates = new List<UnfreezeOnCollision>();

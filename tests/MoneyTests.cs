@@ -122,6 +122,28 @@ public class MoneyTests : GameTest
 		Assert.Equal(2, Log.ToString().Split("Tween group 'Sirens' was not found!").Length - 1);
 	}
 
+	private void Walk(string Direction, float Seconds)
+	{
+		S.Press(Direction, true);
+		S.Wait(Seconds);
+		S.Press(Direction, false);
+	}
+
+	[Fact]
+	public void GemIsPickedUpByWalkingIntoIt()
+	{
+		EnterGame();
+		S.Tap("ExitVehicle");
+		// Past the medikit, the fuel can and both wrenches, which the walk goes through
+		Walk("MoveForward", 1.9f);
+		Walk("MoveRight", 6.7f);
+		Assert.Equal(500, S.Player.GetPlayerCash());
+		Walk("MoveForward", 5.5f);
+		Assert.Equal(1000, S.Player.GetPlayerCash());
+		Assert.StartsWith("Stolen gem recovered!", IngameMessage());
+		Assert.Null(Scene.Find("Gem0"));
+	}
+
 	[Fact]
 	public void GemPaysFiveHundredOnceAndTheLastGemFiftyThousand()
 	{

@@ -23,6 +23,7 @@ namespace UnityEngine
 				Time.FixedD += Time.fixedDeltaTime;
 				Time.InFixed = true;
 				EngineCore.CallAll("FixedUpdate");
+				Physics.SendTriggers();
 				Time.InFixed = false;
 			}
 			EngineCore.RunStarts();
@@ -56,6 +57,7 @@ namespace UnityEngine
 			Application.LastOpenedURL = null;
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			PlayerPrefs.Forget();
+			Physics.Touching.Clear();
 			// The stand-ins' own state starts anew with the program too
 			OneSignal.Subscribed = true;
 			UnityEngine.Advertisements.Advertisement.Initialized = false;

@@ -1,7 +1,10 @@
 // Stand-in for the engine's physics queries: Raycast and CheckSphere test the enabled colliders of active objects
 // (boxes as oriented boxes, spheres as spheres, the rest by their world bounds), honouring the layer mask.
-// Nothing is moved and no collision or trigger message is raised.
+// Nothing is moved and no collision message is raised. At each physics step a collider on a kinematic rigidbody
+// (one the game moves by code, as the walking player) gets, with the trigger collider it comes to overlap or leaves
+// by bounds, OnTriggerEnter or OnTriggerExit, as the engine sends them.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -65,6 +68,42 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+
+		internal static List<KeyValuePair<Collider, Collider>> Touching = new List<KeyValuePair<Collider, Collider>>();
+
+		internal static void SendTriggers()
+		{
+			Collider[] All = Object.FindObjectsOfType<Collider>();
+			List<KeyValuePair<Collider, Collider>> Now = new List<KeyValuePair<Collider, Collider>>();
+			foreach (Collider Mover in All)
+			{
+				Rigidbody Body = Mover.attachedRigidbody;
+				if (!Mover.enabled || Mover.isTrigger || Body == null || !Body.isKinematic) continue;
+				foreach (Collider Trigger in All)
+				{
+					if (Trigger.enabled && Trigger.isTrigger && Trigger.attachedRigidbody != Body && Mover.bounds.Intersects(Trigger.bounds))
+					{
+						Now.Add(new KeyValuePair<Collider, Collider>(Mover, Trigger));
+					}
+				}
+			}
+			foreach (KeyValuePair<Collider, Collider> Pair in Now)
+			{
+				if (!Touching.Contains(Pair)) SendTrigger(Pair, "OnTriggerEnter");
+			}
+			foreach (KeyValuePair<Collider, Collider> Pair in Touching)
+			{
+				// A pair gone because one side was switched off or destroyed hears nothing, as in the engine.
+				if (!Now.Contains(Pair) && Array.IndexOf(All, Pair.Key) >= 0 && Array.IndexOf(All, Pair.Value) >= 0) SendTrigger(Pair, "OnTriggerExit");
+			}
+			Touching = Now;
+		}
+
+		static void SendTrigger(KeyValuePair<Collider, Collider> Pair, string Message)
+		{
+			Pair.Value.gameObject.SendMessage(Message, Pair.Key, SendMessageOptions.DontRequireReceiver);
+			Pair.Key.gameObject.SendMessage(Message, Pair.Value, SendMessageOptions.DontRequireReceiver);
+		}
 
 		static bool Candidate(Collider c, int layerMask)
 		{
