@@ -140,6 +140,11 @@ public class Scene
 			Console.WriteLine("No active object named " + Name + (Nth > 1 ? " #" + Nth : string.Empty));
 			return false;
 		}
+		if (!Reachable(Target))
+		{
+			Console.WriteLine(Name + " is behind the popup");
+			return false;
+		}
 		if (Value == null)
 		{
 			Target.SendMessage(Message, SendMessageOptions.DontRequireReceiver);
@@ -167,7 +172,62 @@ public class Scene
 	}
 
 	/// <summary>
-	/// The active screens, the text of every active label, and the names that tap reaches.
+	/// While the popup is open its full-screen collider takes every touch but its own buttons'.
+	/// </summary>
+	public bool Reachable(GameObject Target)
+	{
+		if (!Popup.Container.activeInHierarchy)
+		{
+			return true;
+		}
+		for (Transform Part = Target.transform; Part != null; Part = Part.parent)
+		{
+			if (Part.gameObject == Popup.Container)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Whether the object answers that NGUI message: a button only the one its event type names
+	/// (a press, else a click), any other script if it has the method.
+	/// </summary>
+	private static bool Answers(MonoBehaviour Script, string Message)
+	{
+		ButtonHandler Button = Script as ButtonHandler;
+		if (Button != null)
+		{
+			return (Button.ButtonEventType == ButtonHandler.EventType.OnPress) == (Message == "OnPress") && Message != "OnDrag";
+		}
+		for (Type T = Script.GetType(); T != typeof(MonoBehaviour); T = T.BaseType)
+		{
+			if (Array.Exists(T.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly), Method => Method.Name == Message))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	private void ListReach(StringBuilder Text, string Title, string Message)
+	{
+		Text.Append(Title);
+		HashSet<GameObject> Listed = new HashSet<GameObject>();
+		foreach (MonoBehaviour Script in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+		{
+			if (Answers(Script, Message) && Reachable(Script.gameObject) && Listed.Add(Script.gameObject))
+			{
+				Text.Append(' ').Append(ShortName(Script.gameObject));
+			}
+		}
+		Text.AppendLine();
+	}
+
+	/// <summary>
+	/// The active screens, the text of every active label, and the names that tap, press and
+	/// drag reach.
 	/// </summary>
 	public string Look()
 	{
@@ -188,15 +248,10 @@ public class Scene
 		{
 			Text.Append("  ").Append(Widget.name).Append(": ").AppendLine(Widget.text.Replace("\n", "\\n"));
 		}
-		Text.Append("Buttons:");
-		foreach (MonoBehaviour Clickable in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
-		{
-			if (Clickable is ButtonHandler || Clickable is ToggleButtonHandler || Clickable is BikeSelectDragHandler || Clickable is WeaponIconHandler)
-			{
-				Text.Append(' ').Append(ShortName(Clickable.gameObject));
-			}
-		}
-		return Text.AppendLine().ToString();
+		ListReach(Text, "Tap:", "OnClick");
+		ListReach(Text, "Press:", "OnPress");
+		ListReach(Text, "Drag:", "OnDrag");
+		return Text.ToString();
 	}
 
 	/// <summary>

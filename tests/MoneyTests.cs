@@ -55,18 +55,17 @@ public class MoneyTests : GameTest
 	[Fact]
 	public void RatePopupAfterTwoJobsWaitsForOtherPopupAndMissionThenOpensStore()
 	{
-		S.Save.PlayerAnalytics.TotalJobsCompleted = 2;
-		S.Save.SaveSingle(SaveDataManager.SaveDataTypes.SavedData_Analytics);
-		Restart();
 		EnterGame();
-		S.Tap("AboutStatusWarnings");
-		S.Wait(35);
-		Assert.Equal("About Status Warnings", PopupTitle());
+		S.Wait(31);
 		S.Tap("AcceptMission");
-		Yes();
+		S.Save.PlayerAnalytics.TotalJobsCompleted = 2;
 		S.Wait(30);
 		Assert.Equal(string.Empty, PopupTitle());
+		S.Tap("AboutStatusWarnings");
 		S.Wait(120);
+		Assert.Equal("About Status Warnings", PopupTitle());
+		Assert.False(S.Tap("PauseGame"));
+		Yes();
 		Assert.Equal("Enjoying the game?", PopupTitle());
 		S.Tap("PopupMessageYesButton");
 		Assert.Equal("Give us a rating?", PopupTitle());
