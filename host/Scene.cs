@@ -931,6 +931,7 @@ public class Scene
 		Player.UnderwaterMovementAudioClips.Add(Clip("Swim"));
 		Player.OutOfAmmoClickClip = Clip("Click");
 		Game.Player = Walker;
+		Game.AskControlSelectionFirstLaunch = true;
 	}
 
 	private void CreateBikeSelection(GameObject World)

@@ -30,13 +30,18 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
-	/// From the menu through the vehicle selection into the game, driving.
+	/// From the menu through the vehicle selection into the game, driving; on the first entry
+	/// the buttons are chosen as the controls.
 	/// </summary>
 	protected void EnterGame()
 	{
 		S.Tap("StartGameMap1");
 		S.Tap("SelectBike");
 		S.Wait(6);
+		if (Shown(ScreenManager.ScreenType.ControlSelectAdvanced))
+		{
+			S.Tap("SelectJoystickControls");
+		}
 	}
 
 	protected bool Shown(ScreenManager.ScreenType Type)

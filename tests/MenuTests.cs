@@ -90,6 +90,7 @@ public class MenuTests : GameTest
 		Assert.Contains("Screen: Vehicle Selection", S.Analytics.Logged);
 		S.Tap("SelectBike");
 		S.Wait(6);
+		S.Tap("SelectJoystickControls");
 		Assert.True(Shown(Screen.Ingame));
 		Assert.False(S.Screens.BikeSelectionBikes.activeSelf);
 		Assert.True(S.Ads.BannerIsVisible);

@@ -22,7 +22,7 @@ public class MoneyTests : GameTest
 		EnterGame();
 		S.Wait(700);
 		Assert.Equal(string.Empty, PopupTitle());
-		S.Wait(20);
+		S.Wait(25);
 		Assert.Equal("There's more vehicles to try!", PopupTitle());
 		Assert.Equal(0f, Time.timeScale);
 		S.Tap("PopupMessageYesButton");

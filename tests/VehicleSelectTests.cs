@@ -37,9 +37,13 @@ public class VehicleSelectTests : GameTest
 		Assert.True(Shown(ST.Loading));
 		Assert.False(Shown(ST.Ingame));
 		S.Wait(6);
-		Assert.True(Shown(ST.Ingame));
 		Assert.False(Shown(ST.Loading));
+		Assert.True(Shown(ST.ControlSelectAdvanced));
+		Assert.False(Shown(ST.Ingame));
+		S.Tap("SelectJoystickControls");
+		Assert.True(Shown(ST.Ingame));
 		Assert.False(Shown(ST.ControlSelectAdvanced));
+		Assert.True(S.Save.PlayerAnalytics.HasSelectedControls);
 		VehicleData Car = S.Vehicles.GetActiveVehicle();
 		Assert.Same(S.Vehicles.Vehicles[0], Car);
 		Assert.True(Car.Container.activeSelf);
@@ -161,6 +165,7 @@ public class VehicleSelectTests : GameTest
 		Assert.Equal("Play!", Label("BikePrice"));
 		S.Tap("SelectBike");
 		S.Wait(6);
+		S.Tap("SelectJoystickControls");
 		Assert.True(Shown(ST.Ingame));
 		Assert.Equal(1, S.Vehicles.ActiveVehicleId);
 		Assert.True(S.Vehicles.Vehicles[1].Container.activeSelf);
