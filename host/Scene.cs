@@ -530,6 +530,13 @@ public class Scene
 		Pedals = Add<VehicleAccelButtonManager>(Managers);
 		Screens = Add<ScreenManager>(Managers);
 		Game = Add<GameManager>(Managers);
+		// The start hands a shown interstitial to the game: the gap to the next one restarts
+		// and the impression counts.
+		Ads.OnInterstitialShown += (Sender, Args) =>
+		{
+			Game.TimeSinceLastInterstitial = 0f;
+			Game.AnalyticsTotalInterstitialImpressions++;
+		};
 
 		CreateWorld(World);
 		CreateMissions();

@@ -185,9 +185,11 @@ public class MenuTests : GameTest
 		Assert.True(Shown(Screen.Backscreen));
 		Assert.True(Shown(Screen.Menu));
 		UIWidget SquareAd = Scene.Find("SquareAd").GetComponent<UIWidget>();
-		Assert.Equal(300, SquareAd.width);
-		Assert.Equal(250, SquareAd.height);
-		Assert.Contains("load banner MediumRectangle at 490,235, shown", Log.ToString());
+		// 300 x 250 density-independent units at the phone's density of 320, placed in them
+		Assert.Equal(600, SquareAd.width);
+		Assert.Equal(500, SquareAd.height);
+		Assert.Contains("load banner MediumRectangle at 170,55, shown", Log.ToString());
+		Assert.DoesNotContain("DPI checks failed", Log.ToString());
 		Assert.True(S.Ads.BannerIsVisible);
 		Application.LastOpenedURL = null;
 		S.Tap("BackscreenRate");
@@ -305,6 +307,7 @@ public class MenuTests : GameTest
 		Assert.True(S.Save.PlayerAnalytics.DebugMode);
 		Assert.True(S.Save.PlayerSettings.UseAimAssist);
 		Assert.True(S.Game.LeftHandedObjects[0].activeSelf);
+		Assert.False(S.Game.IsNotificationsEnabled());
 	}
 
 	[Fact]

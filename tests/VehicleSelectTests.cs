@@ -58,9 +58,15 @@ public class VehicleSelectTests : GameTest
 		EnterGame();
 		Assert.Equal(0.05f, S.Fuel.RemainingFuel);
 
+		// The second entry shows one, which tops the tank up to the minimum
 		QuitToMenu();
-		// As if an interstitial had been shown a minute ago.
-		S.Game.TimeSinceLastInterstitial = 60f;
+		S.Tap("StartGameMap2");
+		S.Wait(6);
+		Assert.Equal(S.Fuel.MinFuel, S.Fuel.RemainingFuel);
+		Assert.Equal(1, S.Game.AnalyticsTotalInterstitialImpressions);
+
+		S.Fuel.RemainingFuel = 0.05f;
+		QuitToMenu();
 		S.Tap("StartGameMap2");
 		Assert.True(Shown(ST.Loading));
 		Assert.False(Shown(ST.BikeSelect));
@@ -70,11 +76,13 @@ public class VehicleSelectTests : GameTest
 		Assert.Equal(0.05f, S.Fuel.RemainingFuel);
 
 		QuitToMenu();
-		S.Wait(60);
+		S.Wait(120);
 		S.Tap("StartGameMap2");
 		S.Wait(6);
 		Assert.True(Shown(ST.Ingame));
 		Assert.Equal(S.Fuel.MinFuel, S.Fuel.RemainingFuel);
+		S.Quit();
+		Assert.Contains(S.Analytics.Logged, Line => Line.Contains("2 Interstitial Impressions"));
 	}
 
 	[Fact]

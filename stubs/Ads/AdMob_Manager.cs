@@ -1,6 +1,6 @@
 // Stand-in for the mobile ad network's manager (AdMob_Manager). Loading succeeds at once; a shown rewarded
 // advert completes, raising the reward and then the closed event, and the next one is loaded; banners and
-// interstitials only change their ready/visible state. EnableAdMob off stops banners and interstitials. Every request is logged.
+// interstitials only change their ready/visible state, a shown interstitial is reported. EnableAdMob off stops banners and interstitials. Every request is logged.
 using System;
 using GoogleMobileAds.Api;
 using UnityEngine;
@@ -44,6 +44,9 @@ public class AdMob_Manager : MonoBehaviour
 	public double RewardAmount = 1000;
 
 	public readonly RewardVideo RewardBasedVideo = new RewardVideo();
+
+	// The ad network's report of an interstitial put on screen.
+	public event EventHandler<EventArgs> OnInterstitialShown;
 
 	public bool BannerIsReady { get; private set; }
 	public bool BannerWantedVisible { get; private set; }
@@ -137,6 +140,10 @@ public class AdMob_Manager : MonoBehaviour
 		{
 			Debug.Log("Ads: interstitial shown");
 			IntIsReady = false;
+			if (OnInterstitialShown != null)
+			{
+				OnInterstitialShown(this, EventArgs.Empty);
+			}
 		}
 	}
 

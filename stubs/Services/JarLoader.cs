@@ -1,5 +1,5 @@
 // Stand-in for the Android device bridge (JarLoader). There is no device: toasts and haptic pulses are logged,
-// and no screen density is known (0).
+// and the density is the screen's.
 using UnityEngine;
 
 public static class JarLoader
@@ -16,6 +16,6 @@ public static class JarLoader
 
 	public static float GetDensity()
 	{
-		return 0f;
+		return Screen.dpi;
 	}
 }

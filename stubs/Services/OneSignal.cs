@@ -1,5 +1,6 @@
 // Stand-in for the push notification service (OneSignal and its notification types). No notification arrives here:
-// the handlers are accepted and never called; it keeps the in-focus display option and the subscription state it is told.
+// the handlers are accepted and never called; it keeps the in-focus display option and the subscription state it is told,
+// which lasts between runs as the device keeps it (here in the saved preferences).
 using System;
 using UnityEngine;
 
@@ -30,7 +31,7 @@ public static class OneSignal
 
 	public static OSInFocusDisplayOption inFocusDisplayType;
 
-	internal static bool Subscribed = true;
+	private const string SubscribedKey = "OneSignal.Subscribed";
 
 	public static Builder StartInit(string AppId)
 	{
@@ -41,12 +42,12 @@ public static class OneSignal
 	public static void SetSubscription(bool Enable)
 	{
 		Debug.Log("Push: subscription " + (Enable ? "on" : "off"));
-		Subscribed = Enable;
+		PlayerPrefs.SetInt(SubscribedKey, Enable ? 1 : 0);
 	}
 
 	public static OSPermissionSubscriptionState GetPermissionSubscriptionState()
 	{
-		return new OSPermissionSubscriptionState(new OSSubscriptionState(Subscribed));
+		return new OSPermissionSubscriptionState(new OSSubscriptionState(PlayerPrefs.GetInt(SubscribedKey, 1) == 1));
 	}
 }
 

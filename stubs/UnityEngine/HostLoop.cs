@@ -59,7 +59,6 @@ namespace UnityEngine
 			PlayerPrefs.Forget();
 			Physics.Touching.Clear();
 			// The stand-ins' own state starts anew with the program too
-			OneSignal.Subscribed = true;
 			UnityEngine.Advertisements.Advertisement.Initialized = false;
 			UICamera.currentTouch = null;
 			UICamera.lastEventPosition = Vector2.zero;
