@@ -153,6 +153,24 @@ public class Scene
 		Frames(SettleFrames);
 	}
 
+	/// <summary>
+	/// A key or controller button, down for the first of SettleFrames frames.
+	/// </summary>
+	public void Key(KeyCode Code)
+	{
+		HostLoop.PressKey(Code);
+		Frames(SettleFrames);
+	}
+
+	/// <summary>
+	/// A game controller of that name attached, or with no name every controller detached.
+	/// </summary>
+	public void Pad(string Name = "")
+	{
+		HostLoop.AttachController(Name);
+		Frames(SettleFrames);
+	}
+
 	public void Quit()
 	{
 		HostLoop.Quit();
@@ -220,6 +238,18 @@ public class Scene
 			case "press": Press(Arg, true, Nth); break;
 			case "release": Press(Arg, false, Nth); break;
 			case "back": Back(); break;
+			case "pad": Pad(Words.Length > 1 ? Words[1].Trim() : string.Empty); break;
+			case "key":
+				KeyCode Code;
+				if (Enum.TryParse(Arg, out Code))
+				{
+					Key(Code);
+				}
+				else
+				{
+					Console.WriteLine("key needs a key name: " + string.Join(", ", Enum.GetNames(typeof(KeyCode))));
+				}
+				break;
 			case "look": Console.Write(Look()); break;
 			case "quit": return false;
 			case "wait":
@@ -232,7 +262,7 @@ public class Scene
 					Console.WriteLine("wait needs seconds, e.g. wait 2.5");
 				}
 				break;
-			default: Console.WriteLine("Commands: tap NAME [N], press NAME [N], release NAME [N], back, wait SECONDS, look, quit"); break;
+			default: Console.WriteLine("Commands: tap NAME [N], press NAME [N], release NAME [N], back, pad [NAME], key NAME, wait SECONDS, look, quit"); break;
 		}
 		return true;
 	}
@@ -458,6 +488,7 @@ public class Scene
 		CreateUI(MoreCoins, IngameLabels);
 		SetVehicleContent();
 		SetWeapons();
+		CreateControllerParts();
 	}
 
 	private Camera MainCamera;
@@ -1096,6 +1127,59 @@ public class Scene
 		GameObject Bar = Make("SensitivityBar", Options);
 		Add<UIScrollBar>(Bar);
 		Add<SensitivityBarHandler>(Bar);
+	}
+
+	/// <summary>
+	/// What a game controller or the keyboard uses: the job prompt's Accept and Decline labels, the
+	/// hints that name the button to press, the controller-only and touch-only objects GameManager
+	/// swaps, and a highlight on each screen a controller must get through.
+	/// </summary>
+	private void CreateControllerParts()
+	{
+		foreach (Act Type in new[] { Act.AcceptMission, Act.DeclineMission })
+		{
+			UILabel Prompt = Label(Type + "Prompt", Missions.MissionPromptContainer.transform.Find(Type.ToString()).gameObject, "", false);
+			Add<ControllerPrompt>(Prompt.gameObject).Action = Type == Act.AcceptMission ? ControllerPrompt.ButtonAction.AcceptMission : ControllerPrompt.ButtonAction.DeclineMission;
+			Game.ControllerInputEnableObjects.Add(Prompt.gameObject);
+		}
+		Game.ControllerInputEnableObjects.Add(BikeSelection.BikePriceLabelController.transform.parent.gameObject);
+		Game.ControllerInputEnableObjects.Add(Offer.priceLabelController.transform.parent.gameObject);
+		Game.ControllerInputDisableObjects.AddRange(new[] { Game.ButtonPressControlsContainer, Game.ButtonSteerControlsContainer, Game.TiltControlsContainer, BikeSelection.BikePriceLabelTouch.gameObject, BikeSelection.BikeBonusLabelTouch.gameObject, Offer.priceLabelTouch.gameObject });
+
+		// The hints the mission shows by id: 1 get out for the shootout, 3 back in after a job done, 4 after one failed
+		string[] Hints = { "Press [KEY] to get out and take down the suspect!", "Job done! Press [KEY] to get back in the car.", "Job failed! Press [KEY] to get back in the car." };
+		int[] HintIds = { 1, 3, 4 };
+		ControllerButtonPromptTutorial.PromptType[] HintTypes = { ControllerButtonPromptTutorial.PromptType.GetOut, ControllerButtonPromptTutorial.PromptType.GetBackInPass, ControllerButtonPromptTutorial.PromptType.GetBackInFail };
+		for (int i = 0; i < Hints.Length; i++)
+		{
+			GameObject Hint = Missions.TutorialsController[HintIds[i]];
+			Add<UILabel>(Hint).text = Hints[i];
+			Add<ControllerButtonPromptTutorial>(Hint).Type = HintTypes[i];
+		}
+
+		GameObject Options = ScreenOf(ScreenManager.ScreenType.Options);
+		Highlight(ScreenOf(ScreenManager.ScreenType.Menu), ScreenManager.ScreenType.Menu);
+		Highlight(Options, ScreenManager.ScreenType.Options).Buttons.Add(new ScreenButtons { ButtonSprite = Add<UISprite>(Options.transform.Find("SensitivityBar").gameObject), IsTurnSensitivity = true });
+		Highlight(ScreenOf(ScreenManager.ScreenType.BikeSelect), ScreenManager.ScreenType.BikeSelect, Act.SelectBike);
+		Highlight(Popup.Container, ScreenManager.ScreenType.Unknown).IsPopupMessage = true;
+	}
+
+	/// <summary>
+	/// A controller highlight over the buttons of that object (those of the given actions, or all
+	/// that are shown), in the order they were made.
+	/// </summary>
+	private static ScreenOptionHighlightHandler Highlight(GameObject ScreenObj, ScreenManager.ScreenType Type, params Act[] Only)
+	{
+		ScreenOptionHighlightHandler Handler = Add<ScreenOptionHighlightHandler>(ScreenObj);
+		Handler.ScreenType = Type;
+		foreach (ButtonHandler Option in ScreenObj.GetComponentsInChildren<ButtonHandler>(true))
+		{
+			if (Only.Length == 0 ? Option.gameObject.activeSelf : Array.IndexOf(Only, Option.ButtonActionType) >= 0)
+			{
+				Handler.Buttons.Add(new ScreenButtons { ButtonSprite = Option.GetComponent<UISprite>(), ButtonEvent = Option });
+			}
+		}
+		return Handler;
 	}
 
 	private void CreatePopup(GameObject UIObj)

@@ -358,7 +358,7 @@ public class MenuTests : GameTest
 		Assert.Equal("About Status Warnings", S.Popup.TitleLabel.text);
 	}
 
-	// Job 14: no controller is attached, so only the touch-mode answer can be reached
+	// Job 14: with no controller in use, the pause highlight is cleared
 	[Fact]
 	public void PadHighlightIsClearedEachTimeThePauseScreenOpensInTouchMode()
 	{

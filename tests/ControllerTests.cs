@@ -1,0 +1,104 @@
+using UnityEngine;
+using Xunit;
+using Screen = ScreenManager.ScreenType;
+
+/// <summary>
+/// Job 14: game controllers and the keyboard, through the engine's input as the host sets it.
+/// </summary>
+public class ControllerTests : GameTest
+{
+	private const string Xbox = "Xbox Wireless Controller";
+
+	private GameObject TouchControls
+	{
+		get { return S.Game.ButtonPressControlsContainer; }
+	}
+
+	private void OfferJob()
+	{
+		S.Tap("OptionsMenu");
+		S.Tap("ToggleDebug");
+		S.Tap("OptionsBack");
+		EnterGame();
+		S.Tap("DebugPromptMission");
+		Assert.True(S.Missions.MissionPromptContainer.activeSelf);
+	}
+
+	[Fact]
+	public void DpadMovesTheHighlightAndConfirmRunsTheHighlightedButtonOnMenuPauseAndPopup()
+	{
+		S.Pad(Xbox);
+		S.Key(KeyCode.DownArrow);
+		Assert.NotEqual(Color.white, Scene.Find("StartGameMap2").GetComponent<UISprite>().color);
+		S.Key(KeyCode.JoystickButton0);
+		S.Wait(6);
+		Assert.True(Shown(Screen.Ingame));
+		S.Back();
+		S.Key(KeyCode.DownArrow);
+		S.Key(KeyCode.JoystickButton0);
+		Assert.Equal("Quit to Menu?", S.Popup.TitleLabel.text);
+		S.Key(KeyCode.JoystickButton0);
+		Assert.True(Shown(Screen.Menu));
+	}
+
+	[Fact]
+	public void Sideways_OnTheSensitivityRowMovesTheBarInsteadOfTheHighlight()
+	{
+		S.Key(KeyCode.DownArrow);
+		S.Key(KeyCode.DownArrow);
+		S.Key(KeyCode.Return);
+		Assert.True(Shown(Screen.Options));
+		float Before = S.Game.RotationSensitivity;
+		S.Key(KeyCode.UpArrow);
+		S.Key(KeyCode.RightArrow);
+		Assert.Equal(Before + 0.25f, S.Game.RotationSensitivity, 3);
+		S.Key(KeyCode.Return);
+		Assert.True(Shown(Screen.Options));
+	}
+
+	[Fact]
+	public void PadButtonsInGameChangeTheCameraGetOutAndInAndTurnTheSirenOn()
+	{
+		EnterGame();
+		S.Pad(Xbox);
+		S.Key(KeyCode.JoystickButton2);
+		Assert.Equal("1st Person Camera", Label("IngameMessage"));
+		S.Key(KeyCode.JoystickButton3);
+		Assert.False(S.Game.IsInVehicleMode);
+		S.Key(KeyCode.JoystickButton3);
+		Assert.True(S.Game.IsInVehicleMode);
+		S.Key(KeyCode.JoystickButton1);
+		Assert.True(S.Vehicles.IsActiveVehicleSirenOn());
+	}
+
+	[Fact]
+	public void JobPromptNamesThePadButtonsAndLeftBumperAccepts()
+	{
+		S.Pad(Xbox);
+		OfferJob();
+		Assert.Equal("Accept [[c]LB[/c]]", Label("AcceptMissionPrompt"));
+		Assert.Equal("Decline [[c]RB[/c]]", Label("DeclineMissionPrompt"));
+		S.Key(KeyCode.JoystickButton4);
+		Assert.Equal("Drive to the reported shootout!", S.Missions.MissionBriefLabel.text);
+		S.Vehicles.GetActiveVehicle().Container.transform.position = new Vector3(0f, 0f, 285f);
+		S.Frames(2);
+		Assert.Equal("Press [[c]Y[/c]] to get out and take down the suspect!", Label("TutorialController1"));
+	}
+
+	[Fact]
+	public void PadSwapsTouchControlsOutAndBackAndTheKeyboardComesInOnItsKeysNotOnBack()
+	{
+		EnterGame();
+		S.Pad(Xbox);
+		Assert.False(TouchControls.activeSelf);
+		S.Pad();
+		Assert.True(TouchControls.activeSelf);
+		S.Back();
+		Assert.True(Shown(Screen.Pause));
+		Assert.True(TouchControls.activeSelf);
+		S.Key(KeyCode.DownArrow);
+		Assert.False(TouchControls.activeSelf);
+		S.Tap("ChangeControls");
+		Assert.Equal("Keyboard Controls", S.Popup.TitleLabel.text);
+	}
+}
