@@ -50,8 +50,8 @@ public class ControllerPrompt : MonoBehaviour
 			}
 			break;
 		case ControllerPrompt.ButtonAction.DeclineMission:
-			// Claims the back button while the decline prompt is showing; it is released only when
-			// a prompt is used, so closing the prompt some other way leaves it claimed.
+			// Claims the back button while the decline prompt is showing; it is released when a
+			// prompt is used or the prompt is hidden some other way (OnDisable).
 			GameManager.Instance.IsBackButtonBusy = true;
 			switch (InputManager.Instance.MainController.Type)
 			{
@@ -71,6 +71,15 @@ public class ControllerPrompt : MonoBehaviour
 				break;
 			}
 			break;
+		}
+	}
+
+
+	private void OnDisable()
+	{
+		if (this.Action == ControllerPrompt.ButtonAction.DeclineMission)
+		{
+			GameManager.Instance.IsBackButtonBusy = false;
 		}
 	}
 

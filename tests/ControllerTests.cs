@@ -101,4 +101,16 @@ public class ControllerTests : GameTest
 		S.Tap("ChangeControls");
 		Assert.Equal("Keyboard Controls", S.Popup.TitleLabel.text);
 	}
+
+	[Fact]
+	public void BackKeyWorksAgainAfterTheJobPromptClosesWithoutBeingUsed()
+	{
+		S.Pad(Xbox);
+		OfferJob();
+		S.Tap("PauseGame");
+		S.Tap("GoMainMenu");
+		Yes();
+		S.Back();
+		Assert.True(Shown(Screen.Backscreen));
+	}
 }
