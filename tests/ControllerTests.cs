@@ -33,6 +33,10 @@ public class ControllerTests : GameTest
 		S.Key(KeyCode.JoystickButton0);
 		S.Wait(6);
 		Assert.True(Shown(Screen.Ingame));
+		S.Tap("AboutStatusWarnings");
+		S.Key(KeyCode.JoystickButton0);
+		Assert.False(S.Popup.Container.activeSelf);
+		// The popup's highlight, woken before, waits for the next press instead of taking this one
 		S.Back();
 		S.Key(KeyCode.DownArrow);
 		S.Key(KeyCode.JoystickButton0);

@@ -236,11 +236,12 @@ namespace UnityEngine
 			}
 		}
 
+		// As in the engine, a behaviour enabled during the pass joins it from the next one
 		internal static void CallAll(string name)
 		{
-			foreach (Behaviour B in Behaviours.ToArray())
+			foreach (Behaviour B in Behaviours.FindAll(Each => Each.Started && Each.EnableCalled))
 			{
-				if (B.Started && B.EnableCalled && !B.Destroyed) Call(B, name);
+				if (B.EnableCalled && !B.Destroyed) Call(B, name);
 			}
 		}
 
