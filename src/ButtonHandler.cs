@@ -737,8 +737,9 @@ public class ButtonHandler : MonoBehaviour
                 
 				SaveDataManager.Instance.DeleteSaveData();
 				
-				// Save data and PlayerPrefs are cleared and then the app quits, so nothing in
-				// memory writes the old state back.
+				// Save data and PlayerPrefs are cleared and then the app quits; the drive distance
+				// in memory is zeroed too, so its quit save writes nothing back.
+				VehicleManager.Instance.TotalDriveDistance = 0;
 				PlayerPrefs.DeleteAll();
 			
 				Application.Quit();

@@ -77,6 +77,17 @@ public class MenuTests : GameTest
 		Assert.False(S.Save.PlayerAnalytics.DebugMode);
 	}
 
+	[Fact]
+	public void DebugNukeWipesTheMilesDriven()
+	{
+		S.Vehicles.TotalDriveDistance = 12.5f;
+		S.Tap("OptionsMenu");
+		S.Tap("ToggleDebug");
+		S.Tap("DebugNukeDataAndPurchases");
+		Restart();
+		Assert.Equal(0f, S.Vehicles.TotalDriveDistance);
+	}
+
 	// Job 3
 	[Fact]
 	public void ScreenSwitchLogsEachScreenAndShowsOrHidesTheBanner()
