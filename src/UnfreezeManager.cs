@@ -41,11 +41,11 @@ public class UnfreezeManager : MonoBehaviour
 	private void Update()
 	{
 		Vector3 CameraPosition	= CameraManager.Instance.MainCamera.transform.position;
-		if (UpdateProgress * RigidbodiesToUpdatePerFrame >= RigidbodyCachedCount - RigidbodiesToUpdatePerFrame)
+		if (UpdateProgress * RigidbodiesToUpdatePerFrame >= RigidbodyCachedCount)
 		{
-			UpdateProgress		= 1;
+			UpdateProgress		= 0;
 		}
-		for (int i = UpdateProgress * RigidbodiesToUpdatePerFrame; i < UpdateProgress * RigidbodiesToUpdatePerFrame + RigidbodiesToUpdatePerFrame; i++)
+		for (int i = UpdateProgress * RigidbodiesToUpdatePerFrame; i < UpdateProgress * RigidbodiesToUpdatePerFrame + RigidbodiesToUpdatePerFrame && i < RigidbodyCachedCount; i++)
 		{
 			float Distance		= (CameraPosition - UnfreezeRigidbodies[i].transform.position).sqrMagnitude;
 

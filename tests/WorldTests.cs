@@ -93,6 +93,22 @@ public class WorldTests : GameTest
 	}
 
 	[Fact]
+	public void EveryPropIsCulledFarFromTheCameraAndShownAgainNearIt()
+	{
+		EnterGame();
+		S.Tap("ExitVehicle");
+		GameObject[] Crates = { Scene.Find("Crate0"), Scene.Find("Crate1"), Scene.Find("Crate2") };
+		S.Press("MoveForward", true);
+		S.Wait(50f);
+		S.Press("MoveForward", false);
+		Assert.All(Crates, Crate => Assert.False(Crate.activeSelf));
+		S.Press("MoveBackward", true);
+		S.Wait(50f);
+		S.Press("MoveBackward", false);
+		Assert.All(Crates, Crate => Assert.True(Crate.activeSelf));
+	}
+
+	[Fact]
 	public void ShootingTheSunDimsItAndAtZeroItFallsWithTheSecretMessage()
 	{
 		EnterGame();
