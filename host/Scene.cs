@@ -159,7 +159,8 @@ public class Scene
 	}
 
 	/// <summary>
-	/// The active screens, the text of every active label, and the names that tap reaches.
+	/// The active screens, the text of every active label, and the names that tap reaches (a
+	/// checkbox with its sprite).
 	/// </summary>
 	public string Look()
 	{
@@ -186,6 +187,10 @@ public class Scene
 			if (Clickable is ButtonHandler || Clickable is ToggleButtonHandler || Clickable is BikeSelectDragHandler || Clickable is WeaponIconHandler)
 			{
 				Text.Append(' ').Append(ShortName(Clickable.gameObject));
+				if (Clickable is ToggleButtonHandler)
+				{
+					Text.Append('(').Append(((ToggleButtonHandler)Clickable).CheckCrossSprite.spriteName).Append(')');
+				}
 			}
 		}
 		return Text.AppendLine().ToString();

@@ -79,8 +79,8 @@ public class ToggleButtonHandler : MonoBehaviour
 				GameManager.Instance.OnDebugModeChanged();
 				break;
 
-			// Fast graphics is not changed here. The popup's Yes callbacks set and save it, and
-			// the No callbacks only log.
+			// Fast graphics is not changed here. The popup's Yes callbacks set and save it and
+			// refresh the sprite, and the No callbacks only log.
 			case ToggleAction.FastGraphics:
 				if (SaveDataManager.Instance.PlayerAnalytics.FastGraphicsMode)
 				{
@@ -109,6 +109,7 @@ public class ToggleButtonHandler : MonoBehaviour
 	{
 		SaveDataManager.Instance.PlayerAnalytics.FastGraphicsMode = true;
 		SaveDataManager.Instance.SaveSingle(SaveDataManager.SaveDataTypes.SavedData_Analytics);
+		UpdateCheckboxState();
 
 		CameraManager.Instance.RefreshCameraMode();
 		MessagePopupManager.Instance.ShowMessage("Fast Graphics Mode Enabled!", "Fast graphics mode reduces the quality of the game to improve performance. It's reccomended to keep this disabled unless the game is running slow!");
@@ -127,6 +128,7 @@ public class ToggleButtonHandler : MonoBehaviour
 	{
 		SaveDataManager.Instance.PlayerAnalytics.FastGraphicsMode = false;
 		SaveDataManager.Instance.SaveSingle(SaveDataManager.SaveDataTypes.SavedData_Analytics);
+		UpdateCheckboxState();
 
 		CameraManager.Instance.RefreshCameraMode();
 		GoogleAnalytics.Instance.LogEvent("Fast Graphics Mode", "Confirm Disable (" + (GameManager.Instance.ActiveGraphicsTier == GraphicsTier.Tier1 ? "tier1" : "tier2+") + ")");

@@ -155,6 +155,19 @@ public class MenuTests : GameTest
 		Assert.False(S.Popup.Container.activeSelf);
 	}
 
+	[Fact]
+	public void FastGraphicsCheckboxShowsTheSettingOnceThePopupIsAnswered()
+	{
+		S.Tap("OptionsMenu");
+		S.Tap("ToggleFastGraphics");
+		Yes();
+		Assert.Equal("checkmark", Checkbox("ToggleFastGraphics"));
+		Yes();
+		S.Tap("ToggleFastGraphics");
+		Yes();
+		Assert.Equal("cross", Checkbox("ToggleFastGraphics"));
+	}
+
 	// Job 8
 	[Fact]
 	public void PauseStopsTimeAndUnpauseResumes()
