@@ -690,8 +690,8 @@ public class PoliceMissionManager : MonoBehaviour
             {
                 TimeSinceLastMissionPrompt += Time.deltaTime;
 
-                // No prompt is offered within 5 seconds of unpausing.
-                if (GameManager.Instance.TimeSincePaused >= 5f)
+                // No prompt is offered while paused or within 5 seconds of unpausing.
+                if (GameManager.Instance.TimeSincePaused >= 5f && !GameManager.Instance.IsPaused)
                 {
                     // A job is offered 45 s after the last prompt, or 70 s if the last one was
                     // declined. The very first offer of a session comes at 30 s.
@@ -1323,7 +1323,8 @@ public class PoliceMissionManager : MonoBehaviour
             HideTutorials();
 
             // Setting 70 meets both prompt thresholds, so a new prompt can fire on the next
-            // eligible frame unless TempUnhidePrompt restores this one first.
+            // eligible frame unless TempUnhidePrompt restores this one first (no prompt is
+            // offered while paused).
             TimeSinceLastMissionPrompt = 70f;
             IsTempMissionPromptHidden = true;
         }

@@ -118,6 +118,17 @@ public class MissionTests : GameTest
 	}
 
 	[Fact]
+	public void Job28_PauseBringsBackTheOfferedJobAndOffersNoOther()
+	{
+		EnterGame();
+		S.Wait(32);
+		S.Tap("PauseGame");
+		S.Tap("UnPauseGame");
+		Assert.True(PromptShown);
+		Assert.Equal(-1, Saved.LastLevelsPrompted[1]);
+	}
+
+	[Fact]
 	public void Job29_AcceptSpawnsSuspectAndStartsTaskOnlyOnArrivalByCarDebugPromptRefusedDuringIt()
 	{
 		EnterGameOffered(Types.Shootout_NoHostages);
