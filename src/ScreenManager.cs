@@ -159,6 +159,8 @@ public class ScreenManager : MonoBehaviour
                 if(RequestedScreen == ScreenType.BikeSelect)
                 {
                     NGUITools.SetActive(BikeSelectionBikes, true);
+                    SaveDataManager.Instance.PlayerAnalytics.HasEverOpenedBikeSelect = true;
+                    SaveDataManager.Instance.SaveSingle(SaveDataManager.SaveDataTypes.SavedData_Analytics);
                 }
             }
 

@@ -425,7 +425,8 @@ public class MenuTests : GameTest
 	[Fact]
 	public void MusicFadesEndAtTheirTargets()
 	{
-		EnterGame();
+		S.Tap("StartGameMap2");
+		S.Wait(6);
 		S.Player.AdjustPlayerCash(5000);
 		S.Save.PlayerAnalytics.TotalIngamePlayTime = 720;
 		S.Frames(2);

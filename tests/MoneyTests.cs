@@ -19,8 +19,8 @@ public class MoneyTests : GameTest
 	public void VehiclesPopupComesAfterTwelveMinutesWithFiveThousandAndOpensSelectionOnce()
 	{
 		S.Player.AdjustPlayerCash(4500);
-		EnterGame();
-		S.Wait(700);
+		S.Tap("StartGameMap2");
+		S.Wait(706);
 		Assert.Equal(string.Empty, PopupTitle());
 		S.Wait(20);
 		Assert.Equal("There's more vehicles to try!", PopupTitle());

@@ -139,6 +139,19 @@ public class VehicleSelectTests : GameTest
 	}
 
 	[Fact]
+	public void MoreVehiclesHintIsNotShownOnceTheSelectionWasOpened()
+	{
+		S.Tap("StartGameMap1");
+		Restart();
+		S.Tap("StartGameMap2");
+		S.Wait(6);
+		S.Player.AdjustPlayerCash(5000);
+		S.Save.PlayerAnalytics.TotalIngamePlayTime = 720f;
+		S.Wait(1);
+		Assert.False(S.Popup.Container.activeSelf);
+	}
+
+	[Fact]
 	public void BuyVehicleWithGameMoneyUnlocksItTakesCashAndIsSaved()
 	{
 		S.Player.AdjustPlayerCash(2000);
