@@ -1042,6 +1042,7 @@ public class VehicleManager : MonoBehaviour
         PlayerManager.Instance.AdjustPlayerCash(-Vehicles[LastPromptedVehiclePurchaseId].Price);
 
         GoogleAnalytics.Instance.LogEvent("Vehicle Purchases", "Success", "Vehicle ID: " + LastPromptedVehiclePurchaseId, 0);
+        GameManager.Instance.TotalBikesPurchased++;
 
         // A zero step is passed so the selection screen stays on the same vehicle but redraws its
         // state.

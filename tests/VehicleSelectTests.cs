@@ -180,6 +180,19 @@ public class VehicleSelectTests : GameTest
 	}
 
 	[Fact]
+	public void BuyVehicleIsCountedInTheSelectionAnalytics()
+	{
+		S.Player.AdjustPlayerCash(2000);
+		S.Tap("StartGameMap1");
+		S.Tap("BikeSelectRight");
+		S.Tap("SelectBike");
+		Yes();
+		Yes();
+		S.Tap("SelectBike");
+		Assert.Contains("Event: Vehicle Selection General | BROWSED[1] EQUIPPED_ID[1] PURCHASE_ATTEMPTS[1] SUCCESSFUL_PURCHASES[1] |  | 0", S.Analytics.Logged);
+	}
+
+	[Fact]
 	public void BuyVehicleTooPoorOpensMoreMoneyAndCancelKeepsItLocked()
 	{
 		S.Tap("StartGameMap1");
