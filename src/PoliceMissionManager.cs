@@ -1965,6 +1965,7 @@ public class PoliceMissionManager : MonoBehaviour
         // Jobs are counted before the reward is computed, so the first completion already gets a
         // 5% bonus.
         TotalJobsCompleted++;
+        SaveDataManager.Instance.PlayerAnalytics.TotalJobsCompleted = TotalJobsCompleted;
 
         float Reward = 0f;
         switch (ActiveMissionType)
@@ -2039,7 +2040,6 @@ public class PoliceMissionManager : MonoBehaviour
                 break;
         }
 
-        SaveDataManager.Instance.PlayerAnalytics.TotalJobsCompleted = TotalJobsCompleted;
         if (SaveDataManager.Instance.PlayerAnalytics.ForceStarterMission)
             SaveDataManager.Instance.PlayerAnalytics.ForceStarterMission = false;
 

@@ -339,6 +339,17 @@ public class MissionTests : GameTest
 	}
 
 	[Fact]
+	public void Job33_SelectionShowsTheJobJustCompleted()
+	{
+		Accept(Types.Shootout_NoHostages);
+		S.Tap("DebugCompleteMission");
+		Yes();
+		S.Tap("ShowBikeSelect");
+		Yes();
+		Assert.Equal("1", Label("JobsCompleted"));
+	}
+
+	[Fact]
 	public void Job33_TwoFailuresInARowTurnTutorialsBackOnAndDebugCompleteNeedsMission()
 	{
 		Saved.DoShowInitialTutorial = false;
