@@ -947,6 +947,7 @@ public class Scene
 		Player.MoneyUIVehicleLabel = Label("Money", DrivingUI);
 		IngameLabels.Labels.Add(Label("SirenLabel", DrivingUI));
 		Fuel.FuelContainer = Add<UISprite>("FuelGauge", DrivingUI).gameObject;
+		Fuel.FuelLabel = Label("FuelLevel", Fuel.FuelContainer);
 		GameObject Status = Make("VehicleStatus", DrivingUI);
 		foreach (FieldInfo Field in typeof(VehicleStatusUIParts).GetFields())
 		{

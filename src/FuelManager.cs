@@ -12,6 +12,7 @@ public class FuelManager : MonoBehaviour
 	}
 
 	public GameObject FuelContainer;//The fuel gauge on the driving HUD, hidden once fuel is unlimited
+	public UILabel FuelLabel;//The gauge's reading inside FuelContainer, the fuel left as a percentage of a full tank
 	public float FuelPerMile = 0.1f;//The share of a full tank each mile driven uses
 	public float MinFuel = 0.25f;//The fuel the tank is topped up to after an interstitial
 	public float HealthPoints = 100.0f;//The damage full health takes
@@ -44,6 +45,8 @@ public class FuelManager : MonoBehaviour
 		{
 			ResetFuel();
 		}
+		//Rounded up, so the gauge reads 0% only once the tank is empty
+		FuelLabel.text = Mathf.CeilToInt(RemainingFuel * 100.0f) + "%";
 	}
 
 	#region Fuel

@@ -135,6 +135,18 @@ public class DrivingTests : GameTest
 	}
 
 	[Fact]
+	public void FuelGaugeShowsTheFuelLeftAndTheRefill()
+	{
+		EnterGame();
+		Assert.Equal("100%", Label("FuelLevel"));
+		S.Fuel.RemainingFuel = 0.25f;
+		S.Frames(1);
+		Assert.Equal("25%", Label("FuelLevel"));
+		S.Tap("DoRefuel");
+		Assert.Equal("100%", Label("FuelLevel"));
+	}
+
+	[Fact]
 	public void FuelDoesNotDrainOnceAnythingWasBought()
 	{
 		EnterGame();
