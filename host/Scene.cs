@@ -140,6 +140,66 @@ public class Scene
 		{
 			Target.SendMessage(Message, Value, SendMessageOptions.DontRequireReceiver);
 		}
+		if (Message == "OnClick")
+		{
+			DoubleClick(Target);
+		}
+		Frames(SettleFrames);
+		return true;
+	}
+
+	/// <summary>
+	/// NGUI's double-click time: a click on the object clicked less than this long before is
+	/// followed by OnDoubleClick.
+	/// </summary>
+	public const float DoubleClickTime = 0.35f;
+
+	private GameObject LastClicked;
+	private int LastClickFrame;
+
+	private void DoubleClick(GameObject Target)
+	{
+		if (Target == LastClicked && (Time.frameCount - LastClickFrame) * FrameTime < DoubleClickTime && Target.activeInHierarchy)
+		{
+			Target.SendMessage("OnDoubleClick", SendMessageOptions.DontRequireReceiver);
+		}
+		LastClicked = Target;
+		LastClickFrame = Time.frameCount;
+	}
+
+	/// <summary>
+	/// Pixels a finger moves in one frame of a drag.
+	/// </summary>
+	public const float DragStep = 50f;
+
+	/// <summary>
+	/// A finger put on the object, at the top middle of its widget (a steering wheel's rim), and
+	/// moved by (DX, DY) pixels at DragStep a frame: NGUI's OnDragStart, an OnDrag each frame and
+	/// OnDragEnd, with UICamera's touch statics set as NGUI sets them, then SettleFrames frames. A
+	/// press around it is the player's own (press, drag, release).
+	/// </summary>
+	public bool Drag(string Name, float DX, float DY, int Nth = 1)
+	{
+		GameObject Target = Find(Name, Nth);
+		if (Target == null)
+		{
+			Console.WriteLine("No active object named " + Name + (Nth > 1 ? " #" + Nth : string.Empty));
+			return false;
+		}
+		UICamera.currentCamera = Game.NGUIUICamera;
+		UICamera.currentTouch = new UICamera.MouseOrTouch();
+		UIWidget Widget = Target.GetComponent<UIWidget>();
+		Vector3 Start = Game.NGUIUICamera.WorldToScreenPoint(Target.transform.position) + Vector3.up * (Widget != null ? Widget.height * 0.5f : 0f);
+		UICamera.lastEventPosition = Start;
+		Target.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+		int Steps = Mathf.Max(1, Mathf.CeilToInt(Mathf.Max(Mathf.Abs(DX), Mathf.Abs(DY)) / DragStep));
+		for (int i = 1; i <= Steps; i++)
+		{
+			UICamera.lastEventPosition = new Vector2(Start.x + DX * i / Steps, Start.y + DY * i / Steps);
+			Target.SendMessage("OnDrag", new Vector2(DX / Steps, DY / Steps), SendMessageOptions.DontRequireReceiver);
+			Frames(1);
+		}
+		Target.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
 		Frames(SettleFrames);
 		return true;
 	}
@@ -176,6 +236,10 @@ public class Scene
 			Text.Append(" +Popup");
 		}
 		Text.AppendLine();
+		if (Screens.IsIngame())
+		{
+			Text.AppendLine(Game.IsInVehicleMode ? VehicleInput() : WalkerFacing());
+		}
 		foreach (UILabel Widget in UnityEngine.Object.FindObjectsOfType<UILabel>())
 		{
 			Text.Append("  ").Append(Widget.name).Append(": ").AppendLine(Widget.text.Replace("\n", "\\n"));
@@ -183,12 +247,23 @@ public class Scene
 		Text.Append("Buttons:");
 		foreach (MonoBehaviour Clickable in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
 		{
-			if (Clickable is ButtonHandler || Clickable is ToggleButtonHandler || Clickable is BikeSelectDragHandler || Clickable is WeaponIconHandler)
+			if (Clickable is ButtonHandler || Clickable is ToggleButtonHandler || Clickable is BikeSelectDragHandler || Clickable is WeaponIconHandler || Clickable is LookDragHandler)
 			{
 				Text.Append(' ').Append(ShortName(Clickable.gameObject));
 			}
 		}
 		return Text.AppendLine().ToString();
+	}
+
+	private string VehicleInput()
+	{
+		VehicleController Car = Vehicles.GetActiveVehicle().CarScript.SelfVehicleController;
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "Vehicle input: throttle {0:0.##}, brake {1:0.##}, steer {2:0.##}", Car.throttleInput, Car.brakeInput, Car.steerInput);
+	}
+
+	private string WalkerFacing()
+	{
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "On foot: facing {0:0} degrees, eye pitch {1:0} degrees", Walker.transform.eulerAngles.y, Mathf.DeltaAngle(0f, Walker.CameraTransform.localEulerAngles.x));
 	}
 
 	/// <summary>
@@ -221,6 +296,24 @@ public class Scene
 			case "release": Press(Arg, false, Nth); break;
 			case "back": Back(); break;
 			case "look": Console.Write(Look()); break;
+			case "drag":
+			case "tilt":
+				float[] Numbers;
+				string DragName = Words[0] == "drag" && NameAndNth.Length == 3 ? NameAndNth[0] : null;
+				if (!Parse(NameAndNth, DragName != null ? 1 : 0, out Numbers))
+				{
+					Console.WriteLine("drag NAME DX DY (pixels) or tilt X Y Z (in g), e.g. drag LookArea 300 0");
+				}
+				else if (DragName != null)
+				{
+					Drag(DragName, Numbers[0], Numbers[1]);
+				}
+				else
+				{
+					HostLoop.Tilt(new Vector3(Numbers[0], Numbers[1], Numbers[2]));
+					Frames(SettleFrames);
+				}
+				break;
 			case "quit": return false;
 			case "wait":
 				if (float.TryParse(Arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out Seconds))
@@ -232,9 +325,25 @@ public class Scene
 					Console.WriteLine("wait needs seconds, e.g. wait 2.5");
 				}
 				break;
-			default: Console.WriteLine("Commands: tap NAME [N], press NAME [N], release NAME [N], back, wait SECONDS, look, quit"); break;
+			default: Console.WriteLine("Commands: tap NAME [N], press NAME [N], release NAME [N], drag NAME DX DY, tilt X Y Z, back, wait SECONDS, look, quit"); break;
 		}
 		return true;
+	}
+
+	/// <summary>
+	/// The numbers of a command, from the word at First on; false unless there are three in all.
+	/// </summary>
+	private static bool Parse(string[] Words, int First, out float[] Numbers)
+	{
+		Numbers = new float[Words.Length - First];
+		for (int i = 0; i < Numbers.Length; i++)
+		{
+			if (!float.TryParse(Words[First + i], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out Numbers[i]))
+			{
+				return false;
+			}
+		}
+		return Words.Length == 3;
 	}
 
 	/// <summary>
@@ -919,6 +1028,10 @@ public class Scene
 	{
 		GameObject Ingame = ScreenOf(ScreenManager.ScreenType.Ingame);
 		Cameras.IngameUIPanel = Add<UIPanel>(Ingame);
+		UIWidget LookArea = Add<UIWidget>("LookArea", Ingame);
+		LookArea.width = Screen.width;
+		LookArea.height = Screen.height;
+		Add<LookDragHandler>(LookArea.gameObject);
 		Buttons(Ingame, Act.PauseGame, Act.AboutStatusWarnings);
 		Cameras.DebugTimescaleLabel = Label("DebugTimescale", Ingame, "", false);
 		Game.DebugButtons.Add(Cameras.DebugTimescaleLabel.gameObject);
@@ -958,8 +1071,16 @@ public class Scene
 			}
 		}
 		Game.ButtonPressControlsContainer = Make("ButtonControls", DrivingUI);
+		// The pedals serve every control method; the turn buttons only the button controls
+		foreach (VehicleAccelButtonManager.Type Pedal in Enum.GetValues(typeof(VehicleAccelButtonManager.Type)))
+		{
+			GameObject PedalParent = Pedal <= VehicleAccelButtonManager.Type.Break ? DrivingUI : Game.ButtonPressControlsContainer;
+			Add<VehicleAccelButtonHandler>(Add<UISprite>(Pedal == VehicleAccelButtonManager.Type.Break ? "Brake" : Pedal.ToString(), PedalParent).gameObject).ButtonType = Pedal;
+		}
 		Game.ButtonSteerControlsContainer = Make("SteeringControls", DrivingUI, false);
-		Add<SteeringWheel>("SteeringWheel", Game.ButtonSteerControlsContainer);
+		UISprite WheelSprite = Sprite("SteeringWheel", Game.ButtonSteerControlsContainer);
+		WheelSprite.width = WheelSprite.height = 256;
+		Add<SteeringWheel>(WheelSprite.gameObject);
 		Game.TiltControlsContainer = Make("TiltControls", DrivingUI, false);
 		Game.RightHandedObjects.Add(Make("RightHandedLayout", DrivingUI));
 		Game.LeftHandedObjects.Add(Make("LeftHandedLayout", DrivingUI, false));
@@ -1094,6 +1215,7 @@ public class Scene
 			Toggle.CheckCrossSprite = Sprite("CheckCross", Toggle.gameObject);
 		}
 		GameObject Bar = Make("SensitivityBar", Options);
+		Add<UIWidget>(Bar).width = 400;
 		Add<UIScrollBar>(Bar);
 		Add<SensitivityBarHandler>(Bar);
 	}

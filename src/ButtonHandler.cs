@@ -16,8 +16,8 @@ public class ButtonHandler : MonoBehaviour
 	public bool DoHapticFeedback = true;
 	
 	/// <summary>
-	/// Tracks the NGUI press state; no action reads it here, so OnUpdateWhilePressed never triggers
-	/// CallEvent in this class.
+	/// Tracks the NGUI press state. The attack button hands it to PlayerManager, which fires while it
+	/// is held; OnUpdateWhilePressed never triggers CallEvent in this class.
 	/// </summary>
 	private bool IsPressDown = false;
 	
@@ -160,7 +160,7 @@ public class ButtonHandler : MonoBehaviour
 	{
 		// Clears the press flag, since a disabled object gets no release event and would otherwise
 		// stay marked as pressed.
-		IsPressDown = false;
+		SetPressDown(false);
 	}
 
 	public void OnControllerSelect()
@@ -179,12 +179,21 @@ public class ButtonHandler : MonoBehaviour
 	
 	void OnPress(bool IsDown)
 	{
-		IsPressDown = IsDown;
+		SetPressDown(IsDown);
 		
 		// Only the press-down edge fires, so a press and its release give one action, not two.
 		if(ButtonEventType == EventType.OnPress && IsDown)
 		{
 			CallEvent();
+		}
+	}
+	
+	private void SetPressDown(bool IsDown)
+	{
+		IsPressDown = IsDown;
+		if(ButtonActionType == ButtonHandler.ButtonType.WeaponAttack)
+		{
+			PlayerManager.Instance.IsAttackButtonDown = IsPressDown;
 		}
 	}
 	

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class PlayerHandler : MonoBehaviour
@@ -12,6 +13,12 @@ public class PlayerHandler : MonoBehaviour
 	public float KnockbackDrag = 20.0f;//How fast a knockback slows down, per second
 	private Vector3 KnockbackVelocity = Vector3.zero;
 	private float DistanceSinceFootstep = 0.0f;
+	public float LookSpeed = 0.01f;//Degrees turned per pixel dragged, for each point of rotation sensitivity
+	public float MaxLookPitch = 80.0f;//How far the eye tilts up or down, in degrees
+	private float LookPitch = 0.0f;
+	public float AimAssistAngle = 10.0f;//How close to the middle of the view a target draws the eye, in degrees
+	public float AimAssistRange = 100.0f;
+	public float AimAssistSpeed = 20.0f;//Degrees a second the eye is drawn toward the target
 	public static PlayerHandler Instance;//Reference to this instance
 	#endregion
 
@@ -27,6 +34,10 @@ public class PlayerHandler : MonoBehaviour
 
 	void Update()
 	{
+		if (GameManager.Instance.UseAimAssist)
+		{
+			AimAssist();
+		}
 		Vector3 Move = transform.forward * InputManager.Instance.GetAxis("Vertical_TouchInput") + transform.right * InputManager.Instance.GetAxis("Horizontal_TouchInput");
 		if (Move.magnitude > 1.0f)
 		{
@@ -68,6 +79,66 @@ public class PlayerHandler : MonoBehaviour
 		}
 		KnockbackVelocity = Vector3.zero;
 		DistanceSinceFootstep = 0.0f;
+		TurnEye(0.0f, -LookPitch);//Level
+	}
+
+	public void Look(Vector2 Delta)
+	{
+		float Degrees = GameManager.Instance.RotationSensitivity * LookSpeed;
+		TurnEye(Delta.x * Degrees, -Delta.y * Degrees);//Dragging up looks up
+	}
+
+	private void TurnEye(float Yaw, float Pitch)
+	{
+		transform.Rotate(new Vector3(0.0f, Yaw, 0.0f));
+		LookPitch = Mathf.Clamp(LookPitch + Pitch, -MaxLookPitch, MaxLookPitch);
+		CameraTransform.localRotation = Quaternion.Euler(LookPitch, 0.0f, 0.0f);
+	}
+
+	/// <summary>
+	/// Draws the eye toward the nearest enemy or chased suspect that lies within AimAssistAngle of
+	/// the middle of the view.
+	/// </summary>
+	private void AimAssist()
+	{
+		Vector3 Aim = Vector3.zero;
+		float Nearest = AimAssistRange;
+		foreach (Collider Target in AimAssistTargets())
+		{
+			Vector3 ToTarget = Target.bounds.center - CameraTransform.position;
+			if (ToTarget.magnitude < Nearest && Vector3.Angle(CameraTransform.forward, ToTarget) <= AimAssistAngle)
+			{
+				Aim = ToTarget;
+				Nearest = ToTarget.magnitude;
+			}
+		}
+		if (Aim == Vector3.zero)
+		{
+			return;
+		}
+		float Yaw = Mathf.DeltaAngle(transform.eulerAngles.y, Mathf.Atan2(Aim.x, Aim.z) * Mathf.Rad2Deg);
+		float Pitch = -Mathf.Atan2(Aim.y, new Vector3(Aim.x, 0.0f, Aim.z).magnitude) * Mathf.Rad2Deg - LookPitch;
+		float Step = AimAssistSpeed * Time.deltaTime;
+		TurnEye(Mathf.Clamp(Yaw, -Step, Step), Mathf.Clamp(Pitch, -Step, Step));
+	}
+
+	private List<Collider> AimAssistTargets()
+	{
+		List<Collider> Targets = new List<Collider>();
+		foreach (GameObject Enemy in EnemyCharacterManager.Instance.CurrentActiveEnemies)
+		{
+			if (Enemy != null && Enemy.activeInHierarchy && Enemy.GetComponent<EnemyCharacterHandler>().Data.IsAlive && !Enemy.GetComponent<EnemyCharacterHandler>().Data.IsHostage)
+			{
+				Targets.Add(Enemy.GetComponentInChildren<Collider>());
+			}
+		}
+		PoliceMissionManager Missions = PoliceMissionManager.Instance;
+		bool IsChase = Missions.ActiveMissionType == PoliceMissionManager.MissionTypes.CarChase_Car || Missions.ActiveMissionType == PoliceMissionManager.MissionTypes.CarChase_Bike;
+		if (Missions.IsInMission && IsChase && Missions.ChaseMissionData[Missions.ActiveMissionId].SpawnedAIVehicle != null)
+		{
+			Targets.Add(Missions.ChaseMissionData[Missions.ActiveMissionId].SpawnedAIVehicle.GetComponentInChildren<Collider>());
+		}
+		return Targets;
 	}
 
 	public void PlayerKnockback(Vector3 Force)

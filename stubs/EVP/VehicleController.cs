@@ -17,5 +17,8 @@ namespace EVP
 		public float maxSpeedForward = 27.78f;
 		public float forceCurveShape = 0.5f;
 		public float tireFriction = 1f;
+		public float steerInput;
+		public float throttleInput;
+		public float brakeInput;
 	}
 }

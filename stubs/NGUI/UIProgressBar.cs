@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UIProgressBar: a value from 0 to 1. A change or ForceUpdate runs onChange (with 'current' set to the bar);
-// letting go of the bar (OnPress(false), as NGUI sends on release) raises onDragFinished.
+// dragging it moves the value; letting go of the bar (OnPress(false), as NGUI sends on release) raises onDragFinished.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -41,6 +41,12 @@ public class UIProgressBar : MonoBehaviour
 		current = this;
 		EventDelegate.Execute(onChange);
 		current = Before;
+	}
+
+	// Dragging the bar's thumb moves the value with the touch: the drag over the bar's width (its widget's).
+	protected void OnDrag(Vector2 delta)
+	{
+		value += delta.x / GetComponent<UIWidget>().width;
 	}
 
 	protected void OnPress(bool isPressed)

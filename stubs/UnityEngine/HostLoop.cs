@@ -1,6 +1,6 @@
 // Host-only entry, not part of the engine's API: runs frames the way the engine's player loop does
 // (Start, FixedUpdate, Update, coroutines, LateUpdate, end of frame, Destroy), delivers
-// OnApplicationQuit, resets the engine between scenes and presses keys. Nothing in src/ calls it.
+// OnApplicationQuit, resets the engine between scenes, presses keys and tilts the device. Nothing in src/ calls it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -64,6 +64,8 @@ namespace UnityEngine
 		}
 
 		public static void PressKey(KeyCode Key) { Input.Press(Key); }
+
+		public static void Tilt(Vector3 Acceleration) { Input.acceleration = Acceleration; }
 	}
 
 	internal static class EngineCore

@@ -1,5 +1,5 @@
 // Stand-in for the engine's input: keys pressed by the host (HostLoop.PressKey) are down for one frame;
-// there is no accelerometer, so acceleration reads zero.
+// acceleration (the accelerometer, in g) reads what the host last tilted the device to (HostLoop.Tilt), zero at start.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,7 +14,7 @@ namespace UnityEngine
 		static HashSet<KeyCode> Queued = new HashSet<KeyCode>(), Down = new HashSet<KeyCode>();
 
 		public static bool GetKeyDown(KeyCode key) { return Down.Contains(key); }
-		public static Vector3 acceleration { get { return Vector3.zero; } }
+		public static Vector3 acceleration { get; internal set; }
 
 		internal static void Press(KeyCode key) { Queued.Add(key); }
 		internal static void BeginFrame()
@@ -26,6 +26,7 @@ namespace UnityEngine
 		{
 			Queued.Clear();
 			Down.Clear();
+			acceleration = Vector3.zero;
 		}
 	}
 }
