@@ -258,7 +258,7 @@ public class Scene
 	private string VehicleInput()
 	{
 		VehicleController Car = Vehicles.GetActiveVehicle().CarScript.SelfVehicleController;
-		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "Vehicle input: throttle {0:0.##}, brake {1:0.##}, steer {2:0.##}", Car.throttleInput, Car.brakeInput, Car.steerInput);
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "Vehicle input: throttle {0:0.##}, brake {1:0.##}, steer {2:0.##}; camera yaw {3:0} degrees, manual height {4:0.#}, zoom {5:0.#}", Car.throttleInput, Car.brakeInput, Math.Round(Car.steerInput, 2) + 0.0, Mathf.DeltaAngle(0f, Cameras.MainCamera.transform.eulerAngles.y), Cameras.ManualHeightChange, Cameras.ManualZoomChange);
 	}
 
 	private string WalkerFacing()
