@@ -127,7 +127,8 @@ public class PlayerHandler : MonoBehaviour
 		List<Collider> Targets = new List<Collider>();
 		foreach (GameObject Enemy in EnemyCharacterManager.Instance.CurrentActiveEnemies)
 		{
-			if (Enemy != null && Enemy.activeInHierarchy && Enemy.GetComponent<EnemyCharacterHandler>().Data.IsAlive && !Enemy.GetComponent<EnemyCharacterHandler>().Data.IsHostage)
+			EnemyCharacterData Data = Enemy != null && Enemy.activeInHierarchy ? Enemy.GetComponent<EnemyCharacterHandler>().Data : null;
+			if (Data != null && Data.IsAlive && !Data.IsHostage)
 			{
 				Targets.Add(Enemy.GetComponentInChildren<Collider>());
 			}
