@@ -77,6 +77,17 @@ public class MenuTests : GameTest
 		Assert.False(S.Save.PlayerAnalytics.DebugMode);
 	}
 
+	[Fact]
+	public void DebugNukeWipesTheMilesDriven()
+	{
+		S.Vehicles.TotalDriveDistance = 12.5f;
+		S.Tap("OptionsMenu");
+		S.Tap("ToggleDebug");
+		S.Tap("DebugNukeDataAndPurchases");
+		Restart();
+		Assert.Equal(0f, S.Vehicles.TotalDriveDistance);
+	}
+
 	// Job 3
 	[Fact]
 	public void ScreenSwitchLogsEachScreenAndShowsOrHidesTheBanner()
@@ -142,6 +153,19 @@ public class MenuTests : GameTest
 		Assert.False(S.Popup.YesContainer.activeSelf);
 		S.Tap("PopupMessageYesButton");
 		Assert.False(S.Popup.Container.activeSelf);
+	}
+
+	[Fact]
+	public void FastGraphicsCheckboxShowsTheSettingOnceThePopupIsAnswered()
+	{
+		S.Tap("OptionsMenu");
+		S.Tap("ToggleFastGraphics");
+		Yes();
+		Assert.Equal("checkmark", Checkbox("ToggleFastGraphics"));
+		Yes();
+		S.Tap("ToggleFastGraphics");
+		Yes();
+		Assert.Equal("cross", Checkbox("ToggleFastGraphics"));
 	}
 
 	// Job 8
@@ -401,7 +425,8 @@ public class MenuTests : GameTest
 	[Fact]
 	public void MusicFadesEndAtTheirTargets()
 	{
-		EnterGame();
+		S.Tap("StartGameMap2");
+		S.Wait(6);
 		S.Player.AdjustPlayerCash(5000);
 		S.Save.PlayerAnalytics.TotalIngamePlayTime = 720;
 		S.Frames(2);

@@ -118,6 +118,17 @@ public class MissionTests : GameTest
 	}
 
 	[Fact]
+	public void Job28_PauseBringsBackTheOfferedJobAndOffersNoOther()
+	{
+		EnterGame();
+		S.Wait(32);
+		S.Tap("PauseGame");
+		S.Tap("UnPauseGame");
+		Assert.True(PromptShown);
+		Assert.Equal(-1, Saved.LastLevelsPrompted[1]);
+	}
+
+	[Fact]
 	public void Job29_AcceptSpawnsSuspectAndStartsTaskOnlyOnArrivalByCarDebugPromptRefusedDuringIt()
 	{
 		EnterGameOffered(Types.Shootout_NoHostages);
@@ -325,6 +336,17 @@ public class MissionTests : GameTest
 		Assert.Equal(1, Saved.TotalJobsCompleted);
 		Assert.Equal(Cash + Reward, S.Player.GetPlayerCash());
 		Assert.False(Saved.ForceStarterMission);
+	}
+
+	[Fact]
+	public void Job33_SelectionShowsTheJobJustCompleted()
+	{
+		Accept(Types.Shootout_NoHostages);
+		S.Tap("DebugCompleteMission");
+		Yes();
+		S.Tap("ShowBikeSelect");
+		Yes();
+		Assert.Equal("1", Label("JobsCompleted"));
 	}
 
 	[Fact]

@@ -1,6 +1,7 @@
 // Stand-in for the engine's input: keys and controller buttons pressed by the host (HostLoop.PressKey) are down
 // for one frame; controllers attached by the host (HostLoop.AttachController) are named, a detached one leaves an
-// empty name as the engine does; there is no accelerometer, so acceleration reads zero.
+// empty name as the engine does; acceleration (the accelerometer, in g) reads what the host last tilted the device
+// to (HostLoop.Tilt), zero at start.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -32,7 +33,7 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return Down.Contains(key); }
 		public static bool GetKey(KeyCode key) { return Down.Contains(key); }
 		public static string[] GetJoystickNames() { return Joysticks.ToArray(); }
-		public static Vector3 acceleration { get { return Vector3.zero; } }
+		public static Vector3 acceleration { get; internal set; }
 
 		internal static void Press(KeyCode key) { Queued.Add(key); }
 		internal static void Attach(string name)
@@ -58,6 +59,7 @@ namespace UnityEngine
 			Queued.Clear();
 			Down.Clear();
 			Joysticks.Clear();
+			acceleration = Vector3.zero;
 		}
 	}
 }
