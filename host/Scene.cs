@@ -132,17 +132,30 @@ public class Scene
 		return Send(Name, Nth, "OnPress", IsDown);
 	}
 
-	private bool Send(string Name, int Nth, string Message, object Value)
+	/// <summary>
+	/// The object a touch meant for that name reaches, or null, saying why.
+	/// </summary>
+	private GameObject Reach(string Name, int Nth)
 	{
 		GameObject Target = Find(Name, Nth);
 		if (Target == null)
 		{
 			Console.WriteLine("No active object named " + Name + (Nth > 1 ? " #" + Nth : string.Empty));
-			return false;
+			return null;
 		}
 		if (!Reachable(Target))
 		{
 			Console.WriteLine(Name + " is behind the popup");
+			return null;
+		}
+		return Target;
+	}
+
+	private bool Send(string Name, int Nth, string Message, object Value)
+	{
+		GameObject Target = Reach(Name, Nth);
+		if (Target == null)
+		{
 			return false;
 		}
 		if (Value == null)
@@ -153,6 +166,65 @@ public class Scene
 		{
 			Target.SendMessage(Message, Value, SendMessageOptions.DontRequireReceiver);
 		}
+		if (Message == "OnClick")
+		{
+			DoubleClick(Target);
+		}
+		Frames(SettleFrames);
+		return true;
+	}
+
+	/// <summary>
+	/// NGUI's double-click time: a click on the object clicked less than this long before is
+	/// followed by OnDoubleClick.
+	/// </summary>
+	public const float DoubleClickTime = 0.35f;
+
+	private GameObject LastClicked;
+	private int LastClickFrame;
+
+	private void DoubleClick(GameObject Target)
+	{
+		if (Target == LastClicked && (Time.frameCount - LastClickFrame) * FrameTime < DoubleClickTime && Target.activeInHierarchy)
+		{
+			Target.SendMessage("OnDoubleClick", SendMessageOptions.DontRequireReceiver);
+		}
+		LastClicked = Target;
+		LastClickFrame = Time.frameCount;
+	}
+
+	/// <summary>
+	/// Pixels a finger moves in one frame of a drag.
+	/// </summary>
+	public const float DragStep = 50f;
+
+	/// <summary>
+	/// A finger put on the object, at the top middle of its widget (a steering wheel's rim), and
+	/// moved by (DX, DY) pixels at DragStep a frame: NGUI's OnDragStart, an OnDrag each frame and
+	/// OnDragEnd, with UICamera's touch statics set as NGUI sets them, then SettleFrames frames. A
+	/// press around it is the player's own (press, drag, release).
+	/// </summary>
+	public bool Drag(string Name, float DX, float DY, int Nth = 1)
+	{
+		GameObject Target = Reach(Name, Nth);
+		if (Target == null)
+		{
+			return false;
+		}
+		UICamera.currentCamera = Game.NGUIUICamera;
+		UICamera.currentTouch = new UICamera.MouseOrTouch();
+		UIWidget Widget = Target.GetComponent<UIWidget>();
+		Vector3 Start = Game.NGUIUICamera.WorldToScreenPoint(Target.transform.position) + Vector3.up * (Widget != null ? Widget.height * 0.5f : 0f);
+		UICamera.lastEventPosition = Start;
+		Target.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+		int Steps = Mathf.Max(1, Mathf.CeilToInt(Mathf.Max(Mathf.Abs(DX), Mathf.Abs(DY)) / DragStep));
+		for (int i = 1; i <= Steps; i++)
+		{
+			UICamera.lastEventPosition = new Vector2(Start.x + DX * i / Steps, Start.y + DY * i / Steps);
+			Target.SendMessage("OnDrag", new Vector2(DX / Steps, DY / Steps), SendMessageOptions.DontRequireReceiver);
+			Frames(1);
+		}
+		Target.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
 		Frames(SettleFrames);
 		return true;
 	}
@@ -163,6 +235,24 @@ public class Scene
 	public void Back()
 	{
 		HostLoop.PressKey(KeyCode.Escape);
+		Frames(SettleFrames);
+	}
+
+	/// <summary>
+	/// A key or controller button, down for the first of SettleFrames frames.
+	/// </summary>
+	public void Key(KeyCode Code)
+	{
+		HostLoop.PressKey(Code);
+		Frames(SettleFrames);
+	}
+
+	/// <summary>
+	/// A game controller of that name attached, or with no name every controller detached.
+	/// </summary>
+	public void Pad(string Name = "")
+	{
+		HostLoop.AttachController(Name);
 		Frames(SettleFrames);
 	}
 
@@ -192,18 +282,20 @@ public class Scene
 
 	/// <summary>
 	/// Whether the object answers that NGUI message: a button only the one its event type names
-	/// (a press, else a click), any other script if it has the method.
+	/// (a press, else a click) and the attack button a press too (held fire); any other script if
+	/// it has the method (a click reaches a double-click handler too, as two taps).
 	/// </summary>
 	private static bool Answers(MonoBehaviour Script, string Message)
 	{
 		ButtonHandler Button = Script as ButtonHandler;
 		if (Button != null)
 		{
-			return (Button.ButtonEventType == ButtonHandler.EventType.OnPress) == (Message == "OnPress") && Message != "OnDrag";
+			bool OnPress = Button.ButtonEventType == ButtonHandler.EventType.OnPress;
+			return Message == "OnPress" ? OnPress || Button.ButtonActionType == Act.WeaponAttack : Message == "OnClick" && !OnPress;
 		}
 		for (Type T = Script.GetType(); T != typeof(MonoBehaviour); T = T.BaseType)
 		{
-			if (Array.Exists(T.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly), Method => Method.Name == Message))
+			if (Array.Exists(T.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly), Method => Method.Name == Message || (Message == "OnClick" && Method.Name == "OnDoubleClick")))
 			{
 				return true;
 			}
@@ -220,6 +312,10 @@ public class Scene
 			if (Answers(Script, Message) && Reachable(Script.gameObject) && Listed.Add(Script.gameObject))
 			{
 				Text.Append(' ').Append(ShortName(Script.gameObject));
+				if (Script is ToggleButtonHandler && Message == "OnClick")
+				{
+					Text.Append('(').Append(((ToggleButtonHandler)Script).CheckCrossSprite.spriteName).Append(')');
+				}
 			}
 		}
 		Text.AppendLine();
@@ -227,7 +323,7 @@ public class Scene
 
 	/// <summary>
 	/// The active screens, the text of every active label, and the names that tap, press and
-	/// drag reach.
+	/// drag reach (a checkbox with its sprite).
 	/// </summary>
 	public string Look()
 	{
@@ -244,6 +340,10 @@ public class Scene
 			Text.Append(" +Popup");
 		}
 		Text.AppendLine();
+		if (Screens.IsIngame())
+		{
+			Text.AppendLine(Game.IsInVehicleMode ? VehicleInput() : WalkerFacing());
+		}
 		foreach (UILabel Widget in UnityEngine.Object.FindObjectsOfType<UILabel>())
 		{
 			Text.Append("  ").Append(Widget.name).Append(": ").AppendLine(Widget.text.Replace("\n", "\\n"));
@@ -252,6 +352,17 @@ public class Scene
 		ListReach(Text, "Press:", "OnPress");
 		ListReach(Text, "Drag:", "OnDrag");
 		return Text.ToString();
+	}
+
+	private string VehicleInput()
+	{
+		VehicleController Car = Vehicles.GetActiveVehicle().CarScript.SelfVehicleController;
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "Vehicle input: throttle {0:0.##}, brake {1:0.##}, steer {2:0.##}; camera yaw {3:0} degrees, manual height {4:0.#}, zoom {5:0.#}", Car.throttleInput, Car.brakeInput, Math.Round(Car.steerInput, 2) + 0.0, Mathf.DeltaAngle(0f, Cameras.MainCamera.transform.eulerAngles.y), Cameras.ManualHeightChange, Cameras.ManualZoomChange);
+	}
+
+	private string WalkerFacing()
+	{
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "On foot: facing {0:0} degrees, eye pitch {1:0} degrees", Walker.transform.eulerAngles.y, Mathf.DeltaAngle(0f, Walker.CameraTransform.localEulerAngles.x));
 	}
 
 	/// <summary>
@@ -283,7 +394,37 @@ public class Scene
 			case "press": Press(Arg, true, Nth); break;
 			case "release": Press(Arg, false, Nth); break;
 			case "back": Back(); break;
+			case "pad": Pad(Words.Length > 1 ? Words[1].Trim() : string.Empty); break;
+			case "key":
+				KeyCode Code;
+				if (Enum.TryParse(Arg, out Code))
+				{
+					Key(Code);
+				}
+				else
+				{
+					Console.WriteLine("key needs a key name: " + string.Join(", ", Enum.GetNames(typeof(KeyCode))));
+				}
+				break;
 			case "look": Console.Write(Look()); break;
+			case "drag":
+			case "tilt":
+				float[] Numbers;
+				string DragName = Words[0] == "drag" && NameAndNth.Length == 3 ? NameAndNth[0] : null;
+				if (!Parse(NameAndNth, DragName != null ? 1 : 0, out Numbers))
+				{
+					Console.WriteLine("drag NAME DX DY (pixels) or tilt X Y Z (in g), e.g. drag LookArea 300 0");
+				}
+				else if (DragName != null)
+				{
+					Drag(DragName, Numbers[0], Numbers[1]);
+				}
+				else
+				{
+					HostLoop.Tilt(new Vector3(Numbers[0], Numbers[1], Numbers[2]));
+					Frames(SettleFrames);
+				}
+				break;
 			case "quit": return false;
 			case "wait":
 				if (float.TryParse(Arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out Seconds))
@@ -295,9 +436,25 @@ public class Scene
 					Console.WriteLine("wait needs seconds, e.g. wait 2.5");
 				}
 				break;
-			default: Console.WriteLine("Commands: tap NAME [N], press NAME [N], release NAME [N], back, wait SECONDS, look, quit"); break;
+			default: Console.WriteLine("Commands: tap NAME [N], press NAME [N], release NAME [N], drag NAME DX DY, tilt X Y Z, back, pad [NAME], key NAME, wait SECONDS, look, quit"); break;
 		}
 		return true;
+	}
+
+	/// <summary>
+	/// The numbers of a command, from the word at First on; false unless there are three in all.
+	/// </summary>
+	private static bool Parse(string[] Words, int First, out float[] Numbers)
+	{
+		Numbers = new float[Words.Length - First];
+		for (int i = 0; i < Numbers.Length; i++)
+		{
+			if (!float.TryParse(Words[First + i], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out Numbers[i]))
+			{
+				return false;
+			}
+		}
+		return Words.Length == 3;
 	}
 
 	/// <summary>
@@ -544,6 +701,7 @@ public class Scene
 		CreateUI(MoreCoins, IngameLabels);
 		SetVehicleContent();
 		SetWeapons();
+		CreateControllerParts();
 	}
 
 	private Camera MainCamera;
@@ -1052,6 +1210,10 @@ public class Scene
 	{
 		GameObject Ingame = ScreenOf(ScreenManager.ScreenType.Ingame);
 		Cameras.IngameUIPanel = Add<UIPanel>(Ingame);
+		UIWidget LookArea = Add<UIWidget>("LookArea", Ingame);
+		LookArea.width = Screen.width;
+		LookArea.height = Screen.height;
+		Add<LookDragHandler>(LookArea.gameObject);
 		Buttons(Ingame, Act.PauseGame, Act.AboutStatusWarnings);
 		Cameras.DebugTimescaleLabel = Label("DebugTimescale", Ingame, "", false);
 		Game.DebugButtons.Add(Cameras.DebugTimescaleLabel.gameObject);
@@ -1075,6 +1237,7 @@ public class Scene
 		Player.MoneyUIVehicleLabel = Label("Money", DrivingUI);
 		IngameLabels.Labels.Add(Label("SirenLabel", DrivingUI));
 		Fuel.FuelContainer = Add<UISprite>("FuelGauge", DrivingUI).gameObject;
+		Fuel.FuelLabel = Label("FuelLevel", Fuel.FuelContainer);
 		GameObject Status = Make("VehicleStatus", DrivingUI);
 		foreach (FieldInfo Field in typeof(VehicleStatusUIParts).GetFields())
 		{
@@ -1091,8 +1254,16 @@ public class Scene
 			}
 		}
 		Game.ButtonPressControlsContainer = Make("ButtonControls", DrivingUI);
+		// The pedals serve every control method; the turn buttons only the button controls
+		foreach (VehicleAccelButtonManager.Type Pedal in Enum.GetValues(typeof(VehicleAccelButtonManager.Type)))
+		{
+			GameObject PedalParent = Pedal <= VehicleAccelButtonManager.Type.Break ? DrivingUI : Game.ButtonPressControlsContainer;
+			Add<VehicleAccelButtonHandler>(Add<UISprite>(Pedal == VehicleAccelButtonManager.Type.Break ? "Brake" : Pedal.ToString(), PedalParent).gameObject).ButtonType = Pedal;
+		}
 		Game.ButtonSteerControlsContainer = Make("SteeringControls", DrivingUI, false);
-		Add<SteeringWheel>("SteeringWheel", Game.ButtonSteerControlsContainer);
+		UISprite WheelSprite = Sprite("SteeringWheel", Game.ButtonSteerControlsContainer);
+		WheelSprite.width = WheelSprite.height = 256;
+		Add<SteeringWheel>(WheelSprite.gameObject);
 		Game.TiltControlsContainer = Make("TiltControls", DrivingUI, false);
 		Game.RightHandedObjects.Add(Make("RightHandedLayout", DrivingUI));
 		Game.LeftHandedObjects.Add(Make("LeftHandedLayout", DrivingUI, false));
@@ -1227,8 +1398,63 @@ public class Scene
 			Toggle.CheckCrossSprite = Sprite("CheckCross", Toggle.gameObject);
 		}
 		GameObject Bar = Make("SensitivityBar", Options);
+		Add<UIWidget>(Bar).width = 400;
 		Add<UIScrollBar>(Bar);
 		Add<SensitivityBarHandler>(Bar);
+	}
+
+	/// <summary>
+	/// What a game controller or the keyboard uses: the job prompt's Accept and Decline labels, the
+	/// hints that name the button to press, the controller-only and touch-only objects GameManager
+	/// swaps, and a highlight on each screen a controller must get through.
+	/// </summary>
+	private void CreateControllerParts()
+	{
+		foreach (Act Type in new[] { Act.AcceptMission, Act.DeclineMission })
+		{
+			UILabel Prompt = Label(Type + "Prompt", Missions.MissionPromptContainer.transform.Find(Type.ToString()).gameObject, "", false);
+			Add<ControllerPrompt>(Prompt.gameObject).Action = Type == Act.AcceptMission ? ControllerPrompt.ButtonAction.AcceptMission : ControllerPrompt.ButtonAction.DeclineMission;
+			Game.ControllerInputEnableObjects.Add(Prompt.gameObject);
+		}
+		Game.ControllerInputEnableObjects.Add(BikeSelection.BikePriceLabelController.transform.parent.gameObject);
+		Game.ControllerInputEnableObjects.Add(Offer.priceLabelController.transform.parent.gameObject);
+		Game.ControllerInputDisableObjects.AddRange(new[] { Game.ButtonPressControlsContainer, Game.ButtonSteerControlsContainer, Game.TiltControlsContainer, BikeSelection.BikePriceLabelTouch.gameObject, BikeSelection.BikeBonusLabelTouch.gameObject, Offer.priceLabelTouch.gameObject });
+
+		// The hints the mission shows by id: 1 get out for the shootout, 3 back in after a job done, 4 after one failed
+		string[] Hints = { "Press [KEY] to get out and take down the suspect!", "Job done! Press [KEY] to get back in the car.", "Job failed! Press [KEY] to get back in the car." };
+		int[] HintIds = { 1, 3, 4 };
+		ControllerButtonPromptTutorial.PromptType[] HintTypes = { ControllerButtonPromptTutorial.PromptType.GetOut, ControllerButtonPromptTutorial.PromptType.GetBackInPass, ControllerButtonPromptTutorial.PromptType.GetBackInFail };
+		for (int i = 0; i < Hints.Length; i++)
+		{
+			GameObject Hint = Missions.TutorialsController[HintIds[i]];
+			Add<UILabel>(Hint).text = Hints[i];
+			Add<ControllerButtonPromptTutorial>(Hint).Type = HintTypes[i];
+		}
+
+		GameObject Options = ScreenOf(ScreenManager.ScreenType.Options);
+		Highlight(ScreenOf(ScreenManager.ScreenType.Menu), ScreenManager.ScreenType.Menu);
+		Highlight(Options, ScreenManager.ScreenType.Options).Buttons.Add(new ScreenButtons { ButtonSprite = Add<UISprite>(Options.transform.Find("SensitivityBar").gameObject), IsTurnSensitivity = true });
+		Highlight(ScreenOf(ScreenManager.ScreenType.BikeSelect), ScreenManager.ScreenType.BikeSelect, Act.SelectBike);
+		Highlight(ScreenOf(ScreenManager.ScreenType.ControlSelectAdvanced), ScreenManager.ScreenType.ControlSelectAdvanced);
+		Highlight(Popup.Container, ScreenManager.ScreenType.Unknown).IsPopupMessage = true;
+	}
+
+	/// <summary>
+	/// A controller highlight over the buttons of that object (those of the given actions, or all
+	/// that are shown), in the order they were made.
+	/// </summary>
+	private static ScreenOptionHighlightHandler Highlight(GameObject ScreenObj, ScreenManager.ScreenType Type, params Act[] Only)
+	{
+		ScreenOptionHighlightHandler Handler = Add<ScreenOptionHighlightHandler>(ScreenObj);
+		Handler.ScreenType = Type;
+		foreach (ButtonHandler Option in ScreenObj.GetComponentsInChildren<ButtonHandler>(true))
+		{
+			if (Only.Length == 0 ? Option.gameObject.activeSelf : Array.IndexOf(Only, Option.ButtonActionType) >= 0)
+			{
+				Handler.Buttons.Add(new ScreenButtons { ButtonSprite = Option.GetComponent<UISprite>(), ButtonEvent = Option });
+			}
+		}
+		return Handler;
 	}
 
 	private void CreatePopup(GameObject UIObj)

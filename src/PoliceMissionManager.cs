@@ -690,8 +690,8 @@ public class PoliceMissionManager : MonoBehaviour
             {
                 TimeSinceLastMissionPrompt += Time.deltaTime;
 
-                // No prompt is offered within 5 seconds of unpausing.
-                if (GameManager.Instance.TimeSincePaused >= 5f)
+                // No prompt is offered while paused or within 5 seconds of unpausing.
+                if (GameManager.Instance.TimeSincePaused >= 5f && !GameManager.Instance.IsPaused)
                 {
                     // A job is offered 45 s after the last prompt, or 70 s if the last one was
                     // declined. The very first offer of a session comes at 30 s.
@@ -1323,7 +1323,8 @@ public class PoliceMissionManager : MonoBehaviour
             HideTutorials();
 
             // Setting 70 meets both prompt thresholds, so a new prompt can fire on the next
-            // eligible frame unless TempUnhidePrompt restores this one first.
+            // eligible frame unless TempUnhidePrompt restores this one first (no prompt is
+            // offered while paused).
             TimeSinceLastMissionPrompt = 70f;
             IsTempMissionPromptHidden = true;
         }
@@ -1964,6 +1965,7 @@ public class PoliceMissionManager : MonoBehaviour
         // Jobs are counted before the reward is computed, so the first completion already gets a
         // 5% bonus.
         TotalJobsCompleted++;
+        SaveDataManager.Instance.PlayerAnalytics.TotalJobsCompleted = TotalJobsCompleted;
 
         float Reward = 0f;
         switch (ActiveMissionType)
@@ -2038,7 +2040,6 @@ public class PoliceMissionManager : MonoBehaviour
                 break;
         }
 
-        SaveDataManager.Instance.PlayerAnalytics.TotalJobsCompleted = TotalJobsCompleted;
         if (SaveDataManager.Instance.PlayerAnalytics.ForceStarterMission)
             SaveDataManager.Instance.PlayerAnalytics.ForceStarterMission = false;
 

@@ -38,6 +38,14 @@ public abstract class GameTest : IDisposable
 		S.Tap("StartGameMap1");
 		S.Tap("SelectBike");
 		S.Wait(6);
+		ChooseControls();
+	}
+
+	/// <summary>
+	/// The buttons chosen as the controls, when the first entry asks.
+	/// </summary>
+	protected void ChooseControls()
+	{
 		if (Shown(ScreenManager.ScreenType.ControlSelectAdvanced))
 		{
 			S.Tap("SelectJoystickControls");

@@ -77,6 +77,17 @@ public class MenuTests : GameTest
 		Assert.False(S.Save.PlayerAnalytics.DebugMode);
 	}
 
+	[Fact]
+	public void DebugNukeWipesTheMilesDriven()
+	{
+		S.Vehicles.TotalDriveDistance = 12.5f;
+		S.Tap("OptionsMenu");
+		S.Tap("ToggleDebug");
+		S.Tap("DebugNukeDataAndPurchases");
+		Restart();
+		Assert.Equal(0f, S.Vehicles.TotalDriveDistance);
+	}
+
 	// Job 3
 	[Fact]
 	public void ScreenSwitchLogsEachScreenAndShowsOrHidesTheBanner()
@@ -143,6 +154,19 @@ public class MenuTests : GameTest
 		Assert.False(S.Popup.YesContainer.activeSelf);
 		S.Tap("PopupMessageYesButton");
 		Assert.False(S.Popup.Container.activeSelf);
+	}
+
+	[Fact]
+	public void FastGraphicsCheckboxShowsTheSettingOnceThePopupIsAnswered()
+	{
+		S.Tap("OptionsMenu");
+		S.Tap("ToggleFastGraphics");
+		Yes();
+		Assert.Equal("checkmark", Checkbox("ToggleFastGraphics"));
+		Yes();
+		S.Tap("ToggleFastGraphics");
+		Yes();
+		Assert.Equal("cross", Checkbox("ToggleFastGraphics"));
 	}
 
 	// Job 8
@@ -362,7 +386,7 @@ public class MenuTests : GameTest
 		Assert.Equal("About Status Warnings", S.Popup.TitleLabel.text);
 	}
 
-	// Job 14: no controller is attached, so only the touch-mode answer can be reached
+	// Job 14: with no controller in use, the pause highlight is cleared
 	[Fact]
 	public void PadHighlightIsClearedEachTimeThePauseScreenOpensInTouchMode()
 	{
@@ -405,7 +429,9 @@ public class MenuTests : GameTest
 	[Fact]
 	public void MusicFadesEndAtTheirTargets()
 	{
-		EnterGame();
+		S.Tap("StartGameMap2");
+		S.Wait(6);
+		ChooseControls();
 		S.Player.AdjustPlayerCash(5000);
 		S.Save.PlayerAnalytics.TotalIngamePlayTime = 720;
 		S.Frames(2);

@@ -19,7 +19,9 @@ public class MoneyTests : GameTest
 	public void VehiclesPopupComesAfterTwelveMinutesWithFiveThousandAndOpensSelectionOnce()
 	{
 		S.Player.AdjustPlayerCash(4500);
-		EnterGame();
+		S.Tap("StartGameMap2");
+		S.Wait(6);
+		ChooseControls();
 		S.Wait(700);
 		Assert.Equal(string.Empty, PopupTitle());
 		S.Wait(25);

@@ -151,6 +151,19 @@ public class VehicleSelectTests : GameTest
 	}
 
 	[Fact]
+	public void MoreVehiclesHintIsNotShownOnceTheSelectionWasOpened()
+	{
+		S.Tap("StartGameMap1");
+		Restart();
+		S.Tap("StartGameMap2");
+		S.Wait(6);
+		S.Player.AdjustPlayerCash(5000);
+		S.Save.PlayerAnalytics.TotalIngamePlayTime = 720f;
+		S.Wait(1);
+		Assert.False(S.Popup.Container.activeSelf);
+	}
+
+	[Fact]
 	public void BuyVehicleWithGameMoneyUnlocksItTakesCashAndIsSaved()
 	{
 		S.Player.AdjustPlayerCash(2000);
@@ -177,6 +190,19 @@ public class VehicleSelectTests : GameTest
 		Assert.True(Shown(ST.Ingame));
 		Assert.Equal(1, S.Vehicles.ActiveVehicleId);
 		Assert.True(S.Vehicles.Vehicles[1].Container.activeSelf);
+	}
+
+	[Fact]
+	public void BuyVehicleIsCountedInTheSelectionAnalytics()
+	{
+		S.Player.AdjustPlayerCash(2000);
+		S.Tap("StartGameMap1");
+		S.Tap("BikeSelectRight");
+		S.Tap("SelectBike");
+		Yes();
+		Yes();
+		S.Tap("SelectBike");
+		Assert.Contains("Event: Vehicle Selection General | BROWSED[1] EQUIPPED_ID[1] PURCHASE_ATTEMPTS[1] SUCCESSFUL_PURCHASES[1] |  | 0", S.Analytics.Logged);
 	}
 
 	[Fact]

@@ -1,6 +1,6 @@
 // Host-only entry, not part of the engine's API: runs frames the way the engine's player loop does
 // (Start, FixedUpdate, Update, coroutines, LateUpdate, end of frame, Destroy), delivers
-// OnApplicationQuit, resets the engine between scenes and presses keys. Nothing in src/ calls it.
+// OnApplicationQuit, resets the engine between scenes, presses keys, attaches controllers and tilts the device. Nothing in src/ calls it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -65,6 +65,9 @@ namespace UnityEngine
 		}
 
 		public static void PressKey(KeyCode Key) { Input.Press(Key); }
+		public static void AttachController(string Name) { Input.Attach(Name); }
+
+		public static void Tilt(Vector3 Acceleration) { Input.acceleration = Acceleration; }
 	}
 
 	internal static class EngineCore
@@ -236,11 +239,12 @@ namespace UnityEngine
 			}
 		}
 
+		// As in the engine, a behaviour enabled during the pass joins it from the next one
 		internal static void CallAll(string name)
 		{
-			foreach (Behaviour B in Behaviours.ToArray())
+			foreach (Behaviour B in Behaviours.FindAll(Each => Each.Started && Each.EnableCalled))
 			{
-				if (B.Started && B.EnableCalled && !B.Destroyed) Call(B, name);
+				if (B.EnableCalled && !B.Destroyed) Call(B, name);
 			}
 		}
 
