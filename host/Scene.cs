@@ -322,8 +322,9 @@ public class Scene
 	}
 
 	/// <summary>
-	/// The active screens, the text of every active label, and the names that tap, press and
-	/// drag reach (a checkbox with its sprite).
+	/// The active screens, the driven car (inputs, place, heading) or the walker, the GPS arrow
+	/// while shown, the text of every active label, and the names that tap, press and drag reach
+	/// (a checkbox with its sprite).
 	/// </summary>
 	public string Look()
 	{
@@ -342,7 +343,12 @@ public class Scene
 		Text.AppendLine();
 		if (Screens.IsIngame())
 		{
-			Text.AppendLine(Game.IsInVehicleMode ? VehicleInput() : WalkerFacing());
+			Text.Append(Game.IsInVehicleMode ? VehicleInput() : WalkerFacing());
+			if (Missions.MissionArrowContainer.activeInHierarchy)
+			{
+				Text.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "; GPS arrow {0:0} degrees", Math.Round(Mathf.DeltaAngle(0f, Missions.MissionArrowTransform.localEulerAngles.z)) + 0.0);
+			}
+			Text.AppendLine();
 		}
 		foreach (UILabel Widget in UnityEngine.Object.FindObjectsOfType<UILabel>())
 		{
@@ -357,7 +363,7 @@ public class Scene
 	private string VehicleInput()
 	{
 		VehicleController Car = Vehicles.GetActiveVehicle().CarScript.SelfVehicleController;
-		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "Vehicle input: throttle {0:0.##}, brake {1:0.##}, steer {2:0.##}; camera yaw {3:0} degrees, manual height {4:0.#}, zoom {5:0.#}", Car.throttleInput, Car.brakeInput, Math.Round(Car.steerInput, 2) + 0.0, Mathf.DeltaAngle(0f, Cameras.MainCamera.transform.eulerAngles.y), Cameras.ManualHeightChange, Cameras.ManualZoomChange);
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "Vehicle input: throttle {0:0.##}, brake {1:0.##}, steer {2:0.##}; at x {6:0.0}, z {7:0.0}, heading {8:0} degrees; camera yaw {3:0} degrees, manual height {4:0.#}, zoom {5:0.#}", Car.throttleInput, Car.brakeInput, Math.Round(Car.steerInput, 2) + 0.0, Mathf.DeltaAngle(0f, Cameras.MainCamera.transform.eulerAngles.y), Cameras.ManualHeightChange, Cameras.ManualZoomChange, Math.Round(Car.transform.position.x, 1) + 0.0, Math.Round(Car.transform.position.z, 1) + 0.0, Math.Round(Mathf.DeltaAngle(0f, Car.transform.eulerAngles.y)) + 0.0);
 	}
 
 	private string WalkerFacing()
@@ -734,6 +740,8 @@ public class Scene
 			Data.Container = Car;
 			Data.SelfRigidbody = Add<Rigidbody>(Car);
 			Data.SelfRigidbody.mass = 1500f;
+			// The body's collider: what meets the pickups and the pond
+			Box(Car, new Vector3(2f, 1.5f, 4.5f));
 			VehicleController Controller = Add<VehicleController>(Car);
 			Controller.maxSpeedForward = VehicleTopSpeeds[i];
 			Controller.forceCurveShape = 0.4f + 0.2f * i;
@@ -875,6 +883,11 @@ public class Scene
 		{
 			Pickup.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
 		}
+
+		// A pond beside the road out of the station: a car driven in hydrolocks
+		GameObject Pond = Make("Pond", Map, new Vector3(-30f, 0f, 40f));
+		Pond.layer = LayerMask.NameToLayer("Water");
+		Box(Pond, new Vector3(20f, 1f, 20f)).isTrigger = true;
 
 		List<UnfreezeOnCollision> Crates = new List<UnfreezeOnCollision>();
 		for (int i = 0; i < 3; i++)

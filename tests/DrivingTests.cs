@@ -4,8 +4,6 @@ using Xunit;
 
 public class DrivingTests : GameTest
 {
-	private const float MphPerUnit = 2.23694f * 0.75f;
-
 	private VehicleData Car
 	{
 		get { return S.Vehicles.GetActiveVehicle(); }
@@ -14,11 +12,6 @@ public class DrivingTests : GameTest
 	private VehicleStatusData Damage
 	{
 		get { return S.Vehicles.GetActiveVehicleSaveData().VehicleDamage; }
-	}
-
-	private void SetSpeedMph(float Mph)
-	{
-		Car.CarScript.SelfVehicleController.speed = Mph / MphPerUnit;
 	}
 
 	private static string Popup()
@@ -71,17 +64,24 @@ public class DrivingTests : GameTest
 
 		Object.Destroy(Wall);
 		S.Frames(1);
-		SetSpeedMph(12f);
+		S.Press("Accelerator", true);
+		S.Wait(0.5f);
+		S.Press("Accelerator", false);
+		Assert.InRange(S.Vehicles.GetSpeed(), 5f, 12.5f);
 		S.Tap("ExitVehicle");
 		Assert.False(S.Game.IsInVehicleMode);
 		Assert.Equal(1f, S.Fuel.RemainingHealth);
 
 		S.Tap("EnterVehicle");
-		SetSpeedMph(40f);
+		S.Press("Accelerator", true);
+		S.Wait(3f);
+		S.Press("Accelerator", false);
+		float Mph = S.Vehicles.GetSpeed();
+		Assert.True(Mph > 30f);
 		S.Tap("ExitVehicle");
-		Assert.Equal(0.98f, S.Fuel.RemainingHealth, 3);
+		Assert.Equal(1f - Mph / 2000f, S.Fuel.RemainingHealth, 3);
 		Restart();
-		Assert.Equal(0.98f, S.Save.PlayerAnalytics.PlayerHealth, 3);
+		Assert.Equal(1f - Mph / 2000f, S.Save.PlayerAnalytics.PlayerHealth, 3);
 	}
 
 	[Fact]
@@ -100,24 +100,30 @@ public class DrivingTests : GameTest
 	}
 
 	[Fact]
-	public void SpeedometerAndMileageShowWhileDrivingAndMilesAreSavedForTheVehicle()
+	public void AcceleratorDrivesTheCarUpToTopSpeedCountingMilesAndFuelAndItRollsToAStopWhenLetGo()
 	{
 		EnterGame();
-		SetSpeedMph(60f);
-		S.Wait(6f);
-		Assert.Equal("60 mph", Label("Speedometer"));
+		S.Press("Accelerator", true);
+		S.Wait(8f);
+		Assert.Equal("75 mph", Label("Speedometer"));
 		Assert.Equal("0.10mi", Label("DriveDistance"));
+		Assert.InRange(S.Fuel.RemainingFuel, 0.985f, 0.995f);
+		S.Press("Accelerator", false);
+		S.Wait(15f);
+		Assert.Equal("0 mph", Label("Speedometer"));
+		Assert.True(Car.Container.transform.position.z > 400f);
+		float Miles = S.Vehicles.TotalDriveDistance;
 		Restart();
-		Assert.Equal(0.1f, S.Save.PlayerVehicleData[0].MilesDriven, 2);
+		Assert.Equal(Miles, S.Save.PlayerVehicleData[0].MilesDriven, 3);
 		Assert.Equal(0f, S.Save.PlayerVehicleData[1].MilesDriven);
-		Assert.Equal(0.1f, S.Vehicles.TotalDriveDistance, 2);
+		Assert.Equal(Miles, S.Vehicles.TotalDriveDistance, 3);
 	}
 
 	[Fact]
 	public void FuelDrainsWhileDrivingAndEmptyTankStopsTheGameUntilRefuelled()
 	{
 		EnterGame();
-		SetSpeedMph(60f);
+		S.Press("Accelerator", true);
 		S.Wait(3f);
 		Assert.InRange(S.Fuel.RemainingFuel, 0.99f, 0.999f);
 		S.Fuel.RemainingFuel = 0.002f;
@@ -153,9 +159,9 @@ public class DrivingTests : GameTest
 		IAB_Manager.CompletePurchaseForTest("coinpack1_activeprice");
 		S.Tap("PopupMessageYesButton");
 		Assert.False(S.Game.IsPaused);
-		SetSpeedMph(60f);
+		S.Press("Accelerator", true);
 		S.Wait(3f);
-		Assert.Equal("0.05mi", Label("DriveDistance"));
+		Assert.True(S.Vehicles.TotalDriveDistance > 0.01f);
 		Assert.Equal(1f, S.Fuel.RemainingFuel);
 	}
 
@@ -184,7 +190,7 @@ public class DrivingTests : GameTest
 	public void CollisionDamageIsSplitByAngleIgnoresRepeatsForASecondAndIsSaved()
 	{
 		EnterGame();
-		SetSpeedMph(30f);
+		S.Press("Accelerator", true);
 		S.Wait(1f);
 		S.Vehicles.DamageVehicle(0f, 0.3f, true);
 		S.Vehicles.DamageVehicle(0f, 0.3f, true);
@@ -229,16 +235,19 @@ public class DrivingTests : GameTest
 		EnterGame();
 		SmashFront();
 		float EngineBefore = Damage.Engine;
-		Car.CarScript.SelfVehicleController.speed = Car.CarScript.GetRawMaxSpeed();
-		S.Wait(21f);
+		S.Press("Accelerator", true);
+		S.Wait(25f);
 		Assert.True(Damage.EngineTemperature >= 100f);
 		Assert.StartsWith("Tip: [c]The engine is overheating![/c]", Label("IngameMessage"));
 		Assert.True(S.Vehicles.VehicleStatusUI.TemperatureWarningTween.enabled);
 		Assert.True(Damage.Engine < EngineBefore);
 		Assert.True(S.Save.PlayerAnalytics.HasHadEngineTemperatureHint);
 
-		SetSpeedMph(0f);
-		S.Wait(2f);
+		S.Press("Accelerator", false);
+		S.Press("Brake", true);
+		S.Wait(4f);
+		S.Press("Brake", false);
+		S.Wait(5f);
 		Assert.False(S.Vehicles.VehicleStatusUI.TemperatureWarningTween.enabled);
 	}
 

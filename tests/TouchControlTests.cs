@@ -21,18 +21,18 @@ public class TouchControlTests : GameTest
 		S.Press("Accelerator", true);
 		Assert.Equal(1f, Car().throttleInput);
 		Assert.Equal(0f, Car().brakeInput);
+		S.Wait(1f);
 		S.Press("Accelerator", false);
 		Assert.Equal(0f, Car().throttleInput);
 
 		// Rolling forward the brake pedal brakes; stopped, it reverses
-		Car().speed = 10f;
 		S.Press("Brake", true);
 		Assert.Equal(1f, Car().brakeInput);
 		Assert.Equal(0f, Car().throttleInput);
-		Car().speed = 0f;
-		S.Frames(1);
+		S.Wait(1f);
 		Assert.Equal(0f, Car().brakeInput);
 		Assert.Equal(-1f, Car().throttleInput);
+		Assert.True(Car().speed < 0f);
 		S.Press("Brake", false);
 
 		S.Press("LeftTurn", true);

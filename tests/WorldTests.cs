@@ -110,12 +110,13 @@ public class WorldTests : GameTest
 		Rigidbody Other = Scene.Find("Crate1").GetComponent<Rigidbody>();
 		Assert.True(Crate.isKinematic);
 		Rigidbody Car = S.Vehicles.GetActiveVehicle().SelfRigidbody;
-		Car.velocity = new Vector3(0f, 0f, 12f);
-		S.Frames(3);
+		S.Press("Accelerator", true);
+		Vector3 Moving = Car.velocity;
+		Assert.True(Moving.z > 0f);
 		Car.velocity = Vector3.zero;
 		Crate.SendMessage("OnCollisionEnter", HitBy(CarBody()));
 		Assert.False(Crate.isKinematic);
-		Assert.Equal(new Vector3(0f, 0f, 12f), Car.velocity);
+		Assert.Equal(Moving, Car.velocity);
 		Other.SendMessage("OnCollisionEnter", HitBy(S.Walker.GetComponent<Collider>()));
 		Assert.True(Other.isKinematic);
 	}

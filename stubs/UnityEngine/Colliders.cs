@@ -1,6 +1,6 @@
 // Stand-in for the engine's colliders: shapes placed by their transform, giving world bounds and the ray and
-// distance tests Physics uses. Boxes are oriented boxes, spheres and capsule distances are exact; capsule,
-// mesh and wheel rays use the world bounds.
+// distance tests Physics uses. Boxes are oriented boxes, spheres and capsule distances are exact; a mesh meets rays
+// as its own box turned with it; capsule and wheel rays use the world bounds.
 using System;
 
 namespace UnityEngine
@@ -159,6 +159,17 @@ namespace UnityEngine
 				}
 				return Result;
 			}
+		}
+
+		// The ray meets the mesh's own box, turned and placed with the object, so it passes beside a turned car.
+		internal override bool RayEnter(Vector3 origin, Vector3 dir, out float t, out Vector3 normal)
+		{
+			if (sharedMesh == null) return base.RayEnter(origin, dir, out t, out normal);
+			Vector3 O = transform.InverseTransformPoint(origin);
+			Vector3 D = transform.InverseTransformPoint(origin + dir) - O;
+			if (!Physics.RayBox(O, D, sharedMesh.bounds.min, sharedMesh.bounds.max, out t, out normal)) return false;
+			normal = (transform.rotation * normal).normalized;
+			return true;
 		}
 	}
 

@@ -1,8 +1,8 @@
 // Stand-in for the engine's physics queries: Raycast and CheckSphere test the enabled colliders of active objects
 // (boxes as oriented boxes, spheres as spheres, the rest by their world bounds), honouring the layer mask.
-// Nothing is moved and no collision message is raised. At each physics step a collider on a kinematic rigidbody
-// (one the game moves by code, as the walking player) gets, with the trigger collider it comes to overlap or leaves
-// by bounds, OnTriggerEnter or OnTriggerExit, as the engine sends them.
+// Nothing is moved and no collision message is raised. At each physics step a solid collider on any rigidbody (the
+// walking player, the driven car, traffic) gets, with the trigger collider it comes to overlap or leaves by bounds,
+// OnTriggerEnter or OnTriggerExit, as the engine sends them.
 using System;
 using System.Collections.Generic;
 
@@ -69,40 +69,52 @@ namespace UnityEngine
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
 
-		internal static List<KeyValuePair<Collider, Collider>> Touching = new List<KeyValuePair<Collider, Collider>>();
+		internal static HashSet<(Collider, Collider)> Touching = new HashSet<(Collider, Collider)>();
 
+		// One pass sorts the colliders into movers (solid, on a rigidbody) and triggers, so the cost is movers times triggers.
 		internal static void SendTriggers()
 		{
 			Collider[] All = Object.FindObjectsOfType<Collider>();
-			List<KeyValuePair<Collider, Collider>> Now = new List<KeyValuePair<Collider, Collider>>();
-			foreach (Collider Mover in All)
+			List<Collider> Movers = new List<Collider>(), Triggers = new List<Collider>();
+			List<Bounds> MoverBounds = new List<Bounds>(), TriggerBounds = new List<Bounds>();
+			foreach (Collider C in All)
 			{
-				Rigidbody Body = Mover.attachedRigidbody;
-				if (!Mover.enabled || Mover.isTrigger || Body == null || !Body.isKinematic) continue;
-				foreach (Collider Trigger in All)
+				if (!C.enabled) continue;
+				if (C.isTrigger)
 				{
-					if (Trigger.enabled && Trigger.isTrigger && Trigger.attachedRigidbody != Body && Mover.bounds.Intersects(Trigger.bounds))
-					{
-						Now.Add(new KeyValuePair<Collider, Collider>(Mover, Trigger));
-					}
+					Triggers.Add(C);
+					TriggerBounds.Add(C.bounds);
+				}
+				else if (C.attachedRigidbody != null)
+				{
+					Movers.Add(C);
+					MoverBounds.Add(C.bounds);
 				}
 			}
-			foreach (KeyValuePair<Collider, Collider> Pair in Now)
+			HashSet<(Collider, Collider)> Now = new HashSet<(Collider, Collider)>();
+			for (int m = 0; m < Movers.Count; m++)
 			{
-				if (!Touching.Contains(Pair)) SendTrigger(Pair, "OnTriggerEnter");
+				Rigidbody Body = Movers[m].attachedRigidbody;
+				for (int t = 0; t < Triggers.Count; t++)
+				{
+					if (!MoverBounds[m].Intersects(TriggerBounds[t]) || Triggers[t].attachedRigidbody == Body) continue;
+					(Collider, Collider) Pair = (Movers[m], Triggers[t]);
+					Now.Add(Pair);
+					if (!Touching.Contains(Pair)) SendTrigger(Pair, "OnTriggerEnter");
+				}
 			}
-			foreach (KeyValuePair<Collider, Collider> Pair in Touching)
+			foreach ((Collider, Collider) Pair in Touching)
 			{
 				// A pair gone because one side was switched off or destroyed hears nothing, as in the engine.
-				if (!Now.Contains(Pair) && Array.IndexOf(All, Pair.Key) >= 0 && Array.IndexOf(All, Pair.Value) >= 0) SendTrigger(Pair, "OnTriggerExit");
+				if (!Now.Contains(Pair) && Array.IndexOf(All, Pair.Item1) >= 0 && Array.IndexOf(All, Pair.Item2) >= 0) SendTrigger(Pair, "OnTriggerExit");
 			}
 			Touching = Now;
 		}
 
-		static void SendTrigger(KeyValuePair<Collider, Collider> Pair, string Message)
+		static void SendTrigger((Collider, Collider) Pair, string Message)
 		{
-			Pair.Value.gameObject.SendMessage(Message, Pair.Key, SendMessageOptions.DontRequireReceiver);
-			Pair.Key.gameObject.SendMessage(Message, Pair.Value, SendMessageOptions.DontRequireReceiver);
+			Pair.Item2.gameObject.SendMessage(Message, Pair.Item1, SendMessageOptions.DontRequireReceiver);
+			Pair.Item1.gameObject.SendMessage(Message, Pair.Item2, SendMessageOptions.DontRequireReceiver);
 		}
 
 		static bool Candidate(Collider c, int layerMask)
