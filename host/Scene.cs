@@ -124,18 +124,37 @@ public class Scene
 	/// </summary>
 	public bool Tap(string Name, int Nth = 1)
 	{
-		return Send(Name, Nth, "OnClick", null);
-	}
-
-	public bool Press(string Name, bool IsDown, int Nth = 1)
-	{
-		return Send(Name, Nth, "OnPress", IsDown);
+		return Send(Reach(Name, Nth, false), "OnClick", null);
 	}
 
 	/// <summary>
-	/// The object a touch meant for that name reaches, or null, saying why.
+	/// A press held down, or let go: the release goes to the pressed object wherever the finger
+	/// is, as NGUI sends it.
 	/// </summary>
-	private GameObject Reach(string Name, int Nth)
+	public bool Press(string Name, bool IsDown, int Nth = 1)
+	{
+		GameObject Target = Reach(Name, Nth, !IsDown);
+		if (IsDown)
+		{
+			Held.Add(Target);
+		}
+		else
+		{
+			Held.Remove(Target);
+		}
+		return Send(Target, "OnPress", IsDown);
+	}
+
+	/// <summary>
+	/// The objects a finger is held on.
+	/// </summary>
+	private readonly HashSet<GameObject> Held = new HashSet<GameObject>();
+
+	/// <summary>
+	/// The object a touch meant for that name reaches, or null, saying why; a finger held on it
+	/// (Holding) reaches it wherever it is.
+	/// </summary>
+	private GameObject Reach(string Name, int Nth, bool Holding)
 	{
 		GameObject Target = Find(Name, Nth);
 		if (Target == null)
@@ -143,17 +162,16 @@ public class Scene
 			Console.WriteLine("No active object named " + Name + (Nth > 1 ? " #" + Nth : string.Empty));
 			return null;
 		}
-		if (!Reachable(Target))
+		if (!Reachable(Target) && !(Holding && Held.Contains(Target)))
 		{
-			Console.WriteLine(Name + " is behind the popup");
+			Console.WriteLine(Name + " is behind " + Cover().name);
 			return null;
 		}
 		return Target;
 	}
 
-	private bool Send(string Name, int Nth, string Message, object Value)
+	private bool Send(GameObject Target, string Message, object Value)
 	{
-		GameObject Target = Reach(Name, Nth);
 		if (Target == null)
 		{
 			return false;
@@ -206,7 +224,7 @@ public class Scene
 	/// </summary>
 	public bool Drag(string Name, float DX, float DY, int Nth = 1)
 	{
-		GameObject Target = Reach(Name, Nth);
+		GameObject Target = Reach(Name, Nth, true);
 		if (Target == null)
 		{
 			return false;
@@ -262,17 +280,26 @@ public class Scene
 	}
 
 	/// <summary>
-	/// While the popup is open its full-screen collider takes every touch but its own buttons'.
+	/// What takes the touches, as each overlay's full-screen collider covers what is under it: the
+	/// popup while it is open, else the topmost screen (ScreenManager's own notion), or the weapon
+	/// panel while it is open over the game.
 	/// </summary>
+	private GameObject Cover()
+	{
+		if (Popup.Container.activeInHierarchy)
+		{
+			return Popup.Container;
+		}
+		ScreenManager.ScreenType Top = Screens.GetTopmostScreen();
+		return Top == ScreenManager.ScreenType.Ingame && Screens.WeaponSelection.activeInHierarchy ? Screens.WeaponSelection : ScreenOf(Top);
+	}
+
 	public bool Reachable(GameObject Target)
 	{
-		if (!Popup.Container.activeInHierarchy)
-		{
-			return true;
-		}
+		GameObject Covering = Cover();
 		for (Transform Part = Target.transform; Part != null; Part = Part.parent)
 		{
-			if (Part.gameObject == Popup.Container)
+			if (Part.gameObject == Covering)
 			{
 				return true;
 			}
@@ -1435,8 +1462,15 @@ public class Scene
 		Highlight(ScreenOf(ScreenManager.ScreenType.Menu), ScreenManager.ScreenType.Menu);
 		Highlight(Options, ScreenManager.ScreenType.Options).Buttons.Add(new ScreenButtons { ButtonSprite = Add<UISprite>(Options.transform.Find("SensitivityBar").gameObject), IsTurnSensitivity = true });
 		Highlight(ScreenOf(ScreenManager.ScreenType.BikeSelect), ScreenManager.ScreenType.BikeSelect, Act.SelectBike);
-		Highlight(ScreenOf(ScreenManager.ScreenType.ControlSelectAdvanced), ScreenManager.ScreenType.ControlSelectAdvanced);
-		Highlight(Popup.Container, ScreenManager.ScreenType.Unknown).IsPopupMessage = true;
+		foreach (ScreenManager.ScreenType Type in new[] { ScreenManager.ScreenType.ControlSelectAdvanced, ScreenManager.ScreenType.Backscreen, ScreenManager.ScreenType.UnlockEverything, ScreenManager.ScreenType.MoreCoins })
+		{
+			Highlight(ScreenOf(Type), Type);
+		}
+		// Each layout of the popup has its own, awake only while that layout is shown: Yes with the No beside it, and Ok
+		ScreenOptionHighlightHandler YesNo = Highlight(Popup.YesContainer, ScreenManager.ScreenType.Unknown);
+		ButtonHandler No = Popup.NoContainer.GetComponentInChildren<ButtonHandler>(true);
+		YesNo.Buttons.Add(new ScreenButtons { ButtonSprite = No.GetComponent<UISprite>(), ButtonEvent = No });
+		YesNo.IsPopupMessage = Highlight(Popup.OkContainer, ScreenManager.ScreenType.Unknown).IsPopupMessage = true;
 	}
 
 	/// <summary>

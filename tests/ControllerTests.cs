@@ -47,6 +47,33 @@ public class ControllerTests : GameTest
 	}
 
 	[Fact]
+	public void DpadWalksOnlyThePopupsShownButtonsAndReachesTheCoinsScreenAndBackscreenButtons()
+	{
+		S.Pad(Xbox);
+		S.Tap("CoinScreenOpen");
+		// Up from the first pack wraps to the close button
+		S.Key(KeyCode.UpArrow);
+		S.Key(KeyCode.JoystickButton0);
+		Assert.False(Shown(Screen.MoreCoins));
+		S.Back();
+		S.Key(KeyCode.JoystickButton0);
+		Assert.False(S.Game.IsBackscreenOpen);
+
+		EnterGame();
+		S.Back();
+		S.Key(KeyCode.DownArrow);
+		S.Key(KeyCode.JoystickButton0);
+		Assert.Equal("Quit to Menu?", S.Popup.TitleLabel.text);
+		// Yes, No, Yes, No: the Ok layout's hidden button is not among them
+		S.Key(KeyCode.DownArrow);
+		S.Key(KeyCode.DownArrow);
+		S.Key(KeyCode.DownArrow);
+		S.Key(KeyCode.JoystickButton0);
+		Assert.False(S.Popup.Container.activeSelf);
+		Assert.True(Shown(Screen.Pause));
+	}
+
+	[Fact]
 	public void Sideways_OnTheSensitivityRowMovesTheBarInsteadOfTheHighlight()
 	{
 		S.Key(KeyCode.DownArrow);

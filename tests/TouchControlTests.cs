@@ -82,6 +82,20 @@ public class TouchControlTests : GameTest
 		Assert.Equal(Left, Ammo());
 	}
 
+	[Fact]
+	public void AttackButtonLetGoUnderAPopupStopsFiring()
+	{
+		GetOut();
+		S.Press("WeaponAttack", true);
+		S.Tap("AboutStatusWarnings");
+		// The release goes to the pressed button, as NGUI sends it, though the popup covers it
+		S.Press("WeaponAttack", false);
+		Yes();
+		int Left = Ammo();
+		S.Wait(1f);
+		Assert.Equal(Left, Ammo());
+	}
+
 	private float CameraYaw()
 	{
 		return Mathf.DeltaAngle(0f, S.Cameras.MainCamera.transform.eulerAngles.y);
