@@ -688,12 +688,13 @@ public class Scene
 		Screens = Add<ScreenManager>(Managers);
 		Game = Add<GameManager>(Managers);
 		// The start hands a shown interstitial to the game: the gap to the next one restarts
-		// and the impression counts.
+		// and the impression counts, as a shown banner's does.
 		Ads.OnInterstitialShown += (Sender, Args) =>
 		{
 			Game.TimeSinceLastInterstitial = 0f;
 			Game.AnalyticsTotalInterstitialImpressions++;
 		};
+		Ads.OnBannerShown += (Sender, Args) => Game.AnalyticsTotalBannerImpressions++;
 
 		CreateWorld(World);
 		CreateMissions();
@@ -1109,7 +1110,6 @@ public class Scene
 			Transform Model = Point("BikeModel" + i, Bikes, new Vector3(i, 0f, 0f));
 			Model.localScale = Vector3.one * 0.15f;
 			BikeSelection.Vehicles.Add(Model);
-			BikeSelection.LockOverlays.Add(Point("LockOverlay" + i, Bikes, new Vector3(i, 0.5f, -0.5f)));
 		}
 		Screens.BikeSelectionBikes = Bikes;
 	}
@@ -1199,8 +1199,9 @@ public class Scene
 		for (int i = 0; i < VehicleList.Count; i++)
 		{
 			GameObject Row = Make("BikeOption" + i, BikeSelect);
-			GameObject Lock = Make("Lock" + i, Row, false);
-			Updater.BikeOptions.Add(new BikeSelection { UnlockMethodLabel = Label("UnlockMethod" + i, Lock), BottomLabel = Label("Bottom" + i, Row), TopSpeedValue = Label("TopSpeed" + i, Row), StrengthValue = Label("Strength" + i, Row), MileageValue = Label("Mileage" + i, Row), TopSpeedInnerBar = Add<UIWidget>("TopSpeedBar" + i, Row), StrengthInnerBar = Add<UIWidget>("StrengthBar" + i, Row), LockOverlay = Lock, BackgroundCar = Make("Car" + i, Row) });
+			GameObject Lock = Make("Lock" + i, Row, false), Car = Make("Car" + i, Row);
+			BikeSelection.LockOverlays.Add(Lock.transform);
+			Updater.BikeOptions.Add(new BikeSelection { UnlockMethodLabel = Label("UnlockMethod" + i, Lock), BottomLabel = Label("Bottom" + i, Car), TopSpeedValue = Label("TopSpeed" + i, Row), StrengthValue = Label("Strength" + i, Row), MileageValue = Label("Mileage" + i, Row), TopSpeedInnerBar = Add<UIWidget>("TopSpeedBar" + i, Row), StrengthInnerBar = Add<UIWidget>("StrengthBar" + i, Row), LockOverlay = Lock, BackgroundCar = Car });
 		}
 	}
 
@@ -1420,8 +1421,8 @@ public class Scene
 		Game.ControllerInputEnableObjects.Add(Offer.priceLabelController.transform.parent.gameObject);
 		Game.ControllerInputDisableObjects.AddRange(new[] { Game.ButtonPressControlsContainer, Game.ButtonSteerControlsContainer, Game.TiltControlsContainer, BikeSelection.BikePriceLabelTouch.gameObject, BikeSelection.BikeBonusLabelTouch.gameObject, Offer.priceLabelTouch.gameObject });
 
-		// The hints the mission shows by id: 1 get out for the shootout, 3 back in after a job done, 4 after one failed
-		string[] Hints = { "Press [KEY] to get out and take down the suspect!", "Job done! Press [KEY] to get back in the car.", "Job failed! Press [KEY] to get back in the car." };
+		// The hints the mission shows by id: 1 get out for the shootout, 3 back in (a job done, or on foot in one), 4 after one failed
+		string[] Hints = { "Press [KEY] to get out and take down the suspect!", "Press [KEY] to get back in the car.", "Job failed! Press [KEY] to get back in the car." };
 		int[] HintIds = { 1, 3, 4 };
 		ControllerButtonPromptTutorial.PromptType[] HintTypes = { ControllerButtonPromptTutorial.PromptType.GetOut, ControllerButtonPromptTutorial.PromptType.GetBackInPass, ControllerButtonPromptTutorial.PromptType.GetBackInFail };
 		for (int i = 0; i < Hints.Length; i++)

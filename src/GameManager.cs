@@ -121,7 +121,7 @@ public class GameManager : MonoBehaviour {
 
         //Don't allow entering a destroyed bike
         bool IsActiveVehicleDestroyed = VehicleManager.Instance.GetActiveVehicleSaveData().IsDestroyed;
-        if ((IsInVehicleMode && IsActiveVehicleDestroyed) || (WantVehicleMode && IsActiveVehicleDestroyed)) {
+        if ((IsInVehicleMode && IsActiveVehicleDestroyed && ForcePosition == null) || (WantVehicleMode && IsActiveVehicleDestroyed)) {
             return;
         }
 
@@ -945,7 +945,7 @@ public class GameManager : MonoBehaviour {
         AccelerometerManager.Instance.SetCalibrationAngle();
         yield return null;
 
-        if (!SpawnAtHospital) {
+        if (!SpawnAtHospital && !VehicleManager.Instance.GetActiveVehicleSaveData().IsDestroyed) {
             Instance.SetVehicleMode(true);
         } else {
             Instance.SetVehicleMode(false, SpawnPositions[ActiveMapID].HospitalPlayerSpawnTransform);

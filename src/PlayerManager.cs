@@ -492,6 +492,9 @@ public class PlayerManager : MonoBehaviour {
 			IngameMessageManager.Instance.ShowMessage("Out of " + CurWeapon.Name + "s!", 4.0f, 0.5f, true);
 			EquipWeapon(0, true);
 		}
+		SaveDataManager.Instance.PlayerWeaponData[CurWeapon.RefId].RemainingReloadsAvailable = CurWeapon.RemainingReloadsAvailable;
+		SaveDataManager.Instance.PlayerWeaponData[CurWeapon.RefId].WeaponPurchased = CurWeapon.IsOwned;
+		SaveDataManager.Instance.SaveSingle(SaveDataManager.SaveDataTypes.SavedData_WeaponData);
 	}
 	public void DamagePlayer(float Damage, bool IgnoreArmor = false, FuelManager.DamageReasons DamageReason = FuelManager.DamageReasons.Unknown) {
 		// Each point of damage adds 1/15 to the overlay, capped at 1. For example, 6 damage adds

@@ -26,7 +26,7 @@ public class VehicleData
 	public GameObject PlayerModelContainer;
 	public Renderer PlayerModelRenderer;
 	public Renderer VehicleBodyRenderer;
-	public List<Material> VehicleBodyMaterials = new List<Material>();
+	[System.NonSerialized] public List<Material> VehicleBodyMaterials;
 
 	public ParticleSystem DamageSmoke;
 	public ParticleSystem DamageFire;

@@ -389,15 +389,23 @@ public class DrivingTests : GameTest
 	}
 
 	[Fact]
-	public void DestroyedVehicleEnteredStraightFromTheMenuAfterARestartLeavesThePlayerOnFoot()
+	public void DestroyedVehicleEnteredStraightFromTheMenuLeavesThePlayerWalkingAtTheHospital()
 	{
 		EnterGame();
 		DestroyByCrashes();
-		Restart();
-		S.Tap("StartGameMap2");
-		S.Wait(6f);
-		Assert.True(S.Screens.IsIngame());
-		Assert.False(S.Game.IsInVehicleMode);
+		S.Wait(6.5f);
+		S.Tap("CloseBikeSelect");
+		for (int Run = 0; Run < 2; Run++)
+		{
+			S.Tap("StartGameMap2");
+			S.Wait(6f);
+			Assert.True(S.Screens.IsIngame());
+			Assert.False(S.Game.IsInVehicleMode);
+			Assert.True(S.WalkingUI.activeSelf && S.Walker.gameObject.activeSelf && !S.DrivingUI.activeSelf);
+			Assert.Equal(CameraManager.CameraMode.IngameWalking, S.Cameras.CurrentCameraMode);
+			Assert.True(Vector3.Distance(S.Game.SpawnPositions[0].HospitalPlayerSpawnTransform.position, S.Walker.GetPosition()) < 0.01f);
+			Restart();
+		}
 	}
 
 	[Fact]
@@ -419,17 +427,20 @@ public class DrivingTests : GameTest
 	}
 
 	[Fact]
-	public void SelectingDestroyedVehicleWhenTooPoorRepairsItFree()
+	public void SelectingDestroyedVehicleAfterARestartWhenTooPoorRepairsItFree()
 	{
 		EnterGame();
 		S.Player.AdjustPlayerCash(-400);
 		DestroyByCrashes();
-		S.Wait(6.5f);
+		Restart();
+		S.Tap("StartGameMap1");
 		S.Tap("SelectBike");
 		Assert.Equal("Vehicle Destroyed!|Looks like you're low on money so we've repaired your vehicle free of charge!", Popup());
 		S.Tap("PopupMessageYesButton");
 		Assert.False(S.Save.PlayerVehicleData[0].IsDestroyed);
 		Assert.Equal(100, S.Player.GetPlayerCash());
+		S.Wait(6f);
+		Assert.True(S.Screens.IsIngame());
 	}
 
 	[Fact]

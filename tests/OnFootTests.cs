@@ -144,6 +144,9 @@ public class OnFootTests : GameTest
 		Assert.False(S.Player.GetWeaponByRefId(ShotgunId).IsOwned);
 		Assert.Equal(0, S.Save.PlayerAnalytics.LastEquippedWeaponId);
 		Assert.Equal("Pistol", Label("WeaponName"));
+		Restart();
+		Assert.False(S.Player.GetWeaponByRefId(ShotgunId).IsOwned);
+		Assert.Equal(0, S.Player.GetWeaponByRefId(ShotgunId).RemainingReloadsAvailable);
 	}
 
 	[Fact]

@@ -1,6 +1,6 @@
 // Stand-in for the mobile ad network's manager (AdMob_Manager). Loading succeeds at once; a shown rewarded
 // advert completes, raising the reward and then the closed event, and the next one is loaded; banners and
-// interstitials only change their ready/visible state, a shown interstitial is reported. EnableAdMob off stops banners and interstitials. Every request is logged.
+// interstitials only change their ready/visible state, a shown interstitial and each loaded banner's first showing are reported. EnableAdMob off stops banners and interstitials. Every request is logged.
 using System;
 using GoogleMobileAds.Api;
 using UnityEngine;
@@ -48,6 +48,10 @@ public class AdMob_Manager : MonoBehaviour
 	// The ad network's report of an interstitial put on screen.
 	public event EventHandler<EventArgs> OnInterstitialShown;
 
+	// The ad network's report of a loaded banner first put on screen (an impression).
+	public event EventHandler<EventArgs> OnBannerShown;
+	private bool BannerImpressionMade;
+
 	public bool BannerIsReady { get; private set; }
 	public bool BannerWantedVisible { get; private set; }
 	public bool BannerIsVisible { get; private set; }
@@ -81,8 +85,10 @@ public class AdMob_Manager : MonoBehaviour
 		if (EnableAdMob)
 		{
 			BannerIsReady = true;
+			BannerImpressionMade = false;
 			BannerWantedVisible = DisplayImmediately;
 			BannerIsVisible = DisplayImmediately;
+			ReportBannerShown();
 		}
 	}
 
@@ -94,6 +100,19 @@ public class AdMob_Manager : MonoBehaviour
 		{
 			BannerWantedVisible = true;
 			BannerIsVisible = true;
+			ReportBannerShown();
+		}
+	}
+
+	private void ReportBannerShown()
+	{
+		if (BannerIsVisible && !BannerImpressionMade)
+		{
+			BannerImpressionMade = true;
+			if (OnBannerShown != null)
+			{
+				OnBannerShown(this, EventArgs.Empty);
+			}
 		}
 	}
 
