@@ -1107,7 +1107,7 @@ public class Scene
 		Handcuffs.AttackCooldown = 1f;
 		Handcuffs.AttackRange = 5f;
 		// Thrown: the copy flies from under the eyes and smokes where it lands, with a spark
-		// that goes out at once.
+		// that goes out at once. The throw clip outlasts the impact, so the reload follows it.
 		Smoke.Price = 2000;
 		Smoke.TotalAmmoCount = 1;
 		Smoke.ReloadsAvailablePerPurchase = 3;
@@ -1115,6 +1115,7 @@ public class Scene
 		Smoke.AttackRange = 0.5f;
 		Smoke.ThrowVelocity = 15f;
 		Smoke.ImpactTimeOffset = 0.3f;
+		Smoke.AttackAnimationClip.length = 0.5f;
 		Smoke.ImpactDuplicateTransform = Point("ThrowPoint", PlayerCameraTransform.gameObject, new Vector3(0.3f, -0.2f, 0.8f));
 		GameObject Grenade = Make("SmokeGrenade", Prefabs);
 		Add<Rigidbody>(Grenade);

@@ -128,6 +128,26 @@ public class OnFootTests : GameTest
 	}
 
 	[Fact]
+	public void ThrownSmokeGrenadeIsReloadedAfterEachThrow()
+	{
+		GetOut();
+		S.Player.AdjustPlayerCash(1500);
+		S.Tap("OpenWeaponSelection");
+		TapIcon("Smoke Grenade");
+		Yes();
+		S.Wait(1f);
+		for (int i = 1; i <= 2; i++)
+		{
+			S.Tap("WeaponAttack");
+			S.Wait(0.4f);
+			Assert.Equal("0", Label("WeaponAmmo"));
+			Assert.NotNull(Scene.Find("SmokeGrenade", i));
+			S.Wait(1.5f);
+			Assert.Equal("1", Label("WeaponAmmo"));
+		}
+	}
+
+	[Fact]
 	public void AttackOutOfReloadsTakesWeaponAwayAndEquipsDefault()
 	{
 		GetOut();

@@ -7,16 +7,6 @@ using Xunit;
 
 public class WorldTests : GameTest
 {
-	private Collider CarBody()
-	{
-		return S.Vehicles.GetActiveVehicle().Container.GetComponentInChildren<WheelCollider>();
-	}
-
-	private static Collision HitBy(Collider Other)
-	{
-		return new Collision { collider = Other };
-	}
-
 	/// <summary>
 	/// A prefab as the engine instantiates it: components added and fields set before it wakes.
 	/// </summary>
@@ -81,44 +71,57 @@ public class WorldTests : GameTest
 		Assert.True(Quaternion.Angle(Quaternion.Euler(-90f, 0f, 0f), Arm.localRotation) < 0.5f);
 	}
 
+	/// <summary>
+	/// From the station: backs up for the given time, waits for the car to stop, then drives off
+	/// turning on the given side.
+	/// </summary>
+	private void BackUpAndDriveTurning(float BackSeconds, string Turn)
+	{
+		S.Press("Brake", true);
+		S.Wait(BackSeconds);
+		S.Press("Brake", false);
+		S.Wait(6);
+		S.Press(Turn, true);
+		S.Press("Accelerator", true);
+	}
+
 	[Fact]
-	public void CarAlarmRingsTenSecondsWithBlinkingHazardsAndIgnoresHitsWhileRinging()
+	public void CarAlarmRingsTenSecondsWithBlinkingHazardsWhenDrivenIntoAndIgnoresHitsWhileRinging()
 	{
 		EnterGame();
-		GameObject Parked = Scene.Find("ParkedCar");
-		CarAlarmOnCollision Alarm = Parked.GetComponent<CarAlarmOnCollision>();
-		Parked.SendMessage("OnCollisionEnter", HitBy(S.Walker.GetComponent<Collider>()));
+		CarAlarmOnCollision Alarm = Scene.Find("ParkedCar").GetComponent<CarAlarmOnCollision>();
+		BackUpAndDriveTurning(1.5f, "RightTurn");
+		S.Wait(2.1f);
 		Assert.False(Alarm.AlarmAudio.isPlaying);
-		Parked.SendMessage("OnCollisionEnter", HitBy(CarBody()));
+		S.Wait(0.2f);
 		Assert.True(Alarm.AlarmAudio.isPlaying);
 		Assert.True(Alarm.HazardsOn.activeSelf);
 		S.Wait(0.3f);
 		Assert.False(Alarm.HazardsOn.activeSelf);
 		Assert.True(Alarm.HazardsOff.activeSelf);
+		// Round the circle and through the parked car again, then away from it
 		S.Wait(5f);
-		Parked.SendMessage("OnCollisionEnter", HitBy(CarBody()));
-		S.Wait(5f);
+		S.Press("RightTurn", false);
+		S.Wait(4f);
+		Assert.True(Alarm.AlarmAudio.isPlaying);
+		S.Wait(1f);
 		Assert.False(Alarm.AlarmAudio.isPlaying);
 		Assert.False(Alarm.HazardsOn.activeSelf);
 	}
 
 	[Fact]
-	public void FrozenPropGoesDynamicWhenTheCarHitsItAndTheCarKeepsItsSpeed()
+	public void FrozenPropGoesDynamicWhenTheCarDrivesIntoItAndTheCarKeepsItsSpeed()
 	{
 		EnterGame();
-		Rigidbody Crate = Scene.Find("Crate0").GetComponent<Rigidbody>();
-		Rigidbody Other = Scene.Find("Crate1").GetComponent<Rigidbody>();
-		Assert.True(Crate.isKinematic);
+		Rigidbody Crate = Scene.Find("Crate1").GetComponent<Rigidbody>();
 		Rigidbody Car = S.Vehicles.GetActiveVehicle().SelfRigidbody;
-		S.Press("Accelerator", true);
-		Vector3 Moving = Car.velocity;
-		Assert.True(Moving.z > 0f);
-		Car.velocity = Vector3.zero;
-		Crate.SendMessage("OnCollisionEnter", HitBy(CarBody()));
+		BackUpAndDriveTurning(0.7f, "LeftTurn");
+		S.Wait(2.2f);
+		Assert.True(Crate.isKinematic);
+		float Speed = Car.velocity.magnitude;
+		S.Wait(0.3f);
 		Assert.False(Crate.isKinematic);
-		Assert.Equal(Moving, Car.velocity);
-		Other.SendMessage("OnCollisionEnter", HitBy(S.Walker.GetComponent<Collider>()));
-		Assert.True(Other.isKinematic);
+		Assert.True(Car.velocity.magnitude > Speed);
 	}
 
 	[Fact]

@@ -58,6 +58,7 @@ namespace UnityEngine
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			PlayerPrefs.Forget();
 			Physics.Touching.Clear();
+			Physics.Contacts.Clear();
 			// The stand-ins' own state starts anew with the program too
 			UnityEngine.Advertisements.Advertisement.Initialized = false;
 			UICamera.currentTouch = null;

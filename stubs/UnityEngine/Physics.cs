@@ -1,8 +1,10 @@
 // Stand-in for the engine's physics queries: Raycast and CheckSphere test the enabled colliders of active objects
 // (boxes as oriented boxes, spheres as spheres, the rest by their world bounds), honouring the layer mask.
-// Nothing is moved and no collision message is raised. At each physics step a solid collider on any rigidbody (the
-// walking player, the driven car, traffic) gets, with the trigger collider it comes to overlap or leaves by bounds,
-// OnTriggerEnter or OnTriggerExit, as the engine sends them.
+// Nothing is moved. At each physics step a solid collider on any rigidbody (the walking player, the driven car,
+// traffic) gets, with the trigger collider it comes to overlap or leaves by bounds, OnTriggerEnter or OnTriggerExit,
+// as the engine sends them; and two solid colliders, one of them on a non-kinematic rigidbody (the driven car, traffic),
+// that come to touch by bounds each get OnCollisionEnter naming the other, once per contact. There is no collision
+// response: bodies go on through each other. Wheel colliders meet only the ground, as wheels do.
 using System;
 using System.Collections.Generic;
 
@@ -69,27 +71,33 @@ namespace UnityEngine
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
 
-		internal static HashSet<(Collider, Collider)> Touching = new HashSet<(Collider, Collider)>();
+		internal static HashSet<(Collider, Collider)> Touching = new HashSet<(Collider, Collider)>(), Contacts = new HashSet<(Collider, Collider)>();
 
-		// One pass sorts the colliders into movers (solid, on a rigidbody) and triggers, so the cost is movers times triggers.
+		// One pass sorts the colliders into movers (solid, on a rigidbody), triggers and solids, so the cost is movers
+		// times triggers, and solids are met only by those beside them along x.
 		internal static void SendTriggers()
 		{
 			Collider[] All = Object.FindObjectsOfType<Collider>();
 			List<Collider> Movers = new List<Collider>(), Triggers = new List<Collider>();
+			List<(Collider C, Rigidbody Body, Vector3 Min, Vector3 Max)> Solids = new List<(Collider C, Rigidbody Body, Vector3 Min, Vector3 Max)>();
 			List<Bounds> MoverBounds = new List<Bounds>(), TriggerBounds = new List<Bounds>();
 			foreach (Collider C in All)
 			{
 				if (!C.enabled) continue;
+				Bounds B = C.bounds;
 				if (C.isTrigger)
 				{
 					Triggers.Add(C);
-					TriggerBounds.Add(C.bounds);
+					TriggerBounds.Add(B);
+					continue;
 				}
-				else if (C.attachedRigidbody != null)
+				Rigidbody Body = C.attachedRigidbody;
+				if (Body != null)
 				{
 					Movers.Add(C);
-					MoverBounds.Add(C.bounds);
+					MoverBounds.Add(B);
 				}
+				if (!(C is WheelCollider)) Solids.Add((C, Body, B.min, B.max));
 			}
 			HashSet<(Collider, Collider)> Now = new HashSet<(Collider, Collider)>();
 			for (int m = 0; m < Movers.Count; m++)
@@ -109,6 +117,30 @@ namespace UnityEngine
 				if (!Now.Contains(Pair) && Array.IndexOf(All, Pair.Item1) >= 0 && Array.IndexOf(All, Pair.Item2) >= 0) SendTrigger(Pair, "OnTriggerExit");
 			}
 			Touching = Now;
+			// Solids sorted by their lowest x, so each is tested only against those that begin before it ends.
+			Solids.Sort((A, B) => A.Min.x.CompareTo(B.Min.x));
+			HashSet<(Collider, Collider)> Met = new HashSet<(Collider, Collider)>();
+			for (int a = 0; a < Solids.Count; a++)
+			{
+				for (int b = a + 1; b < Solids.Count && Solids[b].Min.x <= Solids[a].Max.x; b++)
+				{
+					var A = Solids[a];
+					var B = Solids[b];
+					if (A.Max.y < B.Min.y || B.Max.y < A.Min.y || A.Max.z < B.Min.z || B.Max.z < A.Min.z) continue;
+					if (A.Body == B.Body || (!Moving(A.Body) && !Moving(B.Body))) continue;
+					Met.Add((A.C, B.C));
+					Met.Add((B.C, A.C));
+					if (Contacts.Contains((A.C, B.C))) continue;
+					A.C.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = B.C }, SendMessageOptions.DontRequireReceiver);
+					B.C.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = A.C }, SendMessageOptions.DontRequireReceiver);
+				}
+			}
+			Contacts = Met;
+		}
+
+		static bool Moving(Rigidbody Body)
+		{
+			return Body != null && !Body.isKinematic;
 		}
 
 		static void SendTrigger((Collider, Collider) Pair, string Message)
