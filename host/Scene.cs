@@ -444,7 +444,7 @@ public class Scene
 			case "tilt":
 				float[] Numbers;
 				string DragName = Words[0] == "drag" && NameAndNth.Length == 3 ? NameAndNth[0] : null;
-				if (!Parse(NameAndNth, DragName != null ? 1 : 0, out Numbers))
+				if (!Parse(NameAndNth, DragName != null ? 1 : 0, 3, out Numbers))
 				{
 					Console.WriteLine("drag NAME DX DY (pixels) or tilt X Y Z (in g), e.g. drag LookArea 300 0");
 				}
@@ -458,6 +458,18 @@ public class Scene
 					Frames(SettleFrames);
 				}
 				break;
+			case "stick":
+				float[] Axes;
+				if (Parse(NameAndNth, 0, 2, out Axes))
+				{
+					HostLoop.Stick(Axes[0], Axes[1]);
+					Frames(SettleFrames);
+				}
+				else
+				{
+					Console.WriteLine("stick X Y (each -1..1), e.g. stick 0 1");
+				}
+				break;
 			case "quit": return false;
 			case "wait":
 				if (float.TryParse(Arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out Seconds))
@@ -469,15 +481,15 @@ public class Scene
 					Console.WriteLine("wait needs seconds, e.g. wait 2.5");
 				}
 				break;
-			default: Console.WriteLine("Commands: tap NAME [N], press NAME [N], release NAME [N], drag NAME DX DY, tilt X Y Z, back, pad [NAME], key NAME, wait SECONDS, look, quit"); break;
+			default: Console.WriteLine("Commands: tap NAME [N], press NAME [N], release NAME [N], drag NAME DX DY, tilt X Y Z, stick X Y, back, pad [NAME], key NAME, wait SECONDS, look, quit"); break;
 		}
 		return true;
 	}
 
 	/// <summary>
-	/// The numbers of a command, from the word at First on; false unless there are three in all.
+	/// The numbers of a command, from the word at First on; false unless there are Count words in all.
 	/// </summary>
-	private static bool Parse(string[] Words, int First, out float[] Numbers)
+	private static bool Parse(string[] Words, int First, int Count, out float[] Numbers)
 	{
 		Numbers = new float[Words.Length - First];
 		for (int i = 0; i < Numbers.Length; i++)
@@ -487,7 +499,7 @@ public class Scene
 				return false;
 			}
 		}
-		return Words.Length == 3;
+		return Words.Length == Count;
 	}
 
 	/// <summary>

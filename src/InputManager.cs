@@ -3,8 +3,10 @@ using UnityEngine;
 
 /// <summary>
 /// The game's input. Touch controls set the named axes ("Vertical_TouchInput",
-/// "Horizontal_TouchInput", "Lean_TouchInput", "Acceleration") that the game reads back; the phone's
-/// back key is Escape. MainController is the controller in use: an attached game controller, else the
+/// "Horizontal_TouchInput", "Lean_TouchInput", "Acceleration") that the game reads back; beside them,
+/// while a controller is in use, "Horizontal" and "Vertical" read the engine's movement axes (a pad's
+/// left stick, the arrow keys and WASD). The phone's back key is Escape. MainController is the
+/// controller in use: an attached game controller, else the
 /// keyboard once one of its keys (other than Escape, which the phone's back key sends too) is pressed,
 /// else none and the touch screen is used. Every controller type shares one button layout; the game's
 /// prompts name the buttons per type (top Y / TRIANGLE / C, right B / CIRCLE / Q, bottom A / CROSS,
@@ -109,6 +111,10 @@ public class InputManager : MonoBehaviour
 	public float GetAxis(string AxisName)
 	{
 		float Value;
+		if (AxisName == "Horizontal" || AxisName == "Vertical")
+		{
+			return IsControllerActive ? Input.GetAxis(AxisName) : 0f;
+		}
 		return Axes.TryGetValue(AxisName, out Value) ? Value : 0f;
 	}
 
@@ -179,7 +185,7 @@ public class InputManager : MonoBehaviour
 
 	public void ShowKeyboardControlHelpPopup()
 	{
-		MessagePopupManager.Instance.ShowMessage("Keyboard Controls", "[c]C[/c] - Enter or exit the vehicle\n[c]Q[/c] - Siren on or off\n[c]LSHIFT[/c] - Accept job\n[c]ESC[/c] - Decline job, back");
+		MessagePopupManager.Instance.ShowMessage("Keyboard Controls", "[c]ARROWS[/c] / [c]WASD[/c] - Drive, walk and turn\n[c]C[/c] - Enter or exit the vehicle\n[c]Q[/c] - Siren on or off\n[c]LSHIFT[/c] - Accept job\n[c]ESC[/c] - Decline job, back");
 	}
 	#endregion
 

@@ -14,6 +14,7 @@ public class PlayerHandler : MonoBehaviour
 	private Vector3 KnockbackVelocity = Vector3.zero;
 	private float DistanceSinceFootstep = 0.0f;
 	public float LookSpeed = 0.01f;//Degrees turned per pixel dragged, for each point of rotation sensitivity
+	public float StickTurnSpeed = 500.0f;//Pixels of look drag a second that the controller's turn axis held fully over is worth
 	public float MaxLookPitch = 80.0f;//How far the eye tilts up or down, in degrees
 	private float LookPitch = 0.0f;
 	public float AimAssistAngle = 10.0f;//How close to the middle of the view a target draws the eye, in degrees
@@ -38,7 +39,12 @@ public class PlayerHandler : MonoBehaviour
 		{
 			AimAssist();
 		}
-		Vector3 Move = transform.forward * InputManager.Instance.GetAxis("Vertical_TouchInput") + transform.right * InputManager.Instance.GetAxis("Horizontal_TouchInput");
+		float StickTurn = InputManager.Instance.GetAxis("Horizontal") * StickTurnSpeed * Time.deltaTime;
+		if (StickTurn != 0.0f)
+		{
+			Look(new Vector2(StickTurn, 0.0f));//As a sideways look drag would
+		}
+		Vector3 Move = transform.forward * (InputManager.Instance.GetAxis("Vertical_TouchInput") + InputManager.Instance.GetAxis("Vertical")) + transform.right * InputManager.Instance.GetAxis("Horizontal_TouchInput");
 		if (Move.magnitude > 1.0f)
 		{
 			Move = Move.normalized;

@@ -45,13 +45,13 @@ public class VehicleHandler : MonoBehaviour
 
 	void LateUpdate()
 	{
-		// The driven vehicle gets the touch axes as EVP's input component would hand them over:
+		// The driven vehicle gets the touch and controller axes as EVP's input component would hand them over:
 		// the brake pedal brakes while rolling forward and reverses once stopped. Any other
 		// vehicle, or this one once the driver is out, gets none.
 		bool IsDriven = GameManager.Instance.IsInVehicleMode && VehicleManager.Instance.GetActiveVehicle().CarScript == this;
-		float Forward = IsDriven ? InputManager.Instance.GetAxis("Vertical_TouchInput") : 0.0f;
+		float Forward = IsDriven ? InputManager.Instance.GetAxis("Vertical_TouchInput") + InputManager.Instance.GetAxis("Vertical") : 0.0f;
 		float Speed = SelfVehicleController.speed;
-		SelfVehicleController.steerInput = IsDriven ? InputManager.Instance.GetAxis("Horizontal_TouchInput") : 0.0f;
+		SelfVehicleController.steerInput = IsDriven ? InputManager.Instance.GetAxis("Horizontal_TouchInput") + InputManager.Instance.GetAxis("Horizontal") : 0.0f;
 		SelfVehicleController.throttleInput = (Speed > 0.1f) ? Mathf.Max(Forward, 0.0f) : (Speed < -0.1f) ? Mathf.Min(Forward, 0.0f) : Forward;
 		SelfVehicleController.brakeInput = (Speed > 0.1f) ? Mathf.Max(-Forward, 0.0f) : (Speed < -0.1f) ? Mathf.Max(Forward, 0.0f) : 0.0f;
 	}

@@ -104,6 +104,25 @@ public class ControllerTests : GameTest
 	}
 
 	[Fact]
+	public void PadStickDrivesTheCarAndOnFootWalksAndTurnsThePlayer()
+	{
+		EnterGame();
+		S.Pad(Xbox);
+		Transform Car = S.Vehicles.GetActiveVehicle().CarScript.transform;
+		float Heading = Car.eulerAngles.y;
+		HostLoop.Stick(1f, 1f);
+		S.Wait(2f);
+		Assert.True(S.Vehicles.GetSpeed() > 10f);
+		Assert.True(Mathf.Abs(Mathf.DeltaAngle(Heading, Car.eulerAngles.y)) > 10f);
+		S.Key(KeyCode.JoystickButton3);
+		Vector3 Start = S.Walker.GetPosition();
+		Heading = S.Walker.transform.eulerAngles.y;
+		S.Wait(1f);
+		Assert.True(Vector3.Distance(Start, S.Walker.GetPosition()) > 2f);
+		Assert.True(Mathf.Abs(Mathf.DeltaAngle(Heading, S.Walker.transform.eulerAngles.y)) > 10f);
+	}
+
+	[Fact]
 	public void JobPromptNamesThePadButtonsAndLeftBumperAccepts()
 	{
 		S.Pad(Xbox);

@@ -1,6 +1,6 @@
 // Host-only entry, not part of the engine's API: runs frames the way the engine's player loop does
 // (Start, FixedUpdate, Update, coroutines, LateUpdate, end of frame, Destroy), delivers
-// OnApplicationQuit, resets the engine between scenes, presses keys, attaches controllers and tilts the device. Nothing in src/ calls it.
+// OnApplicationQuit, resets the engine between scenes, presses keys, attaches controllers, tilts the device and holds the stick. Nothing in src/ calls it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -68,6 +68,7 @@ namespace UnityEngine
 		public static void AttachController(string Name) { Input.Attach(Name); }
 
 		public static void Tilt(Vector3 Acceleration) { Input.acceleration = Acceleration; }
+		public static void Stick(float X, float Y) { Input.Stick = new Vector2(Mathf.Clamp(X, -1f, 1f), Mathf.Clamp(Y, -1f, 1f)); }
 	}
 
 	internal static class EngineCore

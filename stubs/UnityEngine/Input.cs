@@ -1,7 +1,8 @@
 // Stand-in for the engine's input: keys and controller buttons pressed by the host (HostLoop.PressKey) are down
 // for one frame; controllers attached by the host (HostLoop.AttachController) are named, a detached one leaves an
 // empty name as the engine does; acceleration (the accelerometer, in g) reads what the host last tilted the device
-// to (HostLoop.Tilt), zero at start.
+// to (HostLoop.Tilt), zero at start; the movement axes Horizontal and Vertical read where the host last held the
+// stick (HostLoop.Stick), as a pad's left stick or held arrow keys give them, zero at start.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -34,6 +35,8 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return Down.Contains(key); }
 		public static string[] GetJoystickNames() { return Joysticks.ToArray(); }
 		public static Vector3 acceleration { get; internal set; }
+		internal static Vector2 Stick;
+		public static float GetAxis(string axisName) { return axisName == "Horizontal" ? Stick.x : axisName == "Vertical" ? Stick.y : 0f; }
 
 		internal static void Press(KeyCode key) { Queued.Add(key); }
 		internal static void Attach(string name)
@@ -60,6 +63,7 @@ namespace UnityEngine
 			Down.Clear();
 			Joysticks.Clear();
 			acceleration = Vector3.zero;
+			Stick = Vector2.zero;
 		}
 	}
 }
