@@ -81,6 +81,7 @@ namespace UnityEngine
 			List<Collider> Movers = new List<Collider>(), Triggers = new List<Collider>();
 			List<(Collider C, Rigidbody Body, Vector3 Min, Vector3 Max)> Solids = new List<(Collider C, Rigidbody Body, Vector3 Min, Vector3 Max)>();
 			List<Bounds> MoverBounds = new List<Bounds>(), TriggerBounds = new List<Bounds>();
+			List<Rigidbody> MoverBodies = new List<Rigidbody>();
 			foreach (Collider C in All)
 			{
 				if (!C.enabled) continue;
@@ -96,13 +97,14 @@ namespace UnityEngine
 				{
 					Movers.Add(C);
 					MoverBounds.Add(B);
+					MoverBodies.Add(Body);
 				}
 				if (!(C is WheelCollider)) Solids.Add((C, Body, B.min, B.max));
 			}
 			HashSet<(Collider, Collider)> Now = new HashSet<(Collider, Collider)>();
 			for (int m = 0; m < Movers.Count; m++)
 			{
-				Rigidbody Body = Movers[m].attachedRigidbody;
+				Rigidbody Body = MoverBodies[m];
 				for (int t = 0; t < Triggers.Count; t++)
 				{
 					if (!MoverBounds[m].Intersects(TriggerBounds[t]) || Triggers[t].attachedRigidbody == Body) continue;
