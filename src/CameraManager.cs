@@ -605,8 +605,9 @@ public class CameraManager : MonoBehaviour
 
 	public void SetCameraAngle(int AngleID, bool IsUserSet = false)
 	{
-		// This acts on the stored CameraAngle, which is kept between 0 and 1. A NextCameraAngle
-		// call made from 1 therefore wraps back to 0.
+		// The requested angle is stored, and kept between 0 and 1. A NextCameraAngle call made
+		// from 1 therefore wraps back to 0.
+		CameraAngle = AngleID;
 		if (CameraAngle < 0 || CameraAngle > 1)
 		{
 			CameraAngle = 0;

@@ -12,6 +12,9 @@ public class CollectableHandler : MonoBehaviour
 		// Starts true so the manager's first distance check deactivates far-away pickups instead
 		// of assuming they are already hidden.
 		this.IsActiveNearCamera = true;
+		// Every pickup is spun and culled by the manager; bonus gems are then allowed or not by
+		// their saved flag.
+		this.AllowedActive = true;
 	}
 
 

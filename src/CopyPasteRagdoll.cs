@@ -72,24 +72,24 @@ public class CopyPasteRagdoll : MonoBehaviour
 				{
 					characterJoint = componentsInChildren[i].gameObject.AddComponent<CharacterJoint>();
 				}
-				if (boxCollider != null)
+				// Each part is copied only where the stored part recorded it; a component the bone
+				// already had without stored data is left as it is.
+				if (boxCollider != null && ragdollPart.PartCollider != null)
 				{
-					// Reached only when stored data exists or the bone already had a box collider;
-					// an existing collider without stored data would dereference null.
 					boxCollider.isTrigger = ragdollPart.PartCollider.isTrigger;
 					// Physic materials are cleared, not copied.
 					boxCollider.material = null;
 					boxCollider.center = ragdollPart.PartCollider.center;
 					boxCollider.size = ragdollPart.PartCollider.size;
 				}
-				if (sphereCollider != null)
+				if (sphereCollider != null && ragdollPart.PartSphereCollider != null)
 				{
 					sphereCollider.isTrigger = ragdollPart.PartSphereCollider.isTrigger;
 					sphereCollider.material = null;
 					sphereCollider.center = ragdollPart.PartSphereCollider.center;
 					sphereCollider.radius = ragdollPart.PartSphereCollider.radius;
 				}
-				if (capsuleCollider != null)
+				if (capsuleCollider != null && ragdollPart.PartCapsuleCollider != null)
 				{
 					capsuleCollider.isTrigger = ragdollPart.PartCapsuleCollider.isTrigger;
 					capsuleCollider.material = null;
@@ -98,7 +98,7 @@ public class CopyPasteRagdoll : MonoBehaviour
 					capsuleCollider.height = ragdollPart.PartCapsuleCollider.height;
 					capsuleCollider.direction = ragdollPart.PartCapsuleCollider.direction;
 				}
-				if (rigidbody2 != null)
+				if (rigidbody2 != null && ragdollPart.PartRigidbody != null)
 				{
 					rigidbody2.mass = ragdollPart.PartRigidbody.mass;
 					rigidbody2.drag = ragdollPart.PartRigidbody.drag;
@@ -109,11 +109,11 @@ public class CopyPasteRagdoll : MonoBehaviour
 					rigidbody2.collisionDetectionMode = ragdollPart.PartRigidbody.collisionDetectionMode;
 					rigidbody2.constraints = ragdollPart.PartRigidbody.constraints;
 				}
-				if (characterJoint != null)
+				if (characterJoint != null && ragdollPart.PartJoint != null)
 				{
-					// Each joint connects to the most recent rigidbody met in hierarchy order,
-					// which is assumed to be its parent bone. That is wrong when a sibling branch
-					// was walked just before it.
+					// Each joint connects to the nearest rigidbody above its bone, its parent bone,
+					// even when a sibling branch was walked just before it.
+					rigidbody = (componentsInChildren[i].parent != null) ? componentsInChildren[i].parent.GetComponentInParent<Rigidbody>() : null;
 					if (rigidbody != null)
 					{
 						characterJoint.connectedBody = rigidbody;
@@ -139,7 +139,7 @@ public class CopyPasteRagdoll : MonoBehaviour
 					characterJoint.massScale = ragdollPart.PartJoint.massScale;
 					characterJoint.connectedMassScale = ragdollPart.PartJoint.connectedMassScale;
 				}
-				// Updated after the joint is set so a bone never connects to its own body.
+				// The last body met; each joint above looks up its own parent bone's body instead.
 				if (rigidbody2 != null)
 				{
 					rigidbody = rigidbody2;

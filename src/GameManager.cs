@@ -132,7 +132,7 @@ public class GameManager : MonoBehaviour {
         }
 
         //Only allow changing walking state if there's gonna be room to spawn the player
-        if (WantVehicleMode || ForcePosition != null || PlayerManager.Instance.CanSpawnAtPosition(ExitTransform.position)) {
+        if (WantVehicleMode || ForcePosition != null || ExitTransform == null || PlayerManager.Instance.CanSpawnAtPosition(ExitTransform.position)) {
             IsInVehicleMode = WantVehicleMode;
             TimeSinceSwitchedVehicleMode = 0;
             foreach (var VehicleUi in VehicleModeUI) {
@@ -884,7 +884,7 @@ public class GameManager : MonoBehaviour {
 
             float TotalWaitTime = 0;
             while (!AdMob_Manager.Instance.IntIsReady && AdMob_Manager.Instance.IntIsLoading && TotalWaitTime <= MaxInterstitialWaitTime) {
-                TotalWaitTime += Time.deltaTime;
+                TotalWaitTime += Time.unscaledDeltaTime;
                 yield return null;
             }
 
@@ -964,6 +964,9 @@ public class GameManager : MonoBehaviour {
         } else {
             if (!InputManager.Instance.IsControllerActive) {
                 ScreenManager.Instance.SetScreen(ScreenManager.ScreenType.ControlSelectAdvanced, true);
+            } else {
+                ScreenManager.Instance.SetScreen(ScreenManager.ScreenType.Ingame, true);
+                Instance.SetPausedState(false);
             }
         }
 
@@ -1212,7 +1215,7 @@ public class GameManager : MonoBehaviour {
                     //Calculate damge direction
                     Transform VehicleTransform = VehicleManager.Instance.GetActiveVehicle().Container.transform;
                     Vector3 HitPoint = VehicleTransform.InverseTransformPoint(Pos);
-                    float HitAngle = Vector3.Angle(VehicleTransform.forward, HitPoint);
+                    float HitAngle = Vector3.Angle(Vector3.forward, HitPoint);
                     if (HitPoint.x < 0) {
                         HitAngle -= 360;
                         HitAngle = Mathf.Abs(HitAngle);

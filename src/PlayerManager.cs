@@ -173,7 +173,7 @@ public class PlayerManager : MonoBehaviour {
 		UIWidget ArmorWidget = ArmorButton.GetComponent<UIWidget>();
 		// The armor button takes the cell right after the last weapon, at index Weapons.Count.
 		int ArmorIconId = Weapons.Count;
-		int ArmorFinalRow = Mathf.CeilToInt((float)ArmorIconId / (float)WeaponSelectionIconsPerRow) - 1;
+		int ArmorFinalRow = Mathf.CeilToInt((float)(ArmorIconId + 1) / (float)WeaponSelectionIconsPerRow) - 1;
 		ArmorWidget.SetAnchor(WeaponSelectContainer.gameObject,
 		IconWidth * (ArmorIconId % WeaponSelectionIconsPerRow) + WeaponSelectionSpacingPercent * (ArmorIconId % WeaponSelectionIconsPerRow), 1.0f - (IconHeight * (ArmorFinalRow + 1) + (ArmorFinalRow > 0 ? WeaponSelectionSpacingPercent * ArmorFinalRow : 0.0f)),
 		(IconWidth * ((ArmorIconId + 1) % WeaponSelectionIconsPerRow == 0 ? WeaponSelectionIconsPerRow : (ArmorIconId + 1) % WeaponSelectionIconsPerRow)) + WeaponSelectionSpacingPercent * (ArmorIconId % WeaponSelectionIconsPerRow), 1.0f - (IconHeight * ArmorFinalRow + (ArmorFinalRow > 0 ? WeaponSelectionSpacingPercent * ArmorFinalRow : 0.0f)));
@@ -185,7 +185,7 @@ public class PlayerManager : MonoBehaviour {
 		UIWidget MoreCoinsWidget = MoreCoinsButton.GetComponent<UIWidget>();
 		// The more-coins button takes the cell after armor, at index Weapons.Count + 1.
 		int MoreCoinsIconId = Weapons.Count + 1;
-		int MoreCoinsFinalRow = Mathf.CeilToInt((float)MoreCoinsIconId / (float)WeaponSelectionIconsPerRow) - 1;
+		int MoreCoinsFinalRow = Mathf.CeilToInt((float)(MoreCoinsIconId + 1) / (float)WeaponSelectionIconsPerRow) - 1;
 		MoreCoinsWidget.SetAnchor(WeaponSelectContainer.gameObject,
 		IconWidth * (MoreCoinsIconId % WeaponSelectionIconsPerRow) + WeaponSelectionSpacingPercent * (MoreCoinsIconId % WeaponSelectionIconsPerRow), 1.0f - (IconHeight * (MoreCoinsFinalRow + 1) + (MoreCoinsFinalRow > 0 ? WeaponSelectionSpacingPercent * MoreCoinsFinalRow : 0.0f)),
 		(IconWidth * ((MoreCoinsIconId + 1) % WeaponSelectionIconsPerRow == 0 ? WeaponSelectionIconsPerRow : (MoreCoinsIconId + 1) % WeaponSelectionIconsPerRow)) + WeaponSelectionSpacingPercent * (MoreCoinsIconId % WeaponSelectionIconsPerRow), 1.0f - (IconHeight * MoreCoinsFinalRow + (MoreCoinsFinalRow > 0 ? WeaponSelectionSpacingPercent * MoreCoinsFinalRow : 0.0f)));
@@ -605,7 +605,7 @@ public class PlayerManager : MonoBehaviour {
 					// Vector3.Angle gives 0 to 180. Hits on the left side (negative x) are turned
 					// into 180 to 360 by taking |angle - 360|. For example, 90 on the left becomes
 					// 270, so the angle covers the full circle around the vehicle.
-					float SignedAngle = Vector3.Angle(DamagedVehicleBody.forward, LocalDamagePosition);
+					float SignedAngle = Vector3.Angle(Vector3.forward, LocalDamagePosition);
 					if (LocalDamagePosition.x < 0.0f) {
 						SignedAngle -= 360.0f;
 						SignedAngle = Mathf.Abs(SignedAngle);

@@ -1593,7 +1593,7 @@ public class VehicleManager : MonoBehaviour
 
     /// <summary>
     /// Resets the part values, effects, materials, mesh damage, decals and fuel of the given
-    /// vehicle. The cost is scaled by the active vehicle's engine. If the player cannot afford it,
+    /// vehicle. The cost is scaled by that vehicle's engine. If the player cannot afford it,
     /// the repair still happens with no charge.
     /// </summary>
     public void RepairVehicle(int VehicleId, bool ChargeMoney = true)
@@ -1605,7 +1605,7 @@ public class VehicleManager : MonoBehaviour
             // Charge player depending on damage - Max discount is 50%
             int AdjustedCost = Mathf.RoundToInt((Vehicle.RepairCost) *
                                                 Mathf.InverseLerp(1f, -.5f,
-                                                                  GetActiveVehicleSaveData().VehicleDamage.Engine));
+                                                                  SaveDataManager.Instance.PlayerVehicleData[VehicleId].VehicleDamage.Engine));
             if (PlayerManager.Instance.GetPlayerCash() >= AdjustedCost)
             {
                 PlayerManager.Instance.AdjustPlayerCash(-AdjustedCost);
@@ -1654,8 +1654,11 @@ public class VehicleManager : MonoBehaviour
         {
             Vehicle.CarScript.RepairVehicle();
 
-            // Remove mesh damage
-            ClearVehicleDamage();
+            // Remove mesh damage; the fresh status above already holds none for another vehicle
+            if (VehicleId == ActiveVehicleId)
+            {
+                ClearVehicleDamage();
+            }
         }   
 
         DecalManager.CleanupDecalsWithParent("BulletHole", Vehicle.Container.transform);
@@ -1668,8 +1671,8 @@ public class VehicleManager : MonoBehaviour
 
     /// <summary>
     /// Copies the active vehicle's body mesh into the shared bullet collider. The mesh is
-    /// reassigned only when the active vehicle changes. Deactivating also removes decals parented
-    /// to the collider.
+    /// reassigned only when the active vehicle changes, or after a deactivation that cleared it.
+    /// Deactivating also removes decals parented to the collider.
     /// </summary>
     public void SetBulletCollider(bool WantActive)
     {
@@ -1679,7 +1682,7 @@ public class VehicleManager : MonoBehaviour
         {
             VehicleBulletCollider.sharedMesh = WantActive ? Vehicle.VehicleBodyRenderer.GetComponent<MeshFilter>().sharedMesh : null;
             VehicleBulletColliderFollowVehicle = WantActive;
-            BulletColliderVehicleId = ActiveVehicleId;
+            BulletColliderVehicleId = WantActive ? ActiveVehicleId : -1;
         }
 
         if (WantActive)

@@ -154,6 +154,18 @@ public class ControllerTests : GameTest
 	}
 
 	[Fact]
+	public void AlwaysAskingForTheControlsSkipsTheChoiceWithAPadAndPlays()
+	{
+		S.Game.AlwaysAskControlSelection = true;
+		S.Pad(Xbox);
+		S.Tap("StartGameMap1");
+		S.Tap("SelectBike");
+		S.Wait(6);
+		Assert.True(Shown(Screen.Ingame));
+		Assert.False(S.Game.IsPaused);
+	}
+
+	[Fact]
 	public void BackKeyWorksAgainAfterTheJobPromptClosesWithoutBeingUsed()
 	{
 		S.Pad(Xbox);

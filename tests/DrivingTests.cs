@@ -85,6 +85,17 @@ public class DrivingTests : GameTest
 	}
 
 	[Fact]
+	public void BulletColliderTakesTheBodyOfAVehicleSwitchedToWhileItWasOff()
+	{
+		EnterGame();
+		S.Vehicles.OnVehicleChanged(1, false, false);
+		S.Vehicles.SetBulletCollider(false);
+		S.Vehicles.SetBulletCollider(true);
+		Assert.Same(S.Vehicles.Vehicles[1].VehicleBodyRenderer.GetComponent<MeshFilter>().sharedMesh, S.Vehicles.VehicleBulletCollider.sharedMesh);
+		Assert.NotNull(S.Vehicles.VehicleBulletCollider.sharedMesh);
+	}
+
+	[Fact]
 	public void VehicleDestroyedWhileOnFootCannotBeEntered()
 	{
 		EnterGame();

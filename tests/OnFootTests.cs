@@ -270,6 +270,43 @@ public class OnFootTests : GameTest
 	}
 
 	[Fact]
+	public void ShootingTheOwnCarFacingThePlayerDamagesItsFront()
+	{
+		GetOut();
+		Transform Eye = S.Cameras.MainCamera.transform;
+		Transform Car = S.Vehicles.GetActiveVehicle().Container.transform;
+		Car.position = Eye.position + Eye.forward * 8f - Vector3.up * Eye.position.y;
+		Car.rotation = Quaternion.LookRotation(-Eye.forward);
+		S.Wait(0.5f);
+		S.Tap("WeaponAttack");
+		VehicleStatusData Damage = S.Vehicles.GetActiveVehicleSaveData().VehicleDamage;
+		Assert.True(Damage.FrontBumper < 1f);
+		Assert.Equal(1f, Damage.Exhaust);
+	}
+
+	[Fact]
+	public void WeaponPanelPutsArmorAndMoreMoneyInTheCellsAfterTheWeaponsWhenARowIsFull()
+	{
+		// Five weapons: five to a row puts the armor alone in the next row, six to a row the money button
+		S.Frames(10);
+		foreach (int PerRow in new[] { 5, 6 })
+		{
+			Transform Container = S.Player.WeaponSelectContainer;
+			int First = Container.childCount;
+			S.Player.WeaponSelectionIconsPerRow = PerRow;
+			S.Player.StartCoroutine(S.Player.GenerateWeaponSelection());
+			S.Frames(10);
+			UIWidget Weapon = Container.GetChild(First).GetComponent<UIWidget>();
+			for (int Cell = S.Player.Weapons.Count; Cell < S.Player.Weapons.Count + 2; Cell++)
+			{
+				UIWidget Button = Container.GetChild(First + Cell).GetComponent<UIWidget>();
+				Assert.Equal(Cell % PerRow == 0, Button.leftAnchor.relative == Weapon.leftAnchor.relative);
+				Assert.Equal(Cell / PerRow == 1, Button.topAnchor.relative <= Weapon.bottomAnchor.relative);
+			}
+		}
+	}
+
+	[Fact]
 	public void ExplosionNearPlayerOnFootHurtsAndPushesByDistance()
 	{
 		GetOut();
@@ -305,9 +342,12 @@ public class OnFootTests : GameTest
 	{
 		EnterGame();
 		Transform Car = S.Vehicles.GetActiveVehicle().Container.transform;
+		// Turned, so its front is not the world's
+		Car.rotation = Quaternion.Euler(0f, 90f, 0f);
 		S.Game.DoExplosionAtPosition(Car.position + Car.forward * 3f, Blast());
 		S.Wait(0.5f);
 		Assert.True(S.Vehicles.GetActiveVehicleSaveData().VehicleDamage.FrontBumper < 1f);
+		Assert.Equal(1f, S.Vehicles.GetActiveVehicleSaveData().VehicleDamage.RightDoor);
 		Assert.Equal(1f, S.Fuel.RemainingHealth);
 	}
 }

@@ -141,6 +141,67 @@ public class WorldTests : GameTest
 	}
 
 	[Fact]
+	public void PickupsSpinAndAreHiddenFarFromTheCamera()
+	{
+		EnterGame();
+		Transform Medipack = Scene.Find("Medipack").transform;
+		Quaternion Start = Medipack.rotation;
+		S.Wait(1f);
+		Assert.NotEqual(Start, Medipack.rotation);
+		Vector3 Place = Medipack.position;
+		Medipack.position = Place + Vector3.forward * 300f;
+		S.Frames(2);
+		Assert.False(Medipack.gameObject.activeSelf);
+		Medipack.position = Place;
+		S.Frames(2);
+		Assert.True(Medipack.gameObject.activeSelf);
+	}
+
+	/// <summary>
+	/// Hips with two arms, the left one with a hand: the bones with their parts, or bare.
+	/// </summary>
+	private static Transform[] Skeleton(bool WithParts)
+	{
+		string[] Names = { "Root", "Hips", "ArmL", "HandL", "ArmR" };
+		int[] Parents = { -1, 0, 1, 2, 1 };
+		Transform[] Bones = new Transform[Names.Length];
+		for (int i = 0; i < Names.Length; i++)
+		{
+			Bones[i] = new GameObject(Names[i]).transform;
+			if (i > 0)
+			{
+				Bones[i].SetParent(Bones[Parents[i]]);
+				if (WithParts)
+				{
+					Bones[i].gameObject.AddComponent<Rigidbody>();
+					Bones[i].gameObject.AddComponent<CapsuleCollider>();
+				}
+			}
+			if (i > 1 && WithParts)
+			{
+				Bones[i].gameObject.AddComponent<CharacterJoint>();
+			}
+		}
+		return Bones;
+	}
+
+	[Fact]
+	public void RagdollRebuiltOnAnotherModelJoinsEachBoneToItsParentAndKeepsItsOwnBoxes()
+	{
+		CopyPasteRagdoll From = Skeleton(true)[0].gameObject.AddComponent<CopyPasteRagdoll>();
+		From.StoreRagdoll();
+		Transform[] To = Skeleton(false);
+		// A box the stored arm never had
+		To[4].gameObject.AddComponent<BoxCollider>();
+		CopyPasteRagdoll Paste = To[0].gameObject.AddComponent<CopyPasteRagdoll>();
+		Paste.RagdollStorage = From.RagdollStorage;
+		Paste.RebuildRagdoll();
+		Assert.Same(To[1].GetComponent<Rigidbody>(), To[4].GetComponent<CharacterJoint>().connectedBody);
+		Assert.Same(To[2].GetComponent<Rigidbody>(), To[3].GetComponent<CharacterJoint>().connectedBody);
+		Assert.NotNull(To[4].GetComponent<CapsuleCollider>());
+	}
+
+	[Fact]
 	public void ShootingTheSunDimsItAndAtZeroItFallsWithTheSecretMessage()
 	{
 		EnterGame();
