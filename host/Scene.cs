@@ -1530,7 +1530,12 @@ public class Scene
 		Popup.OkContainer = Make("Ok", Popup.Container, false);
 		Popup.OkLabel = Label("OkLabel", Button(Act.PopupMessageYesButton, Popup.OkContainer).gameObject);
 		Popup.ClickBlockWidget = Add<UIWidget>("ClickBlock", Popup.Container, false);
-		Popup.ClickBlockTween = Flash(Popup.ClickBlockWidget.gameObject);
+		// Shown for the popup's click block time, then faded out once and hidden
+		TweenColor FadeOut = Add<TweenColor>(Popup.ClickBlockWidget.gameObject);
+		FadeOut.duration = 0.25f;
+		FadeOut.to = Color.clear;
+		FadeOut.enabled = false;
+		Popup.ClickBlockTween = FadeOut;
 	}
 	#endregion
 }

@@ -181,8 +181,13 @@ public class ButtonHandler : MonoBehaviour
 	{
 		SetPressDown(IsDown);
 		
-		// Only the press-down edge fires, so a press and its release give one action, not two.
+		// Only the press-down edge fires, so a press and its release give one action, not two;
+		// a release button fires on the release edge instead.
 		if(ButtonEventType == EventType.OnPress && IsDown)
+		{
+			CallEvent();
+		}
+		else if(ButtonEventType == EventType.OnRelease && !IsDown)
 		{
 			CallEvent();
 		}

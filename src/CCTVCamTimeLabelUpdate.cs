@@ -40,7 +40,7 @@ public class CCTVCamTimeLabelUpdate : MonoBehaviour {
 		this.CachedStringStart = Instance.Day.ToString ("00") + "/" + Instance.Month.ToString ("00") + "/" + Instance.Year.ToString ("0000") + " ";
 
 		this.CachedFullString = this.CachedStringStart + this.CachedHourString + ":" + this.CachedMinuteString + ":" + this.CachedSecondString + ":";
-		this.FullString = this.CachedFullString + (SecondsSinceUnixUpdate * 100f).ToString ("00") + "\n" + "[FFFF00]CCTV CAM 04[-]";
+		this.FullString = this.CachedFullString + Mathf.FloorToInt (SecondsSinceUnixUpdate * 100f).ToString ("00") + "\n" + "[FFFF00]CCTV CAM 04[-]";
 	}
 	
 	void Update () {

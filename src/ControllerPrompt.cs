@@ -109,15 +109,15 @@ public class ControllerPrompt : MonoBehaviour
 				break;
 			case InputManager.ButtonMapType.Xbox:
 			case InputManager.ButtonMapType.Sony:
-				// Xbox and Sony decline on the right bumper or back; other types only on back,
-				// despite the Amazon label reading RB.
+			case InputManager.ButtonMapType.Amazon:
+				// Xbox, Sony and Amazon decline on the right bumper, as their label reads, or back;
+				// other types only on back.
 				if (InputManager.Instance.GetRightBumperButton() || InputManager.Instance.GetBackscreenKey())
 				{
 					this.ParentButtonHandler.OnControllerSelect();
 					GameManager.Instance.IsBackButtonBusy = false;
 				}
 				break;
-			case InputManager.ButtonMapType.Amazon:
 			case InputManager.ButtonMapType.Default:
 				if (InputManager.Instance.GetBackscreenKey())
 				{

@@ -121,7 +121,7 @@ public class MessagePopupManager : MonoBehaviour
 
         StoredYesFunction = Y;
 
-        ClickBlockTimeRemaining = 0.0f;
+        ClickBlockTimeRemaining = ClickBlockTime;
 
         if (ClickBlockTimeRemaining > 0.0f)
         {
@@ -159,7 +159,7 @@ public class MessagePopupManager : MonoBehaviour
         StoredNoFunction = N;
 
 
-        ClickBlockTimeRemaining = 0.0f;
+        ClickBlockTimeRemaining = ClickBlockTime;
 
         if (ClickBlockTimeRemaining > 0.0f)
         {
@@ -221,7 +221,8 @@ public class MessagePopupManager : MonoBehaviour
         }
         else
         {
-            AdMob_Manager.Instance.ShowBanner(false);
+            // The callback opened another pop-up, so the banner stays hidden under it.
+            AdMob_Manager.Instance.HideBanner(true);
         }
     }
 
@@ -240,7 +241,8 @@ public class MessagePopupManager : MonoBehaviour
         }
         else
         {
-            AdMob_Manager.Instance.ShowBanner(false);
+            // The callback opened another pop-up, so the banner stays hidden under it.
+            AdMob_Manager.Instance.HideBanner(true);
         }
     }
 

@@ -186,6 +186,11 @@ public class ScreenManager : MonoBehaviour
 
             //Lastly, log the screen
             LogScreen(RequestedScreen);
+            // Screens closed above leave the list, so it holds only what is shown
+            if (CloseOthers == true)
+            {
+                ActiveScreens.RemoveAll(Screen => !ScreenObj[(int)Screen].activeSelf);
+            }
             // The request is removed only after it has been shown and logged, so the list stays
             // non-empty meanwhile and SetScreen starts no second coroutine; removing earlier would
             // let two runs overlap.
@@ -213,10 +218,13 @@ public class ScreenManager : MonoBehaviour
             ScreenObj[(int)RequestedScreen].SetActive(false);
     
             //Move the Current Screen down and the previous up
-            ActiveScreens.RemoveAt(ActiveScreens.Count - 1);
+            ActiveScreens.Remove(RequestedScreen);
 
-            //And log the focused screen
-            LogScreen(ActiveScreens[ActiveScreens.Count - 1]);
+            //And log the focused screen, if one is left
+            if (ActiveScreens.Count > 0)
+            {
+                LogScreen(ActiveScreens[ActiveScreens.Count - 1]);
+            }
         }
     }
     #endregion

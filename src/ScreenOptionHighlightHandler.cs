@@ -93,6 +93,13 @@ public class ScreenOptionHighlightHandler : MonoBehaviour
 				ChangeSelection();
 			}
 
+			// No button can take the highlight yet (an image still loading), so there is nothing
+			// to move or confirm.
+			if (SelectedID < 0)
+			{
+				return;
+			}
+
 			// On the sensitivity row, horizontal input moves the slider and skips menu navigation
 			// for this frame.
 			if (Buttons[SelectedID].IsTurnSensitivity)
@@ -119,7 +126,7 @@ public class ScreenOptionHighlightHandler : MonoBehaviour
 				SelectedID -= 1;
 				SelectedID = (SelectedID < 0) ? Buttons.Count - 1 : SelectedID;
 
-				ChangeSelection();
+				ChangeSelection(-1);
 			}
 			else if (ConfirmButton)
 			{
@@ -147,13 +154,14 @@ public class ScreenOptionHighlightHandler : MonoBehaviour
 		}
 	}
 
-	public void ChangeSelection()
+	public void ChangeSelection(int Direction = 1)
 	{
 		// On Android TV builds, an image button whose texture has not loaded is skipped by
-		// advancing to the next index. If there is only one button, advancing lands on the same
-		// index, so the highlight is cleared instead.
+		// moving on in the direction of travel, wrapping at either end. If that comes back to the
+		// first button looked at, no button can take the highlight, so it is cleared instead.
 		if (SelectedID >= 0 && GameManager.Instance.IsAndroidTVBuild)
 		{
+			int PreviousSelected = SelectedID;
 			for (int i = 0; i < Buttons.Count; i++)
 			{
 				if (i == SelectedID)
@@ -164,10 +172,8 @@ public class ScreenOptionHighlightHandler : MonoBehaviour
 					}
 					else if (Buttons[i].IASTexture != null && Buttons[i].IASTexture.mainTexture == null)
 					{
-						int PreviousSelected = SelectedID;
-
-						SelectedID += 1;
-						SelectedID = (SelectedID > Buttons.Count - 1) ? 0 : SelectedID;
+						SelectedID += Direction;
+						SelectedID = (SelectedID > Buttons.Count - 1) ? 0 : ((SelectedID < 0) ? Buttons.Count - 1 : SelectedID);
 
 						if (SelectedID == PreviousSelected)
 						{
@@ -177,6 +183,8 @@ public class ScreenOptionHighlightHandler : MonoBehaviour
 							IsSetup = false;
 							return;
 						}
+						// The new index is looked at from the start, wherever it is.
+						i = -1;
 					}
 				}
 			}

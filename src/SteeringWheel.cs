@@ -62,7 +62,7 @@ public class SteeringWheel : MonoBehaviour
 		if (!IsPressed && LerpToZero && TimeToLerp <= 1)
 		{
 			TimeToLerp += Time.deltaTime / TotalLerpTime;
-			WantedWheelRotation = Mathf.Lerp(WantedWheelRotation, 0, TimeToLerp);
+			WantedWheelRotation = Mathf.Lerp(LerpStartAcum, 0, TimeToLerp);
 			this.transform.localRotation = Quaternion.Euler(0, 0, WantedWheelRotation);
 			WantedWheelRotation = Mathf.Lerp(LerpStartAcum, 0, TimeToLerp);
 		}

@@ -165,6 +165,47 @@ public class ControllerTests : GameTest
 		Assert.False(S.Game.IsPaused);
 	}
 
+	/// <summary>
+	/// The backscreen's highlight on an Android TV build, with a cross-promotion image that has not
+	/// loaded put in at that place among its buttons (or alone).
+	/// </summary>
+	private ScreenOptionHighlightHandler BackscreenWithUnloadedImage(int At, bool Alone)
+	{
+		ScreenOptionHighlightHandler Handler = S.Screens.ScreenObj[(int)Screen.Backscreen].GetComponent<ScreenOptionHighlightHandler>();
+		if (Alone)
+		{
+			Handler.Buttons.Clear();
+		}
+		GameObject Image = new GameObject("CrossPromotion");
+		Handler.Buttons.Insert(At, new ScreenButtons { IASTexture = Image.AddComponent<UITexture>(), IASHandler = Image.AddComponent<IAS_Handler>() });
+		S.Game.IsAndroidTVBuild = true;
+		S.Pad(Xbox);
+		S.Back();
+		return Handler;
+	}
+
+	[Fact]
+	public void DpadSkipsAnImageStillLoadingEitherWayAndALoneOneIsNeverHighlighted()
+	{
+		ScreenOptionHighlightHandler Handler = BackscreenWithUnloadedImage(1, false);
+		Color Highlight = new Color(0.53f, 0.25f, 0f, 0.59f);
+		Assert.Equal(Highlight, Handler.Buttons[0].ButtonSprite.color);
+		S.Key(KeyCode.DownArrow);
+		Assert.Equal(Highlight, Handler.Buttons[2].ButtonSprite.color);
+		S.Key(KeyCode.UpArrow);
+		Assert.Equal(Highlight, Handler.Buttons[0].ButtonSprite.color);
+		Assert.NotEqual(Highlight, Handler.Buttons[2].ButtonSprite.color);
+	}
+
+	[Fact]
+	public void DpadOnABackscreenHoldingOnlyAnImageStillLoadingDoesNothing()
+	{
+		BackscreenWithUnloadedImage(0, true);
+		S.Key(KeyCode.DownArrow);
+		S.Key(KeyCode.JoystickButton0);
+		Assert.True(Shown(Screen.Backscreen));
+	}
+
 	[Fact]
 	public void BackKeyWorksAgainAfterTheJobPromptClosesWithoutBeingUsed()
 	{

@@ -142,6 +142,24 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void PopupClickBlockShowsForItsTimeOnEitherLayoutThenFadesAway()
+	{
+		GameObject Block = S.Popup.ClickBlockWidget.gameObject;
+		S.Tap("WatchRewardAdvert");
+		Assert.Equal("Money Rewarded!", S.Popup.TitleLabel.text);
+		Assert.True(Block.activeSelf);
+		S.Wait(0.9f);
+		Assert.False(Block.activeSelf);
+		Yes();
+		PauseInGame();
+		S.Tap("GoMainMenu");
+		Assert.True(S.Popup.YesContainer.activeSelf);
+		Assert.True(Block.activeSelf);
+		S.Wait(0.9f);
+		Assert.False(Block.activeSelf);
+	}
+
+	[Fact]
 	public void PopupCallbackThatOpensAnotherPopupKeepsIt()
 	{
 		S.Tap("OptionsMenu");
@@ -267,8 +285,11 @@ public class MenuTests : GameTest
 		PauseInGame();
 		S.Tap("ChangeControls");
 		Assert.True(Shown(Screen.ControlSelectAdvanced));
+		int Logged = S.Analytics.Logged.Count;
 		S.Tap("SelectTiltControls");
 		Assert.True(Shown(Screen.Ingame));
+		// The pause screen it replaced is not taken for the one in focus
+		Assert.DoesNotContain("Screen: Pause", S.Analytics.Logged.GetRange(Logged, S.Analytics.Logged.Count - Logged));
 		Assert.True(S.Game.TiltControlsContainer.activeSelf);
 		Assert.False(S.Game.ButtonPressControlsContainer.activeSelf);
 		Assert.Equal(1f, Time.timeScale);

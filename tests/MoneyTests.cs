@@ -192,11 +192,14 @@ public class MoneyTests : GameTest
 		Assert.Equal(500, S.Player.GetPlayerCash());
 		Assert.False(S.Save.PlayerAnalytics.HasPurchasedAnything);
 		Yes();
+		// Paid while the backscreen is open over the coins screen, which closes under it
+		S.Back();
 		IAB_Manager.CompletePurchaseForTest("coinpack1_activeprice");
 		S.Frames(Scene.SettleFrames);
 		Assert.Equal(13000, S.Player.GetPlayerCash());
 		Assert.Equal("Purchase Complete!", PopupTitle());
 		Assert.False(S.Screens.IsScreenActive(ScreenManager.ScreenType.MoreCoins));
+		Assert.True(S.Screens.IsScreenTopmost(ScreenManager.ScreenType.Backscreen));
 		Assert.False(S.Ads.EnableAdMob);
 		Restart();
 		Assert.True(S.Save.PlayerAnalytics.HasPurchasedAnything);
