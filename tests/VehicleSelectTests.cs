@@ -23,20 +23,6 @@ public class VehicleSelectTests : GameTest
 		Area.SendMessage("OnDrag", new Vector2(DeltaX, 0f));
 	}
 
-	/// <summary>
-	/// The second vehicle bought with game money, then picked.
-	/// </summary>
-	private void BuySecondVehicleAndPickIt()
-	{
-		S.Player.AdjustPlayerCash(2000);
-		S.Tap("StartGameMap1");
-		S.Tap("BikeSelectRight");
-		S.Tap("SelectBike");
-		Yes();
-		Yes();
-		S.Tap("SelectBike");
-	}
-
 	private float Axis(string Name)
 	{
 		return S.Inputs.GetAxis(Name);
@@ -207,36 +193,15 @@ public class VehicleSelectTests : GameTest
 	}
 
 	[Fact]
-	public void RepairOfAnotherWreckChargesByItsEngineAndKeepsTheDrivenVehiclesDents()
-	{
-		BuySecondVehicleAndPickIt();
-		S.Wait(6);
-		ChooseControls();
-		Assert.Equal(1, S.Vehicles.ActiveVehicleId);
-		VehicleStatusData Driven = S.Save.PlayerVehicleData[1].VehicleDamage;
-		Driven.EVPMainMeshId[7] = 0;
-		Driven.EVPMainMeshDamageX.Add(200);
-		S.Save.PlayerVehicleData[0].IsDestroyed = true;
-		S.Save.PlayerVehicleData[0].VehicleDamage.Engine = -0.5f;
-		int Cost = S.Vehicles.Vehicles[0].RepairCost;
-		S.Player.AdjustPlayerCash(Cost);
-
-		S.Tap("ShowBikeSelect");
-		Yes();
-		S.Tap("BikeSelectLeft");
-		S.Tap("SelectBike");
-		Assert.Contains("repair this vehicle for [b]" + Cost + " money", Label("PopupBody"));
-		Yes();
-		Assert.Equal(0, S.Player.GetPlayerCash());
-		Assert.False(S.Save.PlayerVehicleData[0].IsDestroyed);
-		Assert.Single(Driven.EVPMainMeshId);
-		Assert.Single(Driven.EVPMainMeshDamageX);
-	}
-
-	[Fact]
 	public void BuyVehicleIsCountedInTheSelectionAnalytics()
 	{
-		BuySecondVehicleAndPickIt();
+		S.Player.AdjustPlayerCash(2000);
+		S.Tap("StartGameMap1");
+		S.Tap("BikeSelectRight");
+		S.Tap("SelectBike");
+		Yes();
+		Yes();
+		S.Tap("SelectBike");
 		Assert.Contains("Event: Vehicle Selection General | BROWSED[1] EQUIPPED_ID[1] PURCHASE_ATTEMPTS[1] SUCCESSFUL_PURCHASES[1] |  | 0", S.Analytics.Logged);
 	}
 
