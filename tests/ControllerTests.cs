@@ -185,7 +185,7 @@ public class ControllerTests : GameTest
 	}
 
 	[Fact]
-	public void DpadSkipsAnImageStillLoadingEitherWayAndALoneOneIsNeverHighlighted()
+	public void DpadSkipsAnImageStillLoadingInTheWayItMoves()
 	{
 		ScreenOptionHighlightHandler Handler = BackscreenWithUnloadedImage(1, false);
 		Color Highlight = new Color(0.53f, 0.25f, 0f, 0.59f);
