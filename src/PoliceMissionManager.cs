@@ -650,11 +650,11 @@ public class PoliceMissionManager : MonoBehaviour
                                 if (UITweenManager.Instance.IsTweenGroupActive("ExitVehicle"))
                                     UITweenManager.Instance.SetTweenGroupActive("ExitVehicle", false);
 
-                                float TargetDist = PlayerManager.Instance.Weapons[0].AttackRange;
+                                float FirstWeaponRange = PlayerManager.Instance.Weapons[0].AttackRange;
                                 // The change-weapon hint appears only until weapon selection has
                                 // been viewed, and only while the first weapon's attack range is
                                 // above 0 and below 10.
-                                if (!HasViewedWeaponSelection && (TargetDist > 0 && TargetDist < 10f))
+                                if (!HasViewedWeaponSelection && (FirstWeaponRange > 0 && FirstWeaponRange < 10f))
                                 {
                                     if (SaveDataManager.Instance.PlayerAnalytics.DoShowInitialTutorial && !IsTutorialActive(2))
                                         ShowTutorial(2);
@@ -752,8 +752,8 @@ public class PoliceMissionManager : MonoBehaviour
                 {
                     // This list is requested with the same filters in the same order, so entry i
                     // in both lists names the same enemy.
-                    List<int> ActualAIIds = GetActiveAI(ActiveWaveId, true, false);
-                    UpdateAIMovement(ActiveAI, ActualAIIds);
+                    List<int> ActiveAISpawnDataIds = GetActiveAI(ActiveWaveId, true, false);
+                    UpdateAIMovement(ActiveAI, ActiveAISpawnDataIds);
                 }
 
                 break;
@@ -963,7 +963,7 @@ public class PoliceMissionManager : MonoBehaviour
         }
 
         List<GameObject> CurrentActiveEnemies = EnemyCharacterManager.Instance.CurrentActiveEnemies;
-        int CurrentMissionId = 0;
+        int CurrentMissionEnemyId = 0;
 
         // With no active enemies, an empty list is returned. Update treats that as the wave being
         // cleared.
@@ -971,21 +971,21 @@ public class PoliceMissionManager : MonoBehaviour
         {
             for (int j = 0; j < CurrentActiveEnemies.Count; j++)
             {
-                // CurrentMissionId is incremented in step with j, so both always index the same
+                // CurrentMissionEnemyId is incremented in step with j, so both always index the same
                 // enemy. Spawn data index j is assumed to line up with CurrentActiveEnemies.
-                EnemyCharacterHandler EnemyHandler = CurrentActiveEnemies[CurrentMissionId].GetComponent<EnemyCharacterHandler>();
+                EnemyCharacterHandler EnemyHandler = CurrentActiveEnemies[CurrentMissionEnemyId].GetComponent<EnemyCharacterHandler>();
                 // The filter uses ActiveWaveId and is applied to alive, non-hostage enemies.
                 if (MissionEnemySpawnData[j].WaveId == ActiveWaveId && EnemyHandler.Data.IsAlive)
                 {
                     if(IncludeVehicles || !EnemyHandler.Data.IsVehicle)
                     {
                         if(!EnemyHandler.Data.IsHostage)
-                            EnemyIds.Add(UseCurrentMissionEnemyIds ? CurrentMissionId : j);
+                            EnemyIds.Add(UseCurrentMissionEnemyIds ? CurrentMissionEnemyId : j);
                     }
                     
                 }
 
-                CurrentMissionId++;
+                CurrentMissionEnemyId++;
             }
         }
 
@@ -1102,13 +1102,13 @@ public class PoliceMissionManager : MonoBehaviour
                         // vehicle when driving. Vehicles keep their path heading.
                         if (!EnemyHandler.Data.IsVehicle)
                         {
-                            Vector3 TargetPos;
+                            Vector3 DirectionToTarget;
                             if (!GameManager.Instance.IsInVehicleMode)
-                                TargetPos = CameraManager.Instance.MainCamera.transform.position - EnemyHandler.transform.position;
+                                DirectionToTarget = CameraManager.Instance.MainCamera.transform.position - EnemyHandler.transform.position;
                             else
-                                TargetPos = VehicleManager.Instance.GetActiveVehicle().Container.transform.position - EnemyHandler.transform.position;
+                                DirectionToTarget = VehicleManager.Instance.GetActiveVehicle().Container.transform.position - EnemyHandler.transform.position;
 
-                            Quaternion TargetRotation = Quaternion.LookRotation(TargetPos);
+                            Quaternion TargetRotation = Quaternion.LookRotation(DirectionToTarget);
                             Vector3 TargetRotationEuler = TargetRotation.eulerAngles;
                             // Pitch and roll are zeroed so the enemy only turns about the vertical
                             // axis.
@@ -1126,13 +1126,13 @@ public class PoliceMissionManager : MonoBehaviour
             {
                 if (!EnemyHandler.Data.IsVehicle)
                 {
-                    Vector3 TargetPos;
+                    Vector3 DirectionToTarget;
                     if (!GameManager.Instance.IsInVehicleMode)
-                        TargetPos = CameraManager.Instance.MainCamera.transform.position - EnemyHandler.transform.position;
+                        DirectionToTarget = CameraManager.Instance.MainCamera.transform.position - EnemyHandler.transform.position;
                     else
-                        TargetPos = VehicleManager.Instance.GetActiveVehicle().Container.transform.position - EnemyHandler.transform.position;
+                        DirectionToTarget = VehicleManager.Instance.GetActiveVehicle().Container.transform.position - EnemyHandler.transform.position;
 
-                    Quaternion TargetRotation = Quaternion.LookRotation(TargetPos);
+                    Quaternion TargetRotation = Quaternion.LookRotation(DirectionToTarget);
                     Vector3 TargetRotationEuler = TargetRotation.eulerAngles;
                     TargetRotationEuler.x = 0;
                     TargetRotationEuler.z = 0;
@@ -1198,25 +1198,25 @@ public class PoliceMissionManager : MonoBehaviour
         // The ray starts 1.5 m above the muzzle position.
         Position += Vector3.up * 1.5f;
 
-        Vector3 TargetPos;
+        Vector3 DirectionToTarget;
         if (!GameManager.Instance.IsInVehicleMode)
-            TargetPos = CameraManager.Instance.MainCamera.transform.position - Position;
+            DirectionToTarget = CameraManager.Instance.MainCamera.transform.position - Position;
         else
         {
             Transform ActiveVehicle = VehicleManager.Instance.GetActiveVehicle().Container.transform;
             // Aiming one local-up unit above the vehicle origin keeps the ray off the ground under
             // the car.
-            TargetPos = ActiveVehicle.position + ActiveVehicle.up - Position;
+            DirectionToTarget = ActiveVehicle.position + ActiveVehicle.up - Position;
         }
 
         // A random unit-sphere offset is added to the direction, so repeated checks sample
         // slightly different rays. A near miss can therefore pass or fail from one check to the
         // next.
-        TargetPos += Random.onUnitSphere;
+        DirectionToTarget += Random.onUnitSphere;
 
         // Only a first hit tagged "Player" within 150 m counts. Any other collider on
         // LineOfSightLayerMask blocks sight.
-        if (Physics.Raycast(Position, TargetPos, out HitData, 150f, LineOfSightLayerMask))
+        if (Physics.Raycast(Position, DirectionToTarget, out HitData, 150f, LineOfSightLayerMask))
         {
             return HitData.collider.CompareTag("Player");
         }
@@ -1234,16 +1234,16 @@ public class PoliceMissionManager : MonoBehaviour
     {
         Position += Vector3.up * 1.5f;
 
-        Vector3 TargetPos;
-        Transform ActiveVehicle = EscortMissionData[ActiveMissionId].SpawnedAIVehicle.transform;
-        TargetPos = ActiveVehicle.position + ActiveVehicle.up - Position;
+        Vector3 DirectionToTarget;
+        Transform EscortedVehicle = EscortMissionData[ActiveMissionId].SpawnedAIVehicle.transform;
+        DirectionToTarget = EscortedVehicle.position + EscortedVehicle.up - Position;
 
 
-        TargetPos += Random.onUnitSphere;
+        DirectionToTarget += Random.onUnitSphere;
 
         // The escort check reaches only 100 m, and it needs the first hit to carry the
         // "PlayerEasierFallOff" tag.
-        if (Physics.Raycast(Position, TargetPos, out HitData, 100f, LineOfSightLayerMask))
+        if (Physics.Raycast(Position, DirectionToTarget, out HitData, 100f, LineOfSightLayerMask))
         {
             return HitData.collider.CompareTag("PlayerEasierFallOff");
         }
