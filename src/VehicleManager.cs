@@ -412,8 +412,7 @@ public class VehicleManager : MonoBehaviour
     /// </summary>
     public void HydrolockVehicle(float Amount)
     {
-        VehicleStore     BikeSaveData = GetActiveVehicleSaveData();
-        VehicleStatusData Bike         = BikeSaveData.VehicleDamage;
+        VehicleStatusData Bike = GetActiveVehicleSaveData().VehicleDamage;
         Bike.Hyrolock = Bike.Hyrolock + Amount >= 1f ? 1f : Bike.Hyrolock + Amount;
     }
 
@@ -478,10 +477,10 @@ public class VehicleManager : MonoBehaviour
         {
             // Left arc: the front wheel takes more near 290 degrees, the rear wheel more near 250,
             // and neither takes any at exactly 270.
-            float LeftLerp  = Mathf.InverseLerp(270f, 290f, DamageAngle);
-            float RightLerp = Mathf.InverseLerp(270f, 250f, DamageAngle);
-            Bike.FLWheel    -= (1f - (Bike.FrontBumper / 2f)) * DamageAmount * LeftLerp;
-            Bike.RLWheel    -= (1f - (Bike.LeftBumper    / 2f)) * DamageAmount * RightLerp;
+            float FrontWheelLerp = Mathf.InverseLerp(270f, 290f, DamageAngle);
+            float RearWheelLerp  = Mathf.InverseLerp(270f, 250f, DamageAngle);
+            Bike.FLWheel    -= (1f - (Bike.FrontBumper / 2f)) * DamageAmount * FrontWheelLerp;
+            Bike.RLWheel    -= (1f - (Bike.LeftBumper    / 2f)) * DamageAmount * RearWheelLerp;
             Bike.LeftDoor   -= DamageAmount;
 
             // Damage beyond a part's zero is not lost: the overflow is summed and passed to the
@@ -547,10 +546,10 @@ public class VehicleManager : MonoBehaviour
         {
             // Right arc: the front wheel takes more near 70 degrees, the rear wheel more near 110,
             // and neither takes any at exactly 90.
-            float LeftLerp  = Mathf.InverseLerp(90f, 70f, DamageAngle);
-            float RightLerp = Mathf.InverseLerp(90f, 110f, DamageAngle);
-            Bike.FRWheel    -= (1f - (Bike.FrontBumper / 2f)) * DamageAmount * LeftLerp;
-            Bike.RRWheel    -= (1f - (Bike.RightBumper / 2f)) * DamageAmount * RightLerp;
+            float FrontWheelLerp = Mathf.InverseLerp(90f, 70f, DamageAngle);
+            float RearWheelLerp  = Mathf.InverseLerp(90f, 110f, DamageAngle);
+            Bike.FRWheel    -= (1f - (Bike.FrontBumper / 2f)) * DamageAmount * FrontWheelLerp;
+            Bike.RRWheel    -= (1f - (Bike.RightBumper / 2f)) * DamageAmount * RearWheelLerp;
             Bike.RightDoor  -= DamageAmount;
 
             float SideEngineDamage = 0f;
@@ -842,11 +841,11 @@ public class VehicleManager : MonoBehaviour
                 // The speedometer text and bar refresh every second frame to limit UI rebuilds.
                 if ((FramesSinceLastFlush % 2 == 0) && GameManager.Instance.IsInVehicleMode)
                 {
-                    float VehicleSpeed = Vehicle.CarScript.GetRawMaxSpeed();
+                    float RawMaxSpeed = Vehicle.CarScript.GetRawMaxSpeed();
                     
                     UpdateSpeedLabel(CurrentSpeed.ToString("F0"));
 
-                    UpdateSpeedBar(CurrentSpeed, VehicleSpeed);
+                    UpdateSpeedBar(CurrentSpeed, RawMaxSpeed);
                 }
 
                 // Update in-game totals
@@ -1175,9 +1174,9 @@ public class VehicleManager : MonoBehaviour
             if (Vehicle.VehicleBodyMaterials == null || Vehicle.VehicleBodyMaterials.Count <= 0)
             {
                 Vehicle.VehicleBodyMaterials = new List<Material>();
-                for (int mats = 0; mats < Vehicle.VehicleBodyRenderer.materials.Length; mats++)
+                for (int i = 0; i < Vehicle.VehicleBodyRenderer.materials.Length; i++)
                 {
-                    Vehicle.VehicleBodyMaterials.Add(Vehicle.VehicleBodyRenderer.materials[mats]);
+                    Vehicle.VehicleBodyMaterials.Add(Vehicle.VehicleBodyRenderer.materials[i]);
                 }
             }
         }
