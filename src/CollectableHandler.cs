@@ -30,8 +30,7 @@ public class CollectableHandler : MonoBehaviour
 		// ignored.
 		if (Obj.gameObject.layer == LayerMask.NameToLayer("WalkingPlayer") || Obj.gameObject.layer == LayerMask.NameToLayer("Player"))
 		{
-			string collectableName = this.CollectableName;
-			switch (collectableName)
+			switch (this.CollectableName)
 			{
 			// Health pickup only works on foot, and only when RemainingHealth is below 1, so a
 			// full-health player is told instead of being counted in analytics.
@@ -72,19 +71,19 @@ public class CollectableHandler : MonoBehaviour
 					// Cost scales with engine damage: InverseLerp(1, -0.5, Engine) is 0 at Engine
 					// 1 and 1 at Engine -0.5, clamped. Example: RepairCost 1000, Engine 0.25 gives
 					// 0.5, so 500.
-					int num = Mathf.RoundToInt((float)VehicleManager.Instance.GetActiveVehicle().RepairCost * Mathf.InverseLerp(1f, -0.5f, VehicleManager.Instance.GetActiveVehicleSaveData().VehicleDamage.Engine));
+					int RepairPrice = Mathf.RoundToInt(VehicleManager.Instance.GetActiveVehicle().RepairCost * Mathf.InverseLerp(1f, -0.5f, VehicleManager.Instance.GetActiveVehicleSaveData().VehicleDamage.Engine));
 					// A zero cost (undamaged engine) shows no message at all.
-					if (num > 0)
+					if (RepairPrice > 0)
 					{
-						if (PlayerManager.Instance.GetPlayerCash() >= num)
+						if (PlayerManager.Instance.GetPlayerCash() >= RepairPrice)
 						{
 							VehicleManager.Instance.IngameRepairVehicle(true);
-							IngameMessageManager.Instance.ShowMessage("Vehicle repaired!\nYou were charged [FFFF00]" + num.ToString("N0") + " money[-] for the repair.", 3f, 0.5f, true);
+							IngameMessageManager.Instance.ShowMessage("Vehicle repaired!\nYou were charged [FFFF00]" + RepairPrice.ToString("N0") + " money[-] for the repair.", 3f, 0.5f, true);
 							GoogleAnalytics.Instance.LogEvent("Collectable Collected", "Wrench (paid)", string.Empty, 0);
 						}
 						else
 						{
-							IngameMessageManager.Instance.ShowMessage("You don't have enough money to repair your vehicle!\nYou need [FFFF00]" + num.ToString("N0") + " money[-] to repair the current damage!", 3f, 0.5f, true);
+							IngameMessageManager.Instance.ShowMessage("You don't have enough money to repair your vehicle!\nYou need [FFFF00]" + RepairPrice.ToString("N0") + " money[-] to repair the current damage!", 3f, 0.5f, true);
 						}
 					}
 				}

@@ -23,11 +23,11 @@ public class CollectableManager : MonoBehaviour
 	{
 		// HasCollectedBonus is indexed in the same order as BonusObjects and must have at least as
 		// many entries.
-		List<bool> hasCollectedBonus = SaveDataManager.Instance.PlayerAnalytics.HasCollectedBonus;
+		List<bool> HasCollectedBonus = SaveDataManager.Instance.PlayerAnalytics.HasCollectedBonus;
 		for (int i = 0; i < this.BonusObjects.Count; i++)
 		{
-			this.BonusObjects[i].SetActive(!hasCollectedBonus[i]);
-			this.BonusObjects[i].GetComponent<CollectableHandler>().AllowedActive = !hasCollectedBonus[i];
+			this.BonusObjects[i].SetActive(!HasCollectedBonus[i]);
+			this.BonusObjects[i].GetComponent<CollectableHandler>().AllowedActive = !HasCollectedBonus[i];
 		}
 	}
 
@@ -39,15 +39,15 @@ public class CollectableManager : MonoBehaviour
 	[ContextMenu("Auto populate collectable handlers")]
 	public void AutoPopulate()
 	{
-		CollectableHandler[] componentsInChildren = base.GetComponentsInChildren<CollectableHandler>();
+		CollectableHandler[] Handlers = base.GetComponentsInChildren<CollectableHandler>();
 		this.SpinningObjects.Clear();
 		this.BonusObjects.Clear();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		for (int i = 0; i < Handlers.Length; i++)
 		{
-			this.SpinningObjects.Add(componentsInChildren[i]);
-			if (componentsInChildren[i].CollectableName == "Bonus")
+			this.SpinningObjects.Add(Handlers[i]);
+			if (Handlers[i].CollectableName == "Bonus")
 			{
-				this.BonusObjects.Add(componentsInChildren[i].gameObject);
+				this.BonusObjects.Add(Handlers[i].gameObject);
 			}
 		}
 	}
@@ -67,13 +67,13 @@ public class CollectableManager : MonoBehaviour
 				{
 					SaveDataManager.Instance.PlayerAnalytics.HasCollectedBonus[i] = true;
 					SaveDataManager.Instance.SaveSingle(SaveDataManager.SaveDataTypes.SavedData_Analytics);
-					int j = 0;
+					int CollectedCount = 0;
 					for (int k = 0; k < SaveDataManager.Instance.PlayerAnalytics.HasCollectedBonus.Count; k++)
 					{
-						j += ((!SaveDataManager.Instance.PlayerAnalytics.HasCollectedBonus[k]) ? 0 : 1);
+						CollectedCount += ((!SaveDataManager.Instance.PlayerAnalytics.HasCollectedBonus[k]) ? 0 : 1);
 					}
 					// The final gem pays 50,000 instead of the usual 500.
-					if (j >= SaveDataManager.Instance.PlayerAnalytics.HasCollectedBonus.Count)
+					if (CollectedCount >= SaveDataManager.Instance.PlayerAnalytics.HasCollectedBonus.Count)
 					{
 						PlayerManager.Instance.AdjustPlayerCash(50000);
 						IngameMessageManager.Instance.ShowMessage(string.Concat(new object[]
@@ -89,14 +89,14 @@ public class CollectableManager : MonoBehaviour
 						IngameMessageManager.Instance.ShowMessage(string.Concat(new object[]
 						{
 							"Stolen gem recovered!\n500 money rewarded!\n[c](",
-							j,
+							CollectedCount,
 							"/",
 							SaveDataManager.Instance.PlayerAnalytics.HasCollectedBonus.Count,
 							" gems found!)[/c]"
 						}), 5f, 1f, false);
 					}
 					GoogleAnalytics.Instance.LogEvent("Collectable Collected", "Bonus", "Gem ID: " + i, 0);
-					GoogleAnalytics.Instance.LogEvent("Collectable Collected", "Bonus (count)", "Total collected: " + j, 0);
+					GoogleAnalytics.Instance.LogEvent("Collectable Collected", "Bonus (count)", "Total collected: " + CollectedCount, 0);
 				}
 				else
 				{
@@ -110,12 +110,12 @@ public class CollectableManager : MonoBehaviour
 
 	private void Update()
 	{
-		Vector3 position = CameraManager.Instance.MainCamera.transform.position;
+		Vector3 CameraPosition = CameraManager.Instance.MainCamera.transform.position;
 		this.CurAngle += Time.unscaledDeltaTime * this.Speed;
 		// Lerping towards the target angle smooths the spin; unscaled time keeps it turning while
 		// the game is paused or slowed.
-		Quaternion quaternion = Quaternion.Lerp(this.LastRotation, Quaternion.Euler(new Vector3(0f, this.CurAngle, 0f)), Time.unscaledDeltaTime * 5f);
-		this.LastRotation = quaternion;
+		Quaternion SpinRotation = Quaternion.Lerp(this.LastRotation, Quaternion.Euler(new Vector3(0f, this.CurAngle, 0f)), Time.unscaledDeltaTime * 5f);
+		this.LastRotation = SpinRotation;
 		// Wraps the batch index once every batch has been visited. Example: 45 objects at 20 per
 		// frame take batches 0, 1 and 2, then restart.
 		if (this.UpdateProgress * this.ObjectsToUpdatePerFrame >= this.SpinningObjCachedCount)
@@ -124,33 +124,33 @@ public class CollectableManager : MonoBehaviour
 		}
 		for (int i = 0; i < this.SpinningObjCachedCount; i++)
 		{
-			CollectableHandler collectableHandler = this.SpinningObjects[i];
-			if (collectableHandler.AllowedActive)
+			CollectableHandler Collectable = this.SpinningObjects[i];
+			if (Collectable.AllowedActive)
 			{
 				// Only the current batch has its distance tested this frame, but every visible
 				// pickup is rotated every frame.
 				if (i >= this.UpdateProgress * this.ObjectsToUpdatePerFrame && i < this.UpdateProgress * this.ObjectsToUpdatePerFrame + this.ObjectsToUpdatePerFrame)
 				{
-					float sqrMagnitude = (position - collectableHandler.transform.position).sqrMagnitude;
+					float SqrDistance = (CameraPosition - Collectable.transform.position).sqrMagnitude;
 					// 40000 is the squared distance, so pickups within 200 units of the camera
 					// stay active.
-					if (sqrMagnitude <= 40000f)
+					if (SqrDistance <= 40000f)
 					{
-						if (!collectableHandler.IsActiveNearCamera)
+						if (!Collectable.IsActiveNearCamera)
 						{
-							collectableHandler.gameObject.SetActive(true);
-							collectableHandler.IsActiveNearCamera = true;
+							Collectable.gameObject.SetActive(true);
+							Collectable.IsActiveNearCamera = true;
 						}
 					}
-					else if (collectableHandler.IsActiveNearCamera)
+					else if (Collectable.IsActiveNearCamera)
 					{
-						collectableHandler.gameObject.SetActive(false);
-						collectableHandler.IsActiveNearCamera = false;
+						Collectable.gameObject.SetActive(false);
+						Collectable.IsActiveNearCamera = false;
 					}
 				}
-				if (collectableHandler.IsActiveNearCamera)
+				if (Collectable.IsActiveNearCamera)
 				{
-					collectableHandler.UpdateRotation(quaternion);
+					Collectable.UpdateRotation(SpinRotation);
 				}
 			}
 		}
