@@ -11,11 +11,11 @@ public class CopyPasteRagdoll : MonoBehaviour
 	[ContextMenu("Store Ragdoll")]
 	public void StoreRagdoll()
 	{
-		Rigidbody[] componentsInChildren = base.GetComponentsInChildren<Rigidbody>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Rigidbody[] Bodies = base.GetComponentsInChildren<Rigidbody>();
+		for (int i = 0; i < Bodies.Length; i++)
 		{
 			// Each call appends, so storing twice keeps duplicates; lookups use the first match.
-			this.RagdollStorage.Add(new RagdollPart(componentsInChildren[i].name, componentsInChildren[i].GetComponent<BoxCollider>(), componentsInChildren[i].GetComponent<SphereCollider>(), componentsInChildren[i].GetComponent<CapsuleCollider>(), componentsInChildren[i], componentsInChildren[i].GetComponent<CharacterJoint>()));
+			this.RagdollStorage.Add(new RagdollPart(Bodies[i].name, Bodies[i].GetComponent<BoxCollider>(), Bodies[i].GetComponent<SphereCollider>(), Bodies[i].GetComponent<CapsuleCollider>(), Bodies[i], Bodies[i].GetComponent<CharacterJoint>()));
 		}
 	}
 
@@ -40,109 +40,109 @@ public class CopyPasteRagdoll : MonoBehaviour
 	[ContextMenu("Rebuild Ragdoll")]
 	public void RebuildRagdoll()
 	{
-		Transform[] componentsInChildren = base.GetComponentsInChildren<Transform>();
-		Rigidbody rigidbody = null;
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Transform[] Bones = base.GetComponentsInChildren<Transform>();
+		Rigidbody LastBody = null;
+		for (int i = 0; i < Bones.Length; i++)
 		{
-			RagdollPart ragdollPart;
-			if (this.TryGetPartByName(componentsInChildren[i].name, out ragdollPart))
+			RagdollPart StoredPart;
+			if (this.TryGetPartByName(Bones[i].name, out StoredPart))
 			{
-				BoxCollider boxCollider = componentsInChildren[i].gameObject.GetComponent<BoxCollider>();
-				SphereCollider sphereCollider = componentsInChildren[i].gameObject.GetComponent<SphereCollider>();
-				CapsuleCollider capsuleCollider = componentsInChildren[i].gameObject.GetComponent<CapsuleCollider>();
-				Rigidbody rigidbody2 = componentsInChildren[i].gameObject.GetComponent<Rigidbody>();
-				CharacterJoint characterJoint = componentsInChildren[i].gameObject.GetComponent<CharacterJoint>();
-				if (boxCollider == null && ragdollPart.PartCollider != null)
+				BoxCollider BoneBox = Bones[i].gameObject.GetComponent<BoxCollider>();
+				SphereCollider BoneSphere = Bones[i].gameObject.GetComponent<SphereCollider>();
+				CapsuleCollider BoneCapsule = Bones[i].gameObject.GetComponent<CapsuleCollider>();
+				Rigidbody BoneBody = Bones[i].gameObject.GetComponent<Rigidbody>();
+				CharacterJoint BoneJoint = Bones[i].gameObject.GetComponent<CharacterJoint>();
+				if (BoneBox == null && StoredPart.PartCollider != null)
 				{
-					boxCollider = componentsInChildren[i].gameObject.AddComponent<BoxCollider>();
+					BoneBox = Bones[i].gameObject.AddComponent<BoxCollider>();
 				}
-				if (sphereCollider == null && ragdollPart.PartSphereCollider != null)
+				if (BoneSphere == null && StoredPart.PartSphereCollider != null)
 				{
-					sphereCollider = componentsInChildren[i].gameObject.AddComponent<SphereCollider>();
+					BoneSphere = Bones[i].gameObject.AddComponent<SphereCollider>();
 				}
-				if (capsuleCollider == null && ragdollPart.PartCapsuleCollider != null)
+				if (BoneCapsule == null && StoredPart.PartCapsuleCollider != null)
 				{
-					capsuleCollider = componentsInChildren[i].gameObject.AddComponent<CapsuleCollider>();
+					BoneCapsule = Bones[i].gameObject.AddComponent<CapsuleCollider>();
 				}
-				if (rigidbody2 == null && ragdollPart.PartRigidbody != null)
+				if (BoneBody == null && StoredPart.PartRigidbody != null)
 				{
-					rigidbody2 = componentsInChildren[i].gameObject.AddComponent<Rigidbody>();
+					BoneBody = Bones[i].gameObject.AddComponent<Rigidbody>();
 				}
-				if (characterJoint == null && ragdollPart.PartJoint != null)
+				if (BoneJoint == null && StoredPart.PartJoint != null)
 				{
-					characterJoint = componentsInChildren[i].gameObject.AddComponent<CharacterJoint>();
+					BoneJoint = Bones[i].gameObject.AddComponent<CharacterJoint>();
 				}
 				// Each part is copied only where the stored part recorded it; a component the bone
 				// already had without stored data is left as it is.
-				if (boxCollider != null && ragdollPart.PartCollider != null)
+				if (BoneBox != null && StoredPart.PartCollider != null)
 				{
-					boxCollider.isTrigger = ragdollPart.PartCollider.isTrigger;
+					BoneBox.isTrigger = StoredPart.PartCollider.isTrigger;
 					// Physic materials are cleared, not copied.
-					boxCollider.material = null;
-					boxCollider.center = ragdollPart.PartCollider.center;
-					boxCollider.size = ragdollPart.PartCollider.size;
+					BoneBox.material = null;
+					BoneBox.center = StoredPart.PartCollider.center;
+					BoneBox.size = StoredPart.PartCollider.size;
 				}
-				if (sphereCollider != null && ragdollPart.PartSphereCollider != null)
+				if (BoneSphere != null && StoredPart.PartSphereCollider != null)
 				{
-					sphereCollider.isTrigger = ragdollPart.PartSphereCollider.isTrigger;
-					sphereCollider.material = null;
-					sphereCollider.center = ragdollPart.PartSphereCollider.center;
-					sphereCollider.radius = ragdollPart.PartSphereCollider.radius;
+					BoneSphere.isTrigger = StoredPart.PartSphereCollider.isTrigger;
+					BoneSphere.material = null;
+					BoneSphere.center = StoredPart.PartSphereCollider.center;
+					BoneSphere.radius = StoredPart.PartSphereCollider.radius;
 				}
-				if (capsuleCollider != null && ragdollPart.PartCapsuleCollider != null)
+				if (BoneCapsule != null && StoredPart.PartCapsuleCollider != null)
 				{
-					capsuleCollider.isTrigger = ragdollPart.PartCapsuleCollider.isTrigger;
-					capsuleCollider.material = null;
-					capsuleCollider.center = ragdollPart.PartCapsuleCollider.center;
-					capsuleCollider.radius = ragdollPart.PartCapsuleCollider.radius;
-					capsuleCollider.height = ragdollPart.PartCapsuleCollider.height;
-					capsuleCollider.direction = ragdollPart.PartCapsuleCollider.direction;
+					BoneCapsule.isTrigger = StoredPart.PartCapsuleCollider.isTrigger;
+					BoneCapsule.material = null;
+					BoneCapsule.center = StoredPart.PartCapsuleCollider.center;
+					BoneCapsule.radius = StoredPart.PartCapsuleCollider.radius;
+					BoneCapsule.height = StoredPart.PartCapsuleCollider.height;
+					BoneCapsule.direction = StoredPart.PartCapsuleCollider.direction;
 				}
-				if (rigidbody2 != null && ragdollPart.PartRigidbody != null)
+				if (BoneBody != null && StoredPart.PartRigidbody != null)
 				{
-					rigidbody2.mass = ragdollPart.PartRigidbody.mass;
-					rigidbody2.drag = ragdollPart.PartRigidbody.drag;
-					rigidbody2.angularDrag = ragdollPart.PartRigidbody.angularDrag;
-					rigidbody2.useGravity = ragdollPart.PartRigidbody.useGravity;
-					rigidbody2.isKinematic = ragdollPart.PartRigidbody.isKinematic;
-					rigidbody2.interpolation = ragdollPart.PartRigidbody.interpolation;
-					rigidbody2.collisionDetectionMode = ragdollPart.PartRigidbody.collisionDetectionMode;
-					rigidbody2.constraints = ragdollPart.PartRigidbody.constraints;
+					BoneBody.mass = StoredPart.PartRigidbody.mass;
+					BoneBody.drag = StoredPart.PartRigidbody.drag;
+					BoneBody.angularDrag = StoredPart.PartRigidbody.angularDrag;
+					BoneBody.useGravity = StoredPart.PartRigidbody.useGravity;
+					BoneBody.isKinematic = StoredPart.PartRigidbody.isKinematic;
+					BoneBody.interpolation = StoredPart.PartRigidbody.interpolation;
+					BoneBody.collisionDetectionMode = StoredPart.PartRigidbody.collisionDetectionMode;
+					BoneBody.constraints = StoredPart.PartRigidbody.constraints;
 				}
-				if (characterJoint != null && ragdollPart.PartJoint != null)
+				if (BoneJoint != null && StoredPart.PartJoint != null)
 				{
 					// Each joint connects to the nearest rigidbody above its bone, its parent bone,
 					// even when a sibling branch was walked just before it.
-					rigidbody = (componentsInChildren[i].parent != null) ? componentsInChildren[i].parent.GetComponentInParent<Rigidbody>() : null;
-					if (rigidbody != null)
+					LastBody = (Bones[i].parent != null) ? Bones[i].parent.GetComponentInParent<Rigidbody>() : null;
+					if (LastBody != null)
 					{
-						characterJoint.connectedBody = rigidbody;
+						BoneJoint.connectedBody = LastBody;
 					}
-					characterJoint.anchor = ragdollPart.PartJoint.anchor;
-					characterJoint.axis = ragdollPart.PartJoint.axis;
-					characterJoint.autoConfigureConnectedAnchor = ragdollPart.PartJoint.autoConfigureConnectedAnchor;
-					characterJoint.connectedAnchor = ragdollPart.PartJoint.connectedAnchor;
-					characterJoint.swingAxis = ragdollPart.PartJoint.swingAxis;
-					characterJoint.twistLimitSpring = ragdollPart.PartJoint.twistLimitSpring;
-					characterJoint.lowTwistLimit = ragdollPart.PartJoint.lowTwistLimit;
-					characterJoint.highTwistLimit = ragdollPart.PartJoint.highTwistLimit;
-					characterJoint.swingLimitSpring = ragdollPart.PartJoint.swingLimitSpring;
-					characterJoint.swing1Limit = ragdollPart.PartJoint.swing1Limit;
-					characterJoint.swing2Limit = ragdollPart.PartJoint.swing2Limit;
-					characterJoint.enableProjection = ragdollPart.PartJoint.enableProjection;
-					characterJoint.projectionDistance = ragdollPart.PartJoint.projectionDistance;
-					characterJoint.projectionAngle = ragdollPart.PartJoint.projectionAngle;
-					characterJoint.breakForce = ragdollPart.PartJoint.breakForce;
-					characterJoint.breakTorque = ragdollPart.PartJoint.breakTorque;
-					characterJoint.enableCollision = ragdollPart.PartJoint.enableCollision;
-					characterJoint.enablePreprocessing = ragdollPart.PartJoint.enablePreprocessing;
-					characterJoint.massScale = ragdollPart.PartJoint.massScale;
-					characterJoint.connectedMassScale = ragdollPart.PartJoint.connectedMassScale;
+					BoneJoint.anchor = StoredPart.PartJoint.anchor;
+					BoneJoint.axis = StoredPart.PartJoint.axis;
+					BoneJoint.autoConfigureConnectedAnchor = StoredPart.PartJoint.autoConfigureConnectedAnchor;
+					BoneJoint.connectedAnchor = StoredPart.PartJoint.connectedAnchor;
+					BoneJoint.swingAxis = StoredPart.PartJoint.swingAxis;
+					BoneJoint.twistLimitSpring = StoredPart.PartJoint.twistLimitSpring;
+					BoneJoint.lowTwistLimit = StoredPart.PartJoint.lowTwistLimit;
+					BoneJoint.highTwistLimit = StoredPart.PartJoint.highTwistLimit;
+					BoneJoint.swingLimitSpring = StoredPart.PartJoint.swingLimitSpring;
+					BoneJoint.swing1Limit = StoredPart.PartJoint.swing1Limit;
+					BoneJoint.swing2Limit = StoredPart.PartJoint.swing2Limit;
+					BoneJoint.enableProjection = StoredPart.PartJoint.enableProjection;
+					BoneJoint.projectionDistance = StoredPart.PartJoint.projectionDistance;
+					BoneJoint.projectionAngle = StoredPart.PartJoint.projectionAngle;
+					BoneJoint.breakForce = StoredPart.PartJoint.breakForce;
+					BoneJoint.breakTorque = StoredPart.PartJoint.breakTorque;
+					BoneJoint.enableCollision = StoredPart.PartJoint.enableCollision;
+					BoneJoint.enablePreprocessing = StoredPart.PartJoint.enablePreprocessing;
+					BoneJoint.massScale = StoredPart.PartJoint.massScale;
+					BoneJoint.connectedMassScale = StoredPart.PartJoint.connectedMassScale;
 				}
 				// The last body met; each joint above looks up its own parent bone's body instead.
-				if (rigidbody2 != null)
+				if (BoneBody != null)
 				{
-					rigidbody = rigidbody2;
+					LastBody = BoneBody;
 				}
 			}
 		}
