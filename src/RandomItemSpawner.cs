@@ -27,7 +27,7 @@ public class RandomItemSpawner : MonoBehaviour
 		
 		int SelectedIndex = Random.Range(0, PossibleSpawns.Count);
 
-		GameObject NewObject = Instantiate(PossibleSpawns[SelectedIndex], this.transform.position, Quaternion.LookRotation(this.transform.forward)) as GameObject;
+		GameObject NewObject = Instantiate(PossibleSpawns[SelectedIndex], this.transform.position, Quaternion.LookRotation(this.transform.forward));
 		// The spawner's scale multiplies the prefab's own scale per axis. For example, prefab
 		// (1,2,1) under spawner (2,2,2) becomes (2,4,2).
 		if (this.transform.localScale != Vector3.one)

@@ -47,11 +47,11 @@ public class UnfreezeManager : MonoBehaviour
 		}
 		for (int i = UpdateProgress * RigidbodiesToUpdatePerFrame; i < UpdateProgress * RigidbodiesToUpdatePerFrame + RigidbodiesToUpdatePerFrame && i < RigidbodyCachedCount; i++)
 		{
-			float Distance		= (CameraPosition - UnfreezeRigidbodies[i].transform.position).sqrMagnitude;
+			float SqrDistance	= (CameraPosition - UnfreezeRigidbodies[i].transform.position).sqrMagnitude;
 
 			// Compares squared distance with 150 squared to avoid a square root. Props within 150
 			// units of the camera are active.
-			if (Distance <= 150 * 150)
+			if (SqrDistance <= 150 * 150)
 			{
 				// IsActiveNearCamera records the last state set here, so SetActive is called only
 				// when the state changes.
