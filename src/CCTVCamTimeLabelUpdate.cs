@@ -27,17 +27,17 @@ public class CCTVCamTimeLabelUpdate : MonoBehaviour {
 		// only if EpochStart falls on a day boundary.
 		this.UnixTime = (int) (System.DateTime.Now - GameManager.Instance.EpochStart).TotalSeconds;
 		
-		System.DateTime Instance = System.DateTime.Now;
+		System.DateTime Now = System.DateTime.Now;
 
-		this.CachedHour = Instance.Hour;
+		this.CachedHour = Now.Hour;
 		this.CachedHourString = CachedHour.ToString ("00");
-		this.CachedMinute = Instance.Minute;
+		this.CachedMinute = Now.Minute;
 		this.CachedMinuteString = CachedMinute.ToString ("00");
-		this.CachedSecond = Instance.Second;
+		this.CachedSecond = Now.Second;
 		this.CachedSecondString = CachedSecond.ToString ("00");
 		
 		// The date is built once per enable, so it does not roll over at midnight while shown.
-		this.CachedStringStart = Instance.Day.ToString ("00") + "/" + Instance.Month.ToString ("00") + "/" + Instance.Year.ToString ("0000") + " ";
+		this.CachedStringStart = Now.Day.ToString ("00") + "/" + Now.Month.ToString ("00") + "/" + Now.Year.ToString ("0000") + " ";
 
 		this.CachedFullString = this.CachedStringStart + this.CachedHourString + ":" + this.CachedMinuteString + ":" + this.CachedSecondString + ":";
 		this.FullString = this.CachedFullString + Mathf.FloorToInt (SecondsSinceUnixUpdate * 100f).ToString ("00") + "\n" + "[FFFF00]CCTV CAM 04[-]";

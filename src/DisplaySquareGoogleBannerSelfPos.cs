@@ -61,14 +61,14 @@ public class DisplaySquareGoogleBannerSelfPos : MonoBehaviour
 		
 		Bounds SelfBounds = NGUIMath.CalculateAbsoluteWidgetBounds(SelfWidget.transform);
 		
-		Vector3 ScreenPoint = SelfUICamera.WorldToScreenPoint(new Vector3(SelfBounds.min.x, SelfBounds.max.y, 0.0f));
+		Vector3 TopLeftScreenPoint = SelfUICamera.WorldToScreenPoint(new Vector3(SelfBounds.min.x, SelfBounds.max.y, 0.0f));
 		
-		Vector3 RemainingScreenPoint = SelfUICamera.WorldToScreenPoint(SelfBounds.min);
+		Vector3 BottomLeftScreenPoint = SelfUICamera.WorldToScreenPoint(SelfBounds.min);
 		
 		// Screen pixels are turned back into density-independent units; y is flipped because Unity
 		// measures from the bottom and the banner is placed from the top.
-		int XPos = Mathf.RoundToInt(ScreenPoint.x / (ScrDPI/160.0f));
-		int YPos = Mathf.RoundToInt((ScrHeight - ScreenPoint.y)  / (ScrDPI/160.0f));
+		int XPos = Mathf.RoundToInt(TopLeftScreenPoint.x / (ScrDPI/160.0f));
+		int YPos = Mathf.RoundToInt((ScrHeight - TopLeftScreenPoint.y)  / (ScrDPI/160.0f));
 		
 		AdMob_Manager.Instance.LoadBanner(GoogleMobileAds.Api.AdSize.MediumRectangle, XPos, YPos, true);
 	}

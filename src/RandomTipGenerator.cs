@@ -20,9 +20,9 @@ public class RandomTipGenerator : MonoBehaviour
 		TipLabel.text	= RandomTip.TipMessage.Replace("\\n", "\n");
 		TipSprite.spriteName = RandomTip.TipSprite;
 		
-		UISpriteData data	= TipSprite.GetAtlasSprite();
+		UISpriteData SpriteData	= TipSprite.GetAtlasSprite();
 		// Padding is included so the sprite keeps the full proportions of its atlas entry.
-		TipSprite.aspectRatio = (float) (data.width + data.paddingLeft + data.paddingRight) / (data.height + data.paddingTop + data.paddingBottom);
+		TipSprite.aspectRatio = (float) (SpriteData.width + SpriteData.paddingLeft + SpriteData.paddingRight) / (SpriteData.height + SpriteData.paddingTop + SpriteData.paddingBottom);
 		
 		TipSprite.ResetAndUpdateAnchors();
 	}
