@@ -51,16 +51,16 @@ public class SensitivityBarHandler : MonoBehaviour
 	/// </summary>
 	private void OnProgressBarChange()
 	{
-		float Delta = UIProgressBar.current.value;
+		float BarValue = UIProgressBar.current.value;
 		float NewSensetivity	= 0;
 
-		if (Delta <= 0.5f)
+		if (BarValue <= 0.5f)
 		{
-			NewSensetivity		= Mathf.Lerp(10f, 17f, Delta * 2f);
+			NewSensetivity		= Mathf.Lerp(10f, 17f, BarValue * 2f);
 		}
 		else
 		{
-			NewSensetivity		= Mathf.Lerp(17f, 30f, (Delta - 0.5f) * 2);
+			NewSensetivity		= Mathf.Lerp(17f, 30f, (BarValue - 0.5f) * 2);
 		}
 
 		GameManager.Instance.RotationSensitivity = NewSensetivity;

@@ -15,12 +15,12 @@ public class SteeringWheel : MonoBehaviour
 
 		// Drag axes are flipped by which side of the wheel's centre the touch is on, so a drag
 		// around the rim keeps turning the same way.
-		Vector2 pointA	= UICamera.currentCamera.ScreenPointToRay(UICamera.lastEventPosition).origin;
-		if (pointA.x < transform.position.x)
+		Vector2 TouchPoint	= UICamera.currentCamera.ScreenPointToRay(UICamera.lastEventPosition).origin;
+		if (TouchPoint.x < transform.position.x)
 		{
 			Delta.y		= -Delta.y;
 		}
-		if (pointA.y > transform.position.y)
+		if (TouchPoint.y > transform.position.y)
 		{
 			Delta.x		= -Delta.x;
 		}

@@ -31,20 +31,20 @@ public class VehicleAccelButtonManager : MonoBehaviour
         InputManager.Instance.SetAxis("Vertical_TouchInput", (IsButtonDown[(int)Type.Accelerator] || IsButtonDown[(int)Type.Break]) ? (IsButtonDown[(int)Type.Accelerator] ? 1.0f : -1.0f) : 0.0f);
         if(GameManager.Instance.SelectedControlMethod != GameManager.ControlMethods.Button) {return; }
 
-        float Damper = 0.0f;
+        float TurnStep = 0.0f;
         if(IsButtonDown[(int)Type.LeftTurn] || IsButtonDown[(int)Type.RightTurn])
         {
             // Steering ramps to full lock in 0.5 s; at 60 fps each frame adds about 0.033. Right
             // wins when both turn buttons are held.
-            Damper          = (Time.deltaTime/0.5f);
-            TurnButtonValue = (IsButtonDown[(int)Type.RightTurn]) ? (TurnButtonValue+Damper < 1.0f)? TurnButtonValue+Damper : 1.0f : (TurnButtonValue-Damper > -1.0f)? TurnButtonValue-Damper : -1.0f;
+            TurnStep        = (Time.deltaTime/0.5f);
+            TurnButtonValue = (IsButtonDown[(int)Type.RightTurn]) ? (TurnButtonValue+TurnStep < 1.0f)? TurnButtonValue+TurnStep : 1.0f : (TurnButtonValue-TurnStep > -1.0f)? TurnButtonValue-TurnStep : -1.0f;
         }
         else if(TurnButtonValue != 0.0f)
         {
             // With no turn button held, steering returns to centre twice as fast, in 0.25 s, and
             // stops exactly at 0 without overshooting.
-            Damper          = (Time.deltaTime/0.25f);
-            TurnButtonValue = (TurnButtonValue >= 0.0f) ? (TurnButtonValue-Damper > 0.0f)? TurnButtonValue-Damper : 0.0f : (TurnButtonValue+Damper < 0.0f)? TurnButtonValue+Damper : 0.0f;
+            TurnStep        = (Time.deltaTime/0.25f);
+            TurnButtonValue = (TurnButtonValue >= 0.0f) ? (TurnButtonValue-TurnStep > 0.0f)? TurnButtonValue-TurnStep : 0.0f : (TurnButtonValue+TurnStep < 0.0f)? TurnButtonValue+TurnStep : 0.0f;
         }
         InputManager.Instance.SetAxis("Horizontal_TouchInput", TurnButtonValue);
 
