@@ -41,20 +41,20 @@ public class BikeSelectUpdater : MonoBehaviour {
 			BikeOptions [i].BottomLabel.text = "Unlocked! Tap to drive!";
 
 			VehicleData Data = VehicleManager.Instance.Vehicles [i];
-			float MaxSpeedRating = Data.CarScript.GetMaxSpeed ();
-			float StrengthRating = Data.Strength;
+			float MaxSpeed = Data.CarScript.GetMaxSpeed ();
+			float Strength = Data.Strength;
 			float Mileage = SaveDataManager.Instance.PlayerVehicleData [i].MilesDriven;
 			
-			BikeOptions [i].TopSpeedValue.text = Mathf.RoundToInt (MaxSpeedRating).ToString () + " MPH";
-			BikeOptions [i].StrengthValue.text = Mathf.RoundToInt (StrengthRating) + "x";
+			BikeOptions [i].TopSpeedValue.text = Mathf.RoundToInt (MaxSpeed).ToString () + " MPH";
+			BikeOptions [i].StrengthValue.text = Mathf.RoundToInt (Strength) + "x";
 			BikeOptions [i].MileageValue.text = Mileage.ToString ("F2") + " mi";
 
 			// 150 MPH fills the bar and 75 MPH fills half.
-			BikeOptions [i].TopSpeedInnerBar.rightAnchor.Set (MaxSpeedRating / 150f, 0f);
+			BikeOptions [i].TopSpeedInnerBar.rightAnchor.Set (MaxSpeed / 150f, 0f);
 			BikeOptions [i].TopSpeedInnerBar.ResetAndUpdateAnchors ();
 
 			// Strength is used as the fill fraction with no scaling.
-			BikeOptions [i].StrengthInnerBar.rightAnchor.Set (StrengthRating, 0f);
+			BikeOptions [i].StrengthInnerBar.rightAnchor.Set (Strength, 0f);
 			BikeOptions [i].StrengthInnerBar.ResetAndUpdateAnchors ();
 
 			// Checked in order of miles, jobs, then pro status. The first unmet requirement

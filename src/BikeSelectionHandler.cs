@@ -62,7 +62,7 @@ public class BikeSelectionHandler : MonoBehaviour {
 	
 	void Update () {
 		// Input is rounded, so any value under 0.5 in magnitude does not step the selection.
-		int Movement = (int) Mathf.RoundToInt (InputManager.Instance.GetMenuNavigation ());
+		int Movement = Mathf.RoundToInt (InputManager.Instance.GetMenuNavigation ());
 
 		if (Movement >= 1 || Movement <= -1) {
 			ChangeSelection (Movement);
@@ -226,8 +226,8 @@ public class BikeSelectionHandler : MonoBehaviour {
 		string BonusText;
 		// An empty product id skips the store lookup. A missing store item leaves the price empty,
 		// which switches the labels to the go-online text.
-		IABInventory Item = Data.InAppPurchaseProductId != string.Empty ? IAB_Manager.Instance.GetItem (Data.InAppPurchaseProductId) : null;
-		string ActualPrice = Item != null ? Item.FormattedPrices : string.Empty;
+		IABInventory ProductItem = Data.InAppPurchaseProductId != string.Empty ? IAB_Manager.Instance.GetItem (Data.InAppPurchaseProductId) : null;
+		string ActualPrice = ProductItem != null ? ProductItem.FormattedPrices : string.Empty;
 		IABInventory DiscountItem = Data.InAppPurchaseDiscountedId != string.Empty ? IAB_Manager.Instance.GetItem (Data.InAppPurchaseDiscountedId) : null;
 		string DiscountedPrice = DiscountItem != null ? DiscountItem.FormattedPrices : string.Empty;
 
