@@ -135,25 +135,25 @@ public class RewardAdsButtonHandler : MonoBehaviour {
             {
 
                 // Calculate current reward amount on second watch and so on by some percentage
-                float AdRewards = LastSeenArgsAmount;
+                float RewardAmount = LastSeenArgsAmount;
                 // Each watch today cuts the reward by a quarter. With a base of 1000, three
                 // watches give 421.875, shown as 422.
                 for (int i = 0; i < SaveDataManager.Instance.PlayerAnalytics.RewardAdsWatchedToday; ++i)
                 {
-                    AdRewards *= 0.75f;
+                    RewardAmount *= 0.75f;
                 }
 
-                int RewardAds = Mathf.RoundToInt(AdRewards);
+                int RoundedRewardAmount = Mathf.RoundToInt(RewardAmount);
 
                 // The pulsing tween runs only while an offer is shown; every other state turns it
                 // off and sets a fixed background colour.
                 RewardAdTween.enabled = true;
 
                 // "N0" adds digit grouping from the current culture and shows no decimals.
-                RewardAdLabel.text = "Get [FFFF00]+" + RewardAds.ToString("N0") + "[-] by tapping here and watching an advert!";
-                RewardAdLabelIngameDriving.text = "+" + RewardAds.ToString("N0") + " :money_icon:";
+                RewardAdLabel.text = "Get [FFFF00]+" + RoundedRewardAmount.ToString("N0") + "[-] by tapping here and watching an advert!";
+                RewardAdLabelIngameDriving.text = "+" + RoundedRewardAmount.ToString("N0") + " :money_icon:";
                 NGUITools.SetActive(RewardAdButtonIngameDriving.cachedGameObject, true);
-                RewardAdLabelIngameWalking.text = "+" + RewardAds.ToString("N0") + " :money_icon:";
+                RewardAdLabelIngameWalking.text = "+" + RoundedRewardAmount.ToString("N0") + " :money_icon:";
                 NGUITools.SetActive (RewardAdButtonIngameWalking.cachedGameObject, true);
             }
             else {
