@@ -123,10 +123,9 @@ public class CameraManager : MonoBehaviour
 
 	private void SetQuality()
 	{
-		GraphicsTier activeGraphicsTier = GameManager.Instance.ActiveGraphicsTier;
 		// Tier1 devices keep whatever quality level they already have; other tiers pick level 0
 		// for fast graphics and 1 otherwise.
-		if (activeGraphicsTier != GraphicsTier.Tier1)
+		if (GameManager.Instance.ActiveGraphicsTier != GraphicsTier.Tier1)
 		{
 			QualitySettings.SetQualityLevel((!SaveDataManager.Instance.PlayerAnalytics.FastGraphicsMode) ? 1 : 0);
 		}
@@ -140,13 +139,13 @@ public class CameraManager : MonoBehaviour
 		IngameUIPanel.ResetAndUpdateAnchors();
 		// The panel is toggled repeatedly below, so its starting state is kept and put back
 		// afterwards.
-		bool activeSelf = IngameUIPanel.cachedGameObject.activeSelf;
+		bool WasPanelActive = IngameUIPanel.cachedGameObject.activeSelf;
 		for (int i = 0; i < 20; i++)
 		{
 			NGUITools.SetActive(IngameUIPanel.cachedGameObject, state: false);
 			NGUITools.SetActive(IngameUIPanel.cachedGameObject, state: true);
 		}
-		if (!activeSelf)
+		if (!WasPanelActive)
 		{
 			NGUITools.SetActive(IngameUIPanel.cachedGameObject, state: false);
 		}
@@ -166,9 +165,9 @@ public class CameraManager : MonoBehaviour
 	{
 		// Only the part of the field of view above 60 is halved. For example, a full value of 80
 		// gives 80, or 70 when halved; a value of 60 gives 60 either way.
-		float num = ActiveFOVFull - 60f;
+		float FOVExcess = ActiveFOVFull - 60f;
 		IsHalfFOVMode = UseHalfed;
-		MainCamera.fieldOfView = 60f + num * ((!UseHalfed) ? 1f : 0.5f);
+		MainCamera.fieldOfView = 60f + FOVExcess * ((!UseHalfed) ? 1f : 0.5f);
 	}
 
 	public void RefreshCameraMode()
@@ -184,7 +183,7 @@ public class CameraManager : MonoBehaviour
 		// SetCameraAngle narrows both for first person.
 		MainCamera.nearClipPlane = 0.1f;
 		UpdateFOV(UseHalfed: false);
-		bool fastGraphicsMode = SaveDataManager.Instance.PlayerAnalytics.FastGraphicsMode;
+		bool IsFastGraphics = SaveDataManager.Instance.PlayerAnalytics.FastGraphicsMode;
 		switch (RequestedMode)
 		{
 		case CameraMode.Menu:
@@ -199,7 +198,7 @@ public class CameraManager : MonoBehaviour
 				break;
 			case GraphicsTier.Tier2:
 			case GraphicsTier.Tier3:
-				CCTVGrayscale.enabled = !fastGraphicsMode;
+				CCTVGrayscale.enabled = !IsFastGraphics;
 				break;
 			}
 			TrafficLaneManager.Instance.ClearMonitoredTransforms();
@@ -220,7 +219,7 @@ public class CameraManager : MonoBehaviour
 			case GraphicsTier.Tier2:
 			case GraphicsTier.Tier3:
 				Time.fixedDeltaTime = 0.03f;
-				Time.maximumDeltaTime = ((!fastGraphicsMode) ? 0.1f : 0.075f);
+				Time.maximumDeltaTime = ((!IsFastGraphics) ? 0.1f : 0.075f);
 				break;
 			}
 			CCTVGrayscale.enabled = false;
@@ -236,11 +235,11 @@ public class CameraManager : MonoBehaviour
 			{
 			case GraphicsTier.Tier1:
 				Time.fixedDeltaTime = 0.03f;
-				Time.maximumDeltaTime = ((!fastGraphicsMode) ? 0.05f : 0.045f);
+				Time.maximumDeltaTime = ((!IsFastGraphics) ? 0.05f : 0.045f);
 				break;
 			default:
 				Time.fixedDeltaTime = 0.02f;
-				Time.maximumDeltaTime = ((!fastGraphicsMode) ? 0.05f : 0.045f);
+				Time.maximumDeltaTime = ((!IsFastGraphics) ? 0.05f : 0.045f);
 				break;
 			}
 			CCTVGrayscale.enabled = false;
@@ -258,7 +257,7 @@ public class CameraManager : MonoBehaviour
 		BaseFixedDeltaTime = Time.fixedDeltaTime;
 		// Particles are allowed half of the largest frame step.
 		Time.maximumParticleDeltaTime = Time.maximumDeltaTime * 0.5f;
-		if (GameManager.Instance.ActiveGraphicsTier == GraphicsTier.Tier1 || fastGraphicsMode)
+		if (GameManager.Instance.ActiveGraphicsTier == GraphicsTier.Tier1 || IsFastGraphics)
 		{
 			Time.fixedDeltaTime = 0.04f;
 		}
@@ -276,39 +275,39 @@ public class CameraManager : MonoBehaviour
 			// roughly the frame rate.
 			if (TimeSinceLastFDTUpdate >= 1f)
 			{
-				float num = Time.fixedDeltaTime;
-				int num2 = ((GameManager.Instance.ActiveGraphicsTier == GraphicsTier.Tier1) ? 25 : 35);
-				int num3 = ((GameManager.Instance.ActiveGraphicsTier == GraphicsTier.Tier1) ? 20 : 25);
-				int num4 = ((GameManager.Instance.ActiveGraphicsTier == GraphicsTier.Tier1) ? 30 : 40);
-				// Below num2 frames the physics step grows: by 0.0015 below num3, otherwise by
-				// 0.0005, and never above 0.04. At num4 frames or more it shrinks by 0.0005, down
-				// to BaseFixedDeltaTime. Between the two limits it stays as it is. For example, on
-				// Tier2 20 frames adds 0.0015, 30 frames adds 0.0005, and 45 frames subtracts
-				// 0.0005.
-				if (FramesSinceLastFDTUpdate < num2)
+				float FixedStep = Time.fixedDeltaTime;
+				int SlowFrameLimit = ((GameManager.Instance.ActiveGraphicsTier == GraphicsTier.Tier1) ? 25 : 35);
+				int VerySlowFrameLimit = ((GameManager.Instance.ActiveGraphicsTier == GraphicsTier.Tier1) ? 20 : 25);
+				int FastFrameLimit = ((GameManager.Instance.ActiveGraphicsTier == GraphicsTier.Tier1) ? 30 : 40);
+				// Below SlowFrameLimit frames the physics step grows: by 0.0015 below
+				// VerySlowFrameLimit, otherwise by 0.0005, and never above 0.04. At FastFrameLimit
+				// frames or more it shrinks by 0.0005, down to BaseFixedDeltaTime. Between the two
+				// limits it stays as it is. For example, on Tier2 20 frames adds 0.0015, 30 frames
+				// adds 0.0005, and 45 frames subtracts 0.0005.
+				if (FramesSinceLastFDTUpdate < SlowFrameLimit)
 				{
-					if (FramesSinceLastFDTUpdate < num3)
+					if (FramesSinceLastFDTUpdate < VerySlowFrameLimit)
 					{
-						if (num + 0.0015f <= 0.04f)
+						if (FixedStep + 0.0015f <= 0.04f)
 						{
-							num += 0.0015f;
-							Time.fixedDeltaTime = num;
+							FixedStep += 0.0015f;
+							Time.fixedDeltaTime = FixedStep;
 						}
 					}
-					else if (num + 0.0005f <= 0.04f)
+					else if (FixedStep + 0.0005f <= 0.04f)
 					{
-						num += 0.0005f;
-						Time.fixedDeltaTime = num;
+						FixedStep += 0.0005f;
+						Time.fixedDeltaTime = FixedStep;
 					}
 				}
-				else if (FramesSinceLastFDTUpdate >= num4 && num - 0.0005f >= BaseFixedDeltaTime)
+				else if (FramesSinceLastFDTUpdate >= FastFrameLimit && FixedStep - 0.0005f >= BaseFixedDeltaTime)
 				{
-					num -= 0.0005f;
-					Time.fixedDeltaTime = num;
+					FixedStep -= 0.0005f;
+					Time.fixedDeltaTime = FixedStep;
 				}
 				if (SaveDataManager.Instance.PlayerAnalytics.DebugMode)
 				{
-					DebugTimescaleLabel.text = num.ToString("F3");
+					DebugTimescaleLabel.text = FixedStep.ToString("F3");
 				}
 				TimeSinceLastFDTUpdate = 0f;
 				FramesSinceLastFDTUpdate = 0;
@@ -343,8 +342,8 @@ public class CameraManager : MonoBehaviour
 		{
 			// The menu yaw swings between 38 and 220 degrees at 5 degrees a second, so one sweep
 			// takes about 36 seconds. The direction flips at each end.
-			float num = ((!IsMenuCamInc) ? (0f - Time.deltaTime) : Time.deltaTime) * 5f;
-			CurMenuCamProgress += num;
+			float YawChange = ((!IsMenuCamInc) ? -Time.deltaTime : Time.deltaTime) * 5f;
+			CurMenuCamProgress += YawChange;
 			CurMenuCamProgress = Mathf.Clamp(CurMenuCamProgress, 38f, 220f);
 			if (!IsMenuCamInc && CurMenuCamProgress <= 38f)
 			{
@@ -354,9 +353,9 @@ public class CameraManager : MonoBehaviour
 			{
 				IsMenuCamInc = false;
 			}
-			Quaternion localRotation = MainCamera.transform.localRotation;
-			localRotation.eulerAngles = new Vector3(OriginalCameraRotation.eulerAngles.x, CurMenuCamProgress, OriginalCameraRotation.eulerAngles.z);
-			MainCamera.transform.localRotation = Quaternion.Lerp(MainCamera.transform.localRotation, localRotation, Time.deltaTime * 5f);
+			Quaternion WantedRotation = MainCamera.transform.localRotation;
+			WantedRotation.eulerAngles = new Vector3(OriginalCameraRotation.eulerAngles.x, CurMenuCamProgress, OriginalCameraRotation.eulerAngles.z);
+			MainCamera.transform.localRotation = Quaternion.Lerp(MainCamera.transform.localRotation, WantedRotation, Time.deltaTime * 5f);
 			break;
 		}
 		case CameraMode.IngameDriving:
@@ -387,122 +386,122 @@ public class CameraManager : MonoBehaviour
 		}
 	}
 
-	public Vector3 CalculateWantedPosition(Transform self, Transform target, Vector3 offset)
+	public Vector3 CalculateWantedPosition(Transform CameraTransform, Transform Target, Vector3 Offset)
 	{
 		// Heading is worked out only on the ground plane, from how far the target moved since the
 		// last call.
-		Vector3 vector = target.position + offset;
-		vector.y = 0f;
-		Vector3 manualControlTimer = LastPosition;
-		manualControlTimer.y = 0f;
+		Vector3 TargetGroundPosition = Target.position + Offset;
+		TargetGroundPosition.y = 0f;
+		Vector3 LastGroundPosition = LastPosition;
+		LastGroundPosition.y = 0f;
 		// An override velocity is blended in at rate 5, or at rate 1 when a tire skid set it. With
 		// no override the measured movement is used unchanged.
-		Vector3 vector2 = Vector3.Lerp(vector - manualControlTimer, VelocityOverride, ((UseVelocityOverride && !VeloFromTireSkid) ? 5f : (UseVelocityOverride ? 1f : 0f)) * Time.unscaledDeltaTime);
-		vector2.y = 0f;
-		LastPosition = vector;
-		VehicleData activeVehicle = VehicleManager.Instance.GetActiveVehicle();
+		Vector3 GroundVelocity = Vector3.Lerp(TargetGroundPosition - LastGroundPosition, VelocityOverride, ((UseVelocityOverride && !VeloFromTireSkid) ? 5f : (UseVelocityOverride ? 1f : 0f)) * Time.unscaledDeltaTime);
+		GroundVelocity.y = 0f;
+		LastPosition = TargetGroundPosition;
+		VehicleData ActiveVehicle = VehicleManager.Instance.GetActiveVehicle();
 		// The heading is only updated when the target moved more than 0.1. This keeps the last
 		// direction while the target is stopped, instead of following noise.
-		if (vector2.magnitude > 0.1f)
+		if (GroundVelocity.magnitude > 0.1f)
 		{
-			LastVelocity = vector2;
+			LastVelocity = GroundVelocity;
 			LastTargetAngle = Mathf.Atan2(LastVelocity.x, LastVelocity.z) * 57.29578f;
 		}
-		float num = target.position.y + offset.y;
-		float a = ManualHeightChange;
+		float WantedHeight = Target.position.y + Offset.y;
+		float HeightAdjustment = ManualHeightChange;
 		switch (CameraAngle)
 		{
 		case 0:
-			a += activeVehicle.CameraHeightAdjustment;
+			HeightAdjustment += ActiveVehicle.CameraHeightAdjustment;
 			break;
 		case 2:
-			a += 6.5f;
+			HeightAdjustment += 6.5f;
 			break;
 		case 3:
 		case 4:
-			a += 9f;
+			HeightAdjustment += 9f;
 			break;
 		}
 		if (CameraAngle == 0)
 		{
 			// The chase height eases at 1 unit per second when the player has not adjusted it, and
 			// at 20 once they have, so manual changes feel direct.
-			a = Mathf.MoveTowards(LastWantedHeightAdjustment, a, ((ManualHeightChange == 0f) ? 1f : 20f) * Time.unscaledDeltaTime);
+			HeightAdjustment = Mathf.MoveTowards(LastWantedHeightAdjustment, HeightAdjustment, ((ManualHeightChange == 0f) ? 1f : 20f) * Time.unscaledDeltaTime);
 		}
-		num += a;
-		LastWantedHeightAdjustment = a;
-		float y = self.eulerAngles.y;
+		WantedHeight += HeightAdjustment;
+		LastWantedHeightAdjustment = HeightAdjustment;
+		float Yaw = CameraTransform.eulerAngles.y;
 		// A manual angle offset only applies while the manual timer is running. After that the
 		// camera swings back behind the direction of travel.
-		y = Mathf.LerpAngle(y, LastTargetAngle + ((ManualControlTimer > 0f) ? ManualAngleChange : 0f), 2f * Time.unscaledDeltaTime);
-		Quaternion quaternion = Quaternion.Euler(0f, y, 0f);
-		float num2 = activeVehicle.CameraDistance + ManualZoomChange;
+		Yaw = Mathf.LerpAngle(Yaw, LastTargetAngle + ((ManualControlTimer > 0f) ? ManualAngleChange : 0f), 2f * Time.unscaledDeltaTime);
+		Quaternion YawRotation = Quaternion.Euler(0f, Yaw, 0f);
+		float WantedDistance = ActiveVehicle.CameraDistance + ManualZoomChange;
 		if (CameraAngle == 0)
 		{
-			num2 = Mathf.MoveTowards(LastFPDistance, num2, ((ManualZoomChange == 0f) ? 1f : 20f) * Time.unscaledDeltaTime);
+			WantedDistance = Mathf.MoveTowards(LastFPDistance, WantedDistance, ((ManualZoomChange == 0f) ? 1f : 20f) * Time.unscaledDeltaTime);
 		}
-		LastFPDistance = num2;
-		Vector3 position = target.position;
+		LastFPDistance = WantedDistance;
+		Vector3 WantedPosition = Target.position;
 		switch (CameraAngle)
 		{
 		case 0:
-			position += quaternion * (Vector3.back * num2);
+			WantedPosition += YawRotation * (Vector3.back * WantedDistance);
 			break;
 		case 2:
-			position += -activeVehicle.Camera3rdPersonTransform.right * 4.5f + -activeVehicle.Camera3rdPersonTransform.forward * 6.5f;
+			WantedPosition += -ActiveVehicle.Camera3rdPersonTransform.right * 4.5f + -ActiveVehicle.Camera3rdPersonTransform.forward * 6.5f;
 			break;
 		case 3:
 		case 4:
-			position += quaternion * (Vector3.back * 15f);
+			WantedPosition += YawRotation * (Vector3.back * 15f);
 			break;
 		}
 		// LookChangePercent ranges from -1 to 0.3, which moves the height by -3 to +0.9.
-		position.y = num + LookChangePercent * 3f;
-		return position;
+		WantedPosition.y = WantedHeight + LookChangePercent * 3f;
+		return WantedPosition;
 	}
 
-	public Quaternion CalculateWantedRotation(Transform self, Transform target, Vector3 offset)
+	public Quaternion CalculateWantedRotation(Transform CameraTransform, Transform Target, Vector3 Offset)
 	{
-		float y = self.eulerAngles.y;
-		Quaternion quaternion = Quaternion.LookRotation(target.position + offset + Vector3.up * ((CameraAngle == 2) ? 0.75f : 1.5f) - self.position);
-		float x = target.rotation.eulerAngles.x;
+		float Yaw = CameraTransform.eulerAngles.y;
+		Quaternion WantedRotation = Quaternion.LookRotation(Target.position + Offset + Vector3.up * ((CameraAngle == 2) ? 0.75f : 1.5f) - CameraTransform.position);
+		float TargetPitch = Target.rotation.eulerAngles.x;
 		// This measures how far the camera's yaw differs from the vehicle's. Beyond 90 degrees the
 		// camera faces the vehicle's front, so the pitch response below is inverted.
-		float num = Mathf.Abs(Mathf.DeltaAngle(target.rotation.eulerAngles.y, y));
-		float num2 = 2f * Time.unscaledDeltaTime;
+		float YawDifference = Mathf.Abs(Mathf.DeltaAngle(Target.rotation.eulerAngles.y, Yaw));
+		float TiltStep = 2f * Time.unscaledDeltaTime;
 		// The threshold is 15 degrees while level and 5 once tilted. This gap stops small slopes
 		// from toggling the tilt.
-		float num3 = ((LookChangePercent == 0f) ? 15f : 5f);
-		if (num <= 90f)
+		float TiltThreshold = ((LookChangePercent == 0f) ? 15f : 5f);
+		if (YawDifference <= 90f)
 		{
-			if (x >= num3 && x <= 180f)
+			if (TargetPitch >= TiltThreshold && TargetPitch <= 180f)
 			{
-				LookChangePercent = Mathf.MoveTowards(LookChangePercent, 0.3f, num2);
+				LookChangePercent = Mathf.MoveTowards(LookChangePercent, 0.3f, TiltStep);
 			}
-			else if (x <= 360f - num3 && x > 180f)
+			else if (TargetPitch <= 360f - TiltThreshold && TargetPitch > 180f)
 			{
-				LookChangePercent = Mathf.MoveTowards(LookChangePercent, -1f, num2);
+				LookChangePercent = Mathf.MoveTowards(LookChangePercent, -1f, TiltStep);
 			}
 			else
 			{
-				LookChangePercent = Mathf.MoveTowards(LookChangePercent, 0f, num2);
+				LookChangePercent = Mathf.MoveTowards(LookChangePercent, 0f, TiltStep);
 			}
 		}
-		else if (x >= num3 && x <= 180f)
+		else if (TargetPitch >= TiltThreshold && TargetPitch <= 180f)
 		{
-			LookChangePercent = Mathf.MoveTowards(LookChangePercent, -1f, num2);
+			LookChangePercent = Mathf.MoveTowards(LookChangePercent, -1f, TiltStep);
 		}
-		else if (x <= 360f - num3 && x > 180f)
+		else if (TargetPitch <= 360f - TiltThreshold && TargetPitch > 180f)
 		{
-			LookChangePercent = Mathf.MoveTowards(LookChangePercent, 0.3f, num2);
+			LookChangePercent = Mathf.MoveTowards(LookChangePercent, 0.3f, TiltStep);
 		}
 		else
 		{
-			LookChangePercent = Mathf.MoveTowards(LookChangePercent, 0f, num2);
+			LookChangePercent = Mathf.MoveTowards(LookChangePercent, 0f, TiltStep);
 		}
 		// The tilt added here ranges from -10 to +3 degrees.
-		quaternion *= Quaternion.Euler(new Vector3(LookChangePercent * 10f, 0f, 0f));
-		return quaternion;
+		WantedRotation *= Quaternion.Euler(new Vector3(LookChangePercent * 10f, 0f, 0f));
+		return WantedRotation;
 	}
 
 	public void MoveAngleDelta(float Delta)
@@ -612,8 +611,7 @@ public class CameraManager : MonoBehaviour
 		{
 			CameraAngle = 0;
 		}
-		CameraMode currentCameraMode = CurrentCameraMode;
-		if (currentCameraMode == CameraMode.IngameDriving)
+		if (CurrentCameraMode == CameraMode.IngameDriving)
 		{
 			switch (CameraAngle)
 			{
