@@ -144,7 +144,7 @@ public class PlayerManager : MonoBehaviour {
     {
 		// WeaponSelectionIconsPerRow must be above zero, and there is always at least one row
 		// because the two extra buttons are always counted.
-		int TotalRows = Mathf.CeilToInt((float)(Weapons.Count + 2) / (float)WeaponSelectionIconsPerRow);//Calculate the amount of rows that are needed for the selection and the total size of the blue visuals
+		int TotalRows = Mathf.CeilToInt((float)(Weapons.Count + 2) / WeaponSelectionIconsPerRow);//Calculate the amount of rows that are needed for the selection and the total size of the blue visuals
 		float IconWidth = (1.0f - WeaponSelectionSpacingPercent * (WeaponSelectionIconsPerRow - 1)) / WeaponSelectionIconsPerRow;
 		float IconHeight = (1.0f - WeaponSelectionSpacingPercent * (TotalRows - 1)) / TotalRows;
 		//Add weapon icons
@@ -157,7 +157,7 @@ public class PlayerManager : MonoBehaviour {
 			UIWidget WeaponWidget = Weapon.GetComponent<UIWidget>();
 			// Row index for the weapon in cell i. Cells 0 to 7 go in row 0 and cell 8 starts row 1
 			// when there are 8 per row.
-			int CurRow = Mathf.CeilToInt((float)(i + 1) / (float)WeaponSelectionIconsPerRow) - 1;
+			int CurRow = Mathf.CeilToInt((float)(i + 1) / WeaponSelectionIconsPerRow) - 1;
 			// Anchors are fractions of the container, measured from its top. Row 0 spans from 1 -
 			// IconHeight up to 1.0.
 			WeaponWidget.SetAnchor(WeaponSelectContainer.gameObject,
@@ -173,7 +173,7 @@ public class PlayerManager : MonoBehaviour {
 		UIWidget ArmorWidget = ArmorButton.GetComponent<UIWidget>();
 		// The armor button takes the cell right after the last weapon, at index Weapons.Count.
 		int ArmorIconId = Weapons.Count;
-		int ArmorFinalRow = Mathf.CeilToInt((float)(ArmorIconId + 1) / (float)WeaponSelectionIconsPerRow) - 1;
+		int ArmorFinalRow = Mathf.CeilToInt((float)(ArmorIconId + 1) / WeaponSelectionIconsPerRow) - 1;
 		ArmorWidget.SetAnchor(WeaponSelectContainer.gameObject,
 		IconWidth * (ArmorIconId % WeaponSelectionIconsPerRow) + WeaponSelectionSpacingPercent * (ArmorIconId % WeaponSelectionIconsPerRow), 1.0f - (IconHeight * (ArmorFinalRow + 1) + (ArmorFinalRow > 0 ? WeaponSelectionSpacingPercent * ArmorFinalRow : 0.0f)),
 		(IconWidth * ((ArmorIconId + 1) % WeaponSelectionIconsPerRow == 0 ? WeaponSelectionIconsPerRow : (ArmorIconId + 1) % WeaponSelectionIconsPerRow)) + WeaponSelectionSpacingPercent * (ArmorIconId % WeaponSelectionIconsPerRow), 1.0f - (IconHeight * ArmorFinalRow + (ArmorFinalRow > 0 ? WeaponSelectionSpacingPercent * ArmorFinalRow : 0.0f)));
@@ -185,7 +185,7 @@ public class PlayerManager : MonoBehaviour {
 		UIWidget MoreCoinsWidget = MoreCoinsButton.GetComponent<UIWidget>();
 		// The more-coins button takes the cell after armor, at index Weapons.Count + 1.
 		int MoreCoinsIconId = Weapons.Count + 1;
-		int MoreCoinsFinalRow = Mathf.CeilToInt((float)(MoreCoinsIconId + 1) / (float)WeaponSelectionIconsPerRow) - 1;
+		int MoreCoinsFinalRow = Mathf.CeilToInt((float)(MoreCoinsIconId + 1) / WeaponSelectionIconsPerRow) - 1;
 		MoreCoinsWidget.SetAnchor(WeaponSelectContainer.gameObject,
 		IconWidth * (MoreCoinsIconId % WeaponSelectionIconsPerRow) + WeaponSelectionSpacingPercent * (MoreCoinsIconId % WeaponSelectionIconsPerRow), 1.0f - (IconHeight * (MoreCoinsFinalRow + 1) + (MoreCoinsFinalRow > 0 ? WeaponSelectionSpacingPercent * MoreCoinsFinalRow : 0.0f)),
 		(IconWidth * ((MoreCoinsIconId + 1) % WeaponSelectionIconsPerRow == 0 ? WeaponSelectionIconsPerRow : (MoreCoinsIconId + 1) % WeaponSelectionIconsPerRow)) + WeaponSelectionSpacingPercent * (MoreCoinsIconId % WeaponSelectionIconsPerRow), 1.0f - (IconHeight * MoreCoinsFinalRow + (MoreCoinsFinalRow > 0 ? WeaponSelectionSpacingPercent * MoreCoinsFinalRow : 0.0f)));
@@ -447,10 +447,10 @@ public class PlayerManager : MonoBehaviour {
 		// time held must reach WeaponWarmupTime.
 		if (TimeSinceLastAttack >= CurWeapon.AttackCooldown) {
 			if (TimeSinceAttackStart >= CurWeapon.WeaponGunSettings.WeaponWarmupTime) {
-				bool HasAmmo = CurWeapon.TotalAmmoCount > 0;
+				bool HasLimitedAmmo = CurWeapon.TotalAmmoCount > 0;
 				// Weapons with unlimited ammo always fire. Weapons with limited ammo and an empty
 				// magazine start a reload instead.
-				if (!HasAmmo || CurWeapon.RemainingAmmoCount > 0) {
+				if (!HasLimitedAmmo || CurWeapon.RemainingAmmoCount > 0) {
 					if (CurWeapon.AttackAnimationClip != null) { SetWeaponAnimation(CurWeapon.WeaponAnimation, CurWeapon.AttackAnimationClip); }
 					else { Debug.Log("Weapon " + CurWeapon.Name + " is missing an attack animation!"); }
 					if (CurWeapon.AttackAudioClips.Count > 0) { PlayWeaponSoundClip(CurWeapon.AttackAudioClips[Random.Range(0, CurWeapon.AttackAudioClips.Count)]); }
@@ -476,8 +476,8 @@ public class PlayerManager : MonoBehaviour {
 		// Reloading is allowed when reloads are unlimited (zero or less per purchase), when some
 		// remain, or when everything is unlocked.
 		if (CurWeapon.ReloadsAvailablePerPurchase <= 0 || CurWeapon.RemainingReloadsAvailable > 0 || SaveDataManager.Instance.PlayerAnalytics.HasPurchasedUnlockEverything) {
-			bool HasAmmo = CurWeapon.TotalAmmoCount > 0;
-			if (HasAmmo) {
+			bool HasLimitedAmmo = CurWeapon.TotalAmmoCount > 0;
+			if (HasLimitedAmmo) {
 				if (CurWeapon.ReloadAnimationClip != null) { SetWeaponAnimation(CurWeapon.WeaponAnimation, CurWeapon.ReloadAnimationClip); CurWeapon.IsReloading = true; }
 				else { CurWeapon.IsReloading = true; OnAnimationComplete(AnimationTypes.Reload); }
 				if (CurWeapon.ReloadAudioClips.Count > 0) { PlayWeaponSoundClip(CurWeapon.ReloadAudioClips[Random.Range(0, CurWeapon.ReloadAudioClips.Count)]); }
@@ -506,8 +506,8 @@ public class PlayerManager : MonoBehaviour {
 		if (WantedDamageScreenAlpha > 0.0f) {
 			// The overlay fades at 0.3 alpha per second and is drawn at half strength. For
 			// example, 0.4 shows as 0.2 and clears in about 1.3 seconds.
-			float Visibility = Time.deltaTime * 0.3f;
-			WantedDamageScreenAlpha = (WantedDamageScreenAlpha - Visibility) <= 0.0f ? 0.0f : (WantedDamageScreenAlpha - Visibility);
+			float FadeAmount = Time.deltaTime * 0.3f;
+			WantedDamageScreenAlpha = (WantedDamageScreenAlpha - FadeAmount) <= 0.0f ? 0.0f : (WantedDamageScreenAlpha - FadeAmount);
 			DamageScreen.alpha = WantedDamageScreenAlpha / 2.0f;
 		}
 	}
@@ -559,8 +559,8 @@ public class PlayerManager : MonoBehaviour {
 			{
 				// Damage is split across pellets and rounded up. For example, 25 damage over 6
 				// pellets deals 5 per pellet, so the total can be more than the weapon's damage.
-				case "Soldier": ImpactInfo.collider.GetComponentInParent<EnemyCharacterHandler>().HitEnemy(Mathf.CeilToInt((float)ActiveWeapon.Damage / (float)Fragments), ImpactInfo.collider.gameObject); break;
-				case "Hostage": ImpactInfo.collider.GetComponentInParent<EnemyCharacterHandler>().HitEnemy(Mathf.CeilToInt((float)ActiveWeapon.Damage / (float)Fragments), ImpactInfo.collider.gameObject); break;
+				case "Soldier": ImpactInfo.collider.GetComponentInParent<EnemyCharacterHandler>().HitEnemy(Mathf.CeilToInt((float)ActiveWeapon.Damage / Fragments), ImpactInfo.collider.gameObject); break;
+				case "Hostage": ImpactInfo.collider.GetComponentInParent<EnemyCharacterHandler>().HitEnemy(Mathf.CeilToInt((float)ActiveWeapon.Damage / Fragments), ImpactInfo.collider.gameObject); break;
 				case "AI":
 					// The decal is pushed 0.05 along the surface normal so it isn't hidden inside
 					// the surface it hit.
@@ -605,13 +605,13 @@ public class PlayerManager : MonoBehaviour {
 					// Vector3.Angle gives 0 to 180. Hits on the left side (negative x) are turned
 					// into 180 to 360 by taking |angle - 360|. For example, 90 on the left becomes
 					// 270, so the angle covers the full circle around the vehicle.
-					float SignedAngle = Vector3.Angle(Vector3.forward, LocalDamagePosition);
+					float HitAngle = Vector3.Angle(Vector3.forward, LocalDamagePosition);
 					if (LocalDamagePosition.x < 0.0f) {
-						SignedAngle -= 360.0f;
-						SignedAngle = Mathf.Abs(SignedAngle);
+						HitAngle -= 360.0f;
+						HitAngle = Mathf.Abs(HitAngle);
 					}
 					// Vehicles take a tenth of the weapon's damage.
-					VehicleManager.Instance.DamageVehicle(SignedAngle, ActiveWeapon.Damage * 0.1f, false); break;
+					VehicleManager.Instance.DamageVehicle(HitAngle, ActiveWeapon.Damage * 0.1f, false); break;
 				case "Sun": SunHandler Sun = ImpactInfo.collider.GetComponent<SunHandler>(); Sun.OnDamaged(ActiveWeapon.Damage); break;//No impact decal for now since this is a planet instead of an actual prop
 				default:
 					if (ActiveWeapon.ImpactDecal != string.Empty) { DecalManager.CreateDecal(ActiveWeapon.ImpactDecal, ImpactInfo.point + (ImpactInfo.normal * 0.05f), Quaternion.LookRotation(ImpactInfo.normal), ImpactInfo.transform, false); }
