@@ -180,7 +180,7 @@ public class GameManager : MonoBehaviour {
     private void Awake() {
         Instance = Instance == null ? this : Instance;
 
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         Application.runInBackground = true;
         Application.targetFrameRate = 60;
 
@@ -1169,12 +1169,12 @@ public class GameManager : MonoBehaviour {
         SetPausedState(!IsPaused);
     }
 
-    public void DoExplosionAtPosition(Vector3 Pos, GameObject Obj, float Radius = 15, float Damage = 5, bool DamagePlayerVehicle = true, bool DamageEnemies = true, bool DamagePlayer = true, bool DamageProps = true, bool DamageAIVehicles = true) {
-        StartCoroutine(DoExplosionAtPositionAsync(Pos, Obj, Radius, Damage, DamagePlayerVehicle, DamageEnemies, DamagePlayer, DamageProps, DamageAIVehicles));
+    public void DoExplosionAtPosition(Vector3 Pos, GameObject ExplosionObject, float Radius = 15, float Damage = 5, bool DamagePlayerVehicle = true, bool DamageEnemies = true, bool DamagePlayer = true, bool DamageProps = true, bool DamageAIVehicles = true) {
+        StartCoroutine(DoExplosionAtPositionAsync(Pos, ExplosionObject, Radius, Damage, DamagePlayerVehicle, DamageEnemies, DamagePlayer, DamageProps, DamageAIVehicles));
     }
 
-    public IEnumerator DoExplosionAtPositionAsync(Vector3 Pos, GameObject Obj, float Radius, float Damage, bool DamagePlayerVehicle, bool DamageEnemies, bool DamagePlayer, bool DamageProps, bool DamageAIVehicles) {
-        Obj.SetActive(true);
+    public IEnumerator DoExplosionAtPositionAsync(Vector3 Pos, GameObject ExplosionObject, float Radius, float Damage, bool DamagePlayerVehicle, bool DamageEnemies, bool DamagePlayer, bool DamageProps, bool DamageAIVehicles) {
+        ExplosionObject.SetActive(true);
         yield return null;
 
         if (DamageEnemies) {
