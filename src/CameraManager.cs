@@ -405,7 +405,7 @@ public class CameraManager : MonoBehaviour
 		if (GroundVelocity.magnitude > 0.1f)
 		{
 			LastVelocity = GroundVelocity;
-			LastTargetAngle = Mathf.Atan2(LastVelocity.x, LastVelocity.z) * 57.29578f;
+			LastTargetAngle = Mathf.Atan2(LastVelocity.x, LastVelocity.z) * Mathf.Rad2Deg;
 		}
 		float WantedHeight = Target.position.y + Offset.y;
 		float HeightAdjustment = ManualHeightChange;
